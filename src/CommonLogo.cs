@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class CommonLogo : MonoBehaviour {
+
+	public string movie;
+	public string nextscene;
+	public bool canskip = true;
+
+	// Use this for initialization
+	void Start () {
+		Movie.nextscene = nextscene;
+		Movie.canskip = canskip;
+		SceneManager.LoadScene ("Movie");
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+}

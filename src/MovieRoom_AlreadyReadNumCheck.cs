@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows how many entries have been seen. An entry counts once if any of its comma-separated names
+/// has been seen.
+/// </summary>
+public class MovieRoom_AlreadyReadNumCheck : MonoBehaviour
+{
+    [SerializeField]
+    private string[] filenames;
+
+    private void Awake()
+    {
+
+        int flagAlreadyRead = 0;
+        int num = 0;
+
+        Text text = GetComponent<Text>();
+
+        foreach(string all in filenames)
+        {
+            string[] files = all.Split(',');
+
+            foreach(string file in files)
+            {
+                ADVManager.AlreadyRead_Movie.TryGetValue(file, out flagAlreadyRead);
+                if (flagAlreadyRead == 1)
+                {
+                    num++;
+                    break;
+                }
+            }
+        }
+
+        // Zero is shown when no entries match or the list is empty.
+        text.text = string.Empty + num;
+
+    }
+}
