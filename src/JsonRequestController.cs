@@ -26,6 +26,7 @@ public class JsonRequestController : MonoBehaviour {
 		}
 	}
 
+	public static string baseURL = "http://203.0.113.10/";
 	private bool isConecting;
 	private ICryptoTransform encryptor;
 	private ICryptoTransform decryptor;
@@ -93,7 +94,7 @@ public class JsonRequestController : MonoBehaviour {
 		isConecting = true;
 		string recievedJsonString = null;
 
-		string url = "http://203.0.113.10/cake/" + command;
+		string url = baseURL + "cake/" + command;
 		var request = new UnityWebRequest(url);
 		request.method = UnityWebRequest.kHttpVerbPOST;
 		request.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(jsonString));

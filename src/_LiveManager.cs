@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using MEC;
 using UnityEngine.UI;
 
 public class _LiveManager : MonoBehaviour {

@@ -1,0 +1,407 @@
+// Stand-in for UnityEngine.UI (uGUI) plus UnityEngine.Canvas, CanvasGroup and TextAnchor: components that keep the
+// state the game sets and reads and raise the same events as Unity; nothing is drawn, layout is a plain estimate.
+using System;
+using System.Text.RegularExpressions;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public sealed class Canvas : Behaviour { }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        private Color m_Color = new Color(1f, 1f, 1f, 1f);
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public bool raycastTarget = true;
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        private string m_Text = string.Empty;
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+        public Font font { get; set; }
+        public int fontSize = 14;
+        public TextAnchor alignment = TextAnchor.UpperLeft;
+        public float lineSpacing = 1f;
+        public bool supportRichText = true;
+
+        private static readonly Regex s_Tags = new Regex("</?(b|i|size|color|material|quad)(=[^>]*)?>");
+
+        // Estimate: each line of the text wraps at the rect's width; a full-width (CJK) glyph is fontSize wide, any
+        // other 0.55 * fontSize; a line is 1.15 * fontSize * lineSpacing high.
+        public virtual float preferredHeight
+        {
+            get
+            {
+                string s = supportRichText ? s_Tags.Replace(m_Text, "") : m_Text;
+                if (s.Length == 0) return 0f;
+                RectTransform rt = rectTransform;
+                float width = rt != null ? rt.rect.width : 0f;
+                if (width <= 0f && rt != null) width = rt.sizeDelta.x;
+                float size = fontSize > 0 ? fontSize : 14;
+                int lines = 0;
+                foreach (string line in s.Split('\n'))
+                {
+                    float x = 0f;
+                    lines++;
+                    foreach (char c in line)
+                    {
+                        float w = c >= 0x2E80 ? size : size * 0.55f;
+                        if (width > 0f && x > 0f && x + w > width) { lines++; x = 0f; }
+                        x += w;
+                    }
+                }
+                return lines * size * 1.15f * lineSpacing;
+            }
+        }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite { get; set; }
+        public bool preserveAspect;
+
+        // Size of the sprite in pixels (Unity's ratio of 100 pixels per unit on both sides); a placeholder sprite
+        // without size leaves the rect as it is.
+        public virtual void SetNativeSize()
+        {
+            if (sprite == null || rectTransform == null) return;
+            Rect r = sprite.rect;
+            if (r.width <= 0f || r.height <= 0f) return;
+            rectTransform.sizeDelta = new Vector2(r.width, r.height);
+        }
+    }
+
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public float colorMultiplier, fadeDuration;
+
+        public static ColorBlock defaultColorBlock
+        {
+            get
+            {
+                return new ColorBlock
+                {
+                    normalColor = new Color(1f, 1f, 1f, 1f),
+                    highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
+                    pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
+                    selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
+                    disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
+                    colorMultiplier = 1f,
+                    fadeDuration = 0.1f
+                };
+            }
+        }
+    }
+
+    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, ISelectHandler, IDeselectHandler
+    {
+        private bool m_Interactable = true;
+        private Graphic m_TargetGraphic;
+        public ColorBlock colors = ColorBlock.defaultColorBlock;
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set
+            {
+                m_Interactable = value;
+                var es = EventSystem.current;
+                if (!value && es != null && es.currentSelectedGameObject == gameObject) es.SetSelectedGameObject(null);
+            }
+        }
+
+        // The editor points targetGraphic at the Graphic on the same object; here that is the default until set.
+        public Graphic targetGraphic
+        {
+            get { return m_TargetGraphic != null ? m_TargetGraphic : GetComponent<Graphic>(); }
+            set { m_TargetGraphic = value; }
+        }
+
+        public Image image { get { return targetGraphic as Image; } set { m_TargetGraphic = value; } }
+
+        protected bool hasSelection { get; private set; }
+
+        // False when this or an enclosing CanvasGroup is not interactable.
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                var g = t.GetComponent<CanvasGroup>();
+                if (g != null && g.enabled && !g.interactable) return false;
+            }
+            return true;
+        }
+
+        public virtual void Select()
+        {
+            var es = EventSystem.current;
+            if (es == null || es.alreadySelecting) return;
+            es.SetSelectedGameObject(gameObject);
+        }
+
+        public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
+        public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            var es = EventSystem.current;
+            if (IsInteractable() && es != null) es.SetSelectedGameObject(gameObject, eventData);
+        }
+
+        // Automatic navigation: the nearest interactable Selectable in the move's direction, judged by position.
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            float dx = 0f, dy = 0f;
+            switch (eventData.moveDir)
+            {
+                case MoveDirection.Left: dx = -1f; break;
+                case MoveDirection.Right: dx = 1f; break;
+                case MoveDirection.Up: dy = 1f; break;
+                case MoveDirection.Down: dy = -1f; break;
+                default: return;
+            }
+            Selectable next = FindSelectable(dx, dy);
+            if (next != null && next.IsActive()) eventData.selectedObject = next.gameObject;
+        }
+
+        private Selectable FindSelectable(float dx, float dy)
+        {
+            Vector3 p = transform.position;
+            Selectable best = null;
+            float bestScore = 0f;
+            foreach (var s in FindObjectsOfType<Selectable>())
+            {
+                if (s == this || !s.IsActive() || !s.IsInteractable()) continue;
+                Vector3 q = s.transform.position;
+                float vx = q.x - p.x, vy = q.y - p.y;
+                float dot = vx * dx + vy * dy;
+                if (dot <= 0f) continue;
+                float score = dot / (vx * vx + vy * vy);
+                if (score > bestScore) { bestScore = score; best = s; }
+            }
+            return best;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+
+        private void Press()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
+        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+        private bool m_IsOn;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
+        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
+
+        private void Set(bool value, bool sendCallback)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (sendCallback) onValueChanged.Invoke(m_IsOn);
+        }
+
+        private void InternalToggle() { if (IsActive() && IsInteractable()) isOn = !isOn; }
+        public virtual void OnPointerClick(PointerEventData eventData) { InternalToggle(); }
+        public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        private float m_MinValue = 0f, m_MaxValue = 1f, m_Value;
+        private bool m_WholeNumbers;
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value, true); } } }
+        public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value, true); } } }
+        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value, true); } } }
+        public virtual float value { get { return m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; } set { Set(value, true); } }
+        public float normalizedValue
+        {
+            get { return m_MaxValue == m_MinValue ? 0f : (value - m_MinValue) / (m_MaxValue - m_MinValue); }
+            set { this.value = m_MinValue + (m_MaxValue - m_MinValue) * Math.Clamp(value, 0f, 1f); }
+        }
+        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+
+        protected virtual void Set(float input, bool sendCallback)
+        {
+            float lo = Math.Min(m_MinValue, m_MaxValue), hi = Math.Max(m_MinValue, m_MaxValue);
+            float v = Math.Clamp(input, lo, hi);
+            if (m_WholeNumbers) v = (float)Math.Round(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) onValueChanged.Invoke(v);
+        }
+
+        // A horizontal (left to right) slider steps its value on Left/Right and navigates on Up/Down, as in Unity.
+        public override void OnMove(AxisEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || (eventData.moveDir != MoveDirection.Left && eventData.moveDir != MoveDirection.Right))
+            {
+                base.OnMove(eventData);
+                return;
+            }
+            float step = m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+            Set(value + (eventData.moveDir == MoveDirection.Right ? step : -step), true);
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        [Serializable] public class ScrollEvent : UnityEvent<float> { }
+
+        private float m_Value, m_Size = 0.2f;
+        public ScrollEvent onValueChanged = new ScrollEvent();
+
+        public float value { get { return m_Value; } set { Set(value, true); } }
+        public float size { get { return m_Size; } set { m_Size = Math.Clamp(value, 0f, 1f); } }
+        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+
+        private void Set(float input, bool sendCallback)
+        {
+            float v = Math.Clamp(input, 0f, 1f);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) onValueChanged.Invoke(v);
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public enum MovementType { Unrestricted, Elastic, Clamped }
+
+        public RectTransform content { get; set; }
+        public bool horizontal = true;
+        public bool vertical = true;
+        public MovementType movementType = MovementType.Elastic;
+        private Scrollbar m_HorizontalScrollbar, m_VerticalScrollbar;
+        // Content starts at its top-left: vertical 1 (top), horizontal 0 (left).
+        private float m_H = 0f, m_V = 1f;
+
+        public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { Link(false); m_HorizontalScrollbar = value; Link(isActiveAndEnabled); } }
+        public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { Link(false); m_VerticalScrollbar = value; Link(isActiveAndEnabled); } }
+
+        // Outside 0..1 the content is scrolled past its ends (Elastic springs back in Unity; Clamped never goes there).
+        public float horizontalNormalizedPosition
+        {
+            get { return m_H; }
+            set { m_H = Limit(value); if (m_HorizontalScrollbar != null) m_HorizontalScrollbar.SetValueWithoutNotify(m_H); }
+        }
+        public float verticalNormalizedPosition
+        {
+            get { return m_V; }
+            set { m_V = Limit(value); if (m_VerticalScrollbar != null) m_VerticalScrollbar.SetValueWithoutNotify(m_V); }
+        }
+
+        private float Limit(float v) { return movementType == MovementType.Clamped ? Math.Clamp(v, 0f, 1f) : v; }
+        private void SetHorizontal(float v) { m_H = v; }
+        private void SetVertical(float v) { m_V = v; }
+
+        // The scrollbars drive the position: a value set on them (by the game or a drag) scrolls the content.
+        private void Link(bool on)
+        {
+            if (m_HorizontalScrollbar != null) { m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontal); if (on) m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontal); }
+            if (m_VerticalScrollbar != null) { m_VerticalScrollbar.onValueChanged.RemoveListener(SetVertical); if (on) m_VerticalScrollbar.onValueChanged.AddListener(SetVertical); }
+        }
+        void OnEnable() { Link(true); }
+        void OnDisable() { Link(false); }
+    }
+
+    public class InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+
+        private string m_Text = string.Empty;
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                string v = value ?? string.Empty;
+                if (m_Text == v) return;
+                m_Text = v;
+                onValueChanged.Invoke(m_Text);
+            }
+        }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution = new Vector2(800f, 600f);
+    }
+
+    public class ContentSizeFitter : UIBehaviour
+    {
+        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+
+        public FitMode horizontalFit = FitMode.Unconstrained;
+        public FitMode verticalFit = FitMode.Unconstrained;
+
+        // Height from the layout: a Text's preferred height, else the heights of the active children stacked (what a
+        // VerticalLayoutGroup without spacing gives). MinSize is treated as PreferredSize.
+        public virtual void SetLayoutVertical()
+        {
+            var rt = transform as RectTransform;
+            if (verticalFit == FitMode.Unconstrained || rt == null) return;
+            float h = 0f;
+            var text = GetComponent<Text>();
+            if (text != null) h = text.preferredHeight;
+            else
+                for (int i = 0; i < rt.childCount; i++)
+                {
+                    var child = rt.GetChild(i) as RectTransform;
+                    if (child != null && child.gameObject.activeSelf) h += child.sizeDelta.y;
+                }
+            rt.sizeDelta = new Vector2(rt.sizeDelta.x, h);
+        }
+    }
+
+    public class Shadow : UIBehaviour
+    {
+        public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
+        public Vector2 effectDistance = new Vector2(1f, -1f);
+        public bool useGraphicAlpha = true;
+    }
+
+    public class Outline : Shadow { }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TransportTests : Harness
+    {
+        [Fact]
+        public void UnknownCardCommandLoadsTheErrorScene()
+        {
+            var jrc = new GameObject("WebTest").AddComponent<JsonRequestController>();
+            EngineHost.Step();
+            jrc.StartConnection("NoSuchCommand", "{\"version\":\"bbbbbbbbbb\"}");
+            StepUntil(() => !jrc.isConnecting());
+            Assert.Null(jrc.getRecievedJson());
+            StepUntil(() => SceneManager.GetActiveScene().name == "Error");
+        }
+    }
+}
