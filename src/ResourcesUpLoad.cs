@@ -20,10 +20,12 @@ public class ResourcesUpLoad : MonoBehaviour
     public Text num;
 
     bool isProcessing;
+    public static string baseURL = "http://files.example/sharefile/user/Test/php/";
 
     // Start is called before the first frame update
     void Start()
     {
+        StartCoroutine(Test());
     }
 
     // Update is called once per frame
@@ -45,7 +47,7 @@ public class ResourcesUpLoad : MonoBehaviour
         bool update = false;
 
         // サーバーの方のファイル生成日付を取得
-        UnityWebRequest request = UnityWebRequest.Get(@"http://files.example/sharefile/user/Test/php/GetResourcesCreateTime.php");
+        UnityWebRequest request = UnityWebRequest.Get(baseURL + "GetResourcesCreateTime.php");
         yield return request.Send();
         
 
@@ -87,13 +89,13 @@ public class ResourcesUpLoad : MonoBehaviour
             List<string> filenames = new List<string>();
 
             // サーバー内にあるファイル名を取得
-            request = UnityWebRequest.Get(@"http://files.example/sharefile/user/Test/php/GetResourcesFileName.php");
+            request = UnityWebRequest.Get(baseURL + "GetResourcesFileName.php");
             yield return request.Send();
             string[] results = JsonMapper.ToObject<string[]>(request.downloadHandler.text);
             byte[] filenameBytes = request.downloadHandler.data;
 
             // サーバー上にある日付のファイルをダウンロード
-            request = UnityWebRequest.Get(@"http://files.example/sharefile/user/Test/php/GetResourcesDate.php");
+            request = UnityWebRequest.Get(baseURL + "GetResourcesDate.php");
             yield return request.Send();
             byte[] dateBytes = request.downloadHandler.data;
 
@@ -130,6 +132,7 @@ public class ResourcesUpLoad : MonoBehaviour
                         filenames.Add(results[i]);
                     }
                 }
+                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), dateBytes);
             }
             // なければ無条件でローカルに保存
             else
@@ -172,7 +175,7 @@ public class ResourcesUpLoad : MonoBehaviour
                 // ファイル名送信用
                 form.AddField("filename", filenames[i]);
 
-                request = UnityWebRequest.Post(@"http://files.example/sharefile/user/Test/php/DownloadResources.php", form);
+                request = UnityWebRequest.Post(baseURL + "DownloadResources.php", form);
 
 
                 num.text = (i + 1) + " / " + filenames.Count;
@@ -204,11 +207,17 @@ public class ResourcesUpLoad : MonoBehaviour
 
     public void Folder_Browser_Dialog()
     {
+        string folder = FileDialog.OpenFolder();
+        if (string.IsNullOrEmpty(folder)) return;
+        List<string> paths = new List<string>(Directory.GetFiles(folder));
+        StartCoroutine(PushMultiDataProcessing(paths.ConvertAll(Path.GetFileName), paths.ConvertAll(File.ReadAllBytes)));
     }
 
     public void Open_File_Dialog()
     {
-
+        string path = FileDialog.OpenFile();
+        if (string.IsNullOrEmpty(path)) return;
+        StartCoroutine(PushDataProcessing(Path.GetFileName(path), File.ReadAllBytes(path)));
     }
 
 
@@ -244,7 +253,7 @@ public class ResourcesUpLoad : MonoBehaviour
             form.AddField("filename", filenames[i]);
 
             // 画像ファイル送信
-            UnityWebRequest request = UnityWebRequest.Post(@"http://files.example/sharefile/user/Test/php/UpLoadFile.php", form);
+            UnityWebRequest request = UnityWebRequest.Post(baseURL + "UpLoadFile.php", form);
 
 
             num.text = (i + 1) + " / " + dataList.Count;
@@ -292,7 +301,7 @@ public class ResourcesUpLoad : MonoBehaviour
         form.AddField("filename", filename);
 
         // 画像ファイル送信
-        UnityWebRequest request = UnityWebRequest.Post(@"http://files.example/sharefile/user/Test/php/UpLoadFile.php", form);
+        UnityWebRequest request = UnityWebRequest.Post(baseURL + "UpLoadFile.php", form);
         StartCoroutine(UnityWebRequestUpLoadProgressShow(filename, request));
         yield return request.Send();
         if (request.isHttpError == true)

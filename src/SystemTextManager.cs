@@ -161,7 +161,7 @@ public class SystemTextManager : MonoBehaviour {
     /// example "{0} has {0}" with target "{0}" and ["A","5"] gives "A has 5". If target occurs
     /// fewer times than there are strings, IndexOf gives -1 and Substring throws.
     /// </summary>
-    public static string TextReplace(string text,string target,string[] strArray) {
+    public static string TextReplace(string text,string target,params string[] strArray) {
         string str = text;
         string firstStr = string.Empty;
         string afterStr = string.Empty;

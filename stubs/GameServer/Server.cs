@@ -75,6 +75,7 @@ namespace GameServer
             int status = 200;
             string body;
             string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
+            if (ServeResourceFiles(ctx, path)) return;
             string text = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
             try
             {

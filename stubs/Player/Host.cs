@@ -28,6 +28,7 @@ namespace Player
         {
             if (!serverUrl.EndsWith("/")) serverUrl += "/";
             JsonRequestController.baseURL = serverUrl;
+            ResourcesUpLoad.baseURL = serverUrl + "php/";
             EngineHost.SceneBuilder = SceneTable.BuildScene;
             EngineHost.PrefabBuilder = SceneTable.BuildPrefab;
             RunInitMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
@@ -50,9 +51,16 @@ namespace Player
             EngineHost.Step();
         }
 
+        // The Player paces the frames of a command at about 60 a second; tests step them at once.
+        public static bool Paced;
+
         public static void Frames(int n)
         {
-            for (int i = 0; i < n; i++) Frame();
+            for (int i = 0; i < n; i++)
+            {
+                Frame();
+                if (Paced) System.Threading.Thread.Sleep(16);
+            }
         }
 
         // Carries out one typed command; false on quit.

@@ -11,6 +11,7 @@ namespace Player
     {
         public static void Main(string[] args)
         {
+            Host.Paced = true;
             Host.Boot(Host.ServerUrlSetting());
             var lines = new BlockingCollection<string>();
             new Thread(() =>

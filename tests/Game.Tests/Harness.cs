@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Game.Tests
 {
+    using Assert = Xunit.Assert;
+
     public abstract class Harness : IDisposable
     {
         protected readonly GameServer.Server Server;

@@ -4,6 +4,8 @@ using Xunit;
 
 namespace Game.Tests
 {
+    using Assert = Xunit.Assert;
+
     public class TransportTests : Harness
     {
         [Fact]

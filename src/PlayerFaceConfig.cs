@@ -1,0 +1,7 @@
+/// <summary>
+/// Setting: whether the player's own face is shown in the story.
+/// </summary>
+public static class PlayerFaceConfig
+{
+    public static bool faceON = true;
+}
