@@ -5,6 +5,10 @@ using UnityEngine.UI;
 
 public class CardSortManager : MonoBehaviour
 {
+    public enum SORT_UPDOWN { SORT_UP, SORT_DOWN }
+    public enum SHOW_TYPE { SHOW_ALL }
+    public enum sorS { sort_up, sort_down }
+    public enum shT { showType_character, showType_rarity, showType_expansion, showType_item, showType_jyogo, showType_cost, showType_color, showType_lP, showType_attackCount }
     public static void SortInit(int sort_type, int show_type, int sort_updown, List<GameObject> objList, List<Button> buttonList, List<Image> buttonImageList, List<CardListLongPressEvent> cllpeList, List<UserDataController.UserCard> userCard)
     {
         for (int i = 0; i < objList.Count; i++)

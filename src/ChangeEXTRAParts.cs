@@ -112,7 +112,7 @@ public class ChangeEXTRAParts : MonoBehaviour {
 							// Lookup order depends on preview mode: preview server, then local
 							// file, then atlas, then shared cache, then Resources "FaceParts/".
 							// Modes without a source simply skip that step.
-							if(WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.Server){
+							if(WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer){
 								cockSprite = GetTexture2DorSprite.SpriteFromWebRequest (WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + parts2[_changeface.face_range]);
 							}else if(WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.ServerAndLocalAndBuildIn){
 								cockSprite = GetTexture2DorSprite.SpriteFromWebRequest (WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + parts2[_changeface.face_range]);

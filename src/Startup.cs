@@ -46,6 +46,7 @@ public class Startup
         FrameManager frameInst = FrameManager.Instance;
         AudioManager audioInst = AudioManager.Instance;
         FileManager fileInst = FileManager.Instance;
+        WebPreViewScript.LoadConfigFile();
         ApplicationManager appsInst = ApplicationManager.Instance;
         UserDataController contInst = UserDataController.Instance;
 

@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 public class TopController : MonoBehaviour
 {
     public static string client_version = "bbbbbbbbbb";
+    public static string login2URL = "http://localhost:8765/Login";
 
     [Serializable]
     public class SendConstantList
@@ -383,7 +384,7 @@ public class TopController : MonoBehaviour
         UploadHandler uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(sendSecureDataJsonString));
         DownloadHandler downloadHandler = new DownloadHandlerBuffer();
 
-        UWRManager.StartWebRequestJson("http://localhost:8765/Login", downloadHandler, uploadHandler, (UnityEngine.Networking.UnityWebRequest uwr) =>
+        UWRManager.StartWebRequestJson(login2URL, downloadHandler, uploadHandler, (UnityEngine.Networking.UnityWebRequest uwr) =>
         {
             if (uwr == null)
             {

@@ -66,7 +66,8 @@ namespace GameServer
             {
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+                // A request still running when the listener stops fails quietly instead of ending the process.
+                ThreadPool.QueueUserWorkItem(_ => { try { Handle(ctx); } catch (Exception) { } });
             }
         }
 
@@ -104,6 +105,7 @@ namespace GameServer
 
         private string Route(string path, string text, string token)
         {
+            if (path == "Login") return EncryptedLogin(text);
             if (path.StartsWith("cake/") && Card.TryGetValue(path.Substring(5), out var card))
             {
                 var request = string.IsNullOrEmpty(text) ? new JsonObject() : JsonNode.Parse(text).AsObject();

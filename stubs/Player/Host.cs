@@ -29,6 +29,8 @@ namespace Player
             if (!serverUrl.EndsWith("/")) serverUrl += "/";
             JsonRequestController.baseURL = serverUrl;
             ResourcesUpLoad.baseURL = serverUrl + "php/";
+            NBPTMainSystem.apiURL = serverUrl + "api/";
+            TopController.login2URL = serverUrl + "Login";
             EngineHost.SceneBuilder = SceneTable.BuildScene;
             EngineHost.PrefabBuilder = SceneTable.BuildPrefab;
             RunInitMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
@@ -92,6 +94,9 @@ namespace Player
                     case "click":
                         output.WriteLine(Click(rest));
                         Frames(10);
+                        break;
+                    case "hold":
+                        output.WriteLine(Hold(words[1], int.Parse(words[2])));
                         break;
                     case "call":
                         output.WriteLine(Call(words.Skip(1).ToArray()));
@@ -157,6 +162,17 @@ namespace Player
             handled |= Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             handled |= Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
             return handled ? "clicked " + path : "nothing handles a click on " + path;
+        }
+
+        // A long press: pointer down, the frames held, pointer up.
+        public static string Hold(string path, int frames)
+        {
+            GameObject target = Find(path);
+            var data = new PointerEventData(EventSystem.current);
+            bool handled = Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            Frames(frames);
+            handled |= Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            return handled ? "held " + path : "nothing handles a press on " + path;
         }
 
         private static bool Send<T>(GameObject target, Action<T> call) where T : class

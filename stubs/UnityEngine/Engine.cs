@@ -216,12 +216,13 @@ namespace UnityEngine
 
         static void DestroyTree(GameObject go)
         {
-            foreach (Component c in go.m_components.ToArray())
+            Component[] all = go.m_components.ToArray();
+            foreach (Component c in all)
             {
                 if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c, co => true);
                 if (c.m_awoken && !c.m_destroyed) Send(c, "OnDestroy");
-                c.m_destroyed = true;
             }
+            foreach (Component c in all) c.m_destroyed = true;
             foreach (Transform ch in go.m_transform.m_children.ToArray()) DestroyTree(ch.m_go);
             go.m_destroyed = true;
         }

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0> (runtime listeners only;
-// the inspector's persistent calls do not exist here).
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0>: runtime listeners, and the
+// inspector's persistent calls (a target object, a method name and its arguments), which the host's scene table sets
+// and Instantiate copies with the target remapped into the clone.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -10,8 +11,29 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+        public object[] arguments;
+    }
+
+    [Serializable]
     public abstract class UnityEventBase
     {
+        public List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
+        protected void InvokePersistent(object[] eventArgs)
+        {
+            foreach (PersistentCall call in persistentCalls.ToArray())
+            {
+                if (call.target == null) continue;
+                object[] args = call.arguments != null && call.arguments.Length > 0 ? call.arguments : eventArgs;
+                var method = call.target.GetType().GetMethod(call.methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, Array.ConvertAll(args, a => a.GetType()), null);
+                method.Invoke(call.target, args);
+            }
+        }
+
         // Runtime listeners are not serialized in Unity, so an Instantiate'd copy of an event starts without them.
         // They live beside the instance rather than in a field, so a field-by-field copy cannot carry them over.
         private static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> s_Calls = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
@@ -29,7 +51,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
         public void RemoveListener(UnityAction call) { RemoveCall(call); }
-        public void Invoke() { foreach (UnityAction call in CallsSnapshot()) call(); }
+        public void Invoke() { InvokePersistent(new object[0]); foreach (UnityAction call in CallsSnapshot()) call(); }
     }
 
     [Serializable]
@@ -37,6 +59,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
         public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in CallsSnapshot()) call(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (UnityAction<T0> call in CallsSnapshot()) call(arg0); }
     }
 }

@@ -71,7 +71,9 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go)) r.Add(go);
                 foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) r.Add(c);
             }
-            return r.ToArray();
+            Object[] typed = (Object[])Array.CreateInstance(type, r.Count);
+            r.CopyTo(typed);
+            return typed;
         }
     }
 

@@ -27,7 +27,7 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+        public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage
         {

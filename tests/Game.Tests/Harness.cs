@@ -32,6 +32,12 @@ namespace Game.Tests
             EngineHost.PrefabBuilder = Player.SceneTable.BuildPrefab;
         }
 
+        // Boots the game as the Player does: server settings, the [RuntimeInitializeOnLoadMethod] methods, a frame.
+        protected void Boot()
+        {
+            Player.Host.Boot(Url);
+        }
+
         // Runs one typed command as the Player does and returns what it printed.
         protected string Run(string command)
         {

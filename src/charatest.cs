@@ -1,0 +1,12 @@
+using UnityEngine;
+
+// The body prefab's face slot: its RawImage shows faceTexture; the separately made face object's camera is pointed at it.
+public class charatest : MonoBehaviour
+{
+    public RenderTexture faceTexture;
+
+    public void SetRawImage(GameObject face)
+    {
+        face.GetComponentInChildren<Camera>().targetTexture = faceTexture;
+    }
+}

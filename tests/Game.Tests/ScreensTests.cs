@@ -1,0 +1,403 @@
+// Moving between screens (issue 6): ChangeSceneAsync with the data fetched first, the hand-off scene Stopover, the
+// persistent header and footer, the localised images and the CommonUI transition.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    using Assert = Xunit.Assert;
+
+    public class ScreensTests : Harness
+    {
+        readonly ConcurrentQueue<string> requests = new ConcurrentQueue<string>();
+        string token;
+
+        // Boots with a registered account (as after the first start) and records the story urls the game posts.
+        void BootWithUser()
+        {
+            ChangeSceneAsync.isProcessing = false;
+            ChangeSceneAsync.returnSceneName.Clear();
+            Stopover.nextScene = null;
+            NBPTMainSystem.userStatus = null;
+            NBPTMainSystem.selectCharaNumber = 0;
+            NBPTMainSystem.isEndPOPShow = false;
+            NBPTMainSystem.isPrologue = false;
+            ADVManager.advReturn = false;
+            ChangeImageLanguageType.isProcessing = false;
+            Boot();
+            token = (string)Server.Story["user/register"](new Dictionary<string, string> { ["deviceID"] = "0123456789abcdef", ["platform"] = "android" }, null)["userToken"];
+            NBPTMainSystem.userToken = token;
+            foreach (var url in Server.Story.Keys.ToList())
+            {
+                var answer = Server.Story[url];
+                Server.Story[url] = (form, t) => { requests.Enqueue(url); return answer(form, t); };
+            }
+            StepUntil(() => SceneManager.GetActiveScene().name == "LanguageSelect");
+        }
+
+        JsonObject User => Server.StoryUser(token);
+
+        List<string> Requests()
+        {
+            var list = requests.ToList();
+            requests.Clear();
+            return list;
+        }
+
+        static string Active => SceneManager.GetActiveScene().name;
+
+        static List<string> Loaded => Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name).ToList();
+
+        static ChangeSceneAsync Changer => UnityEngine.Object.FindObjectOfType<ChangeSceneAsync>();
+
+        // What Loading does before Top: the user's status.
+        void FetchStatus()
+        {
+            bool done = false;
+            FileManager.Instance.StartCoroutine(Then(MyWebRequest.Post("user/status", MyWebRequest.ErrorDialogType.YESNO), () => done = true));
+            StepUntil(() => done);
+            Requests();
+        }
+
+        static IEnumerator Then(IEnumerator routine, Action after)
+        {
+            yield return routine;
+            after();
+        }
+
+        // Waits until a change of screen has ended on the scene.
+        void Reach(string scene)
+        {
+            StepUntil(() => Active == scene && !ChangeSceneAsync.isProcessing && Loaded.Count == 1, 1200);
+        }
+
+        [Fact]
+        public void ScreensAreReachedWithTheirDataFetchedFirst()
+        {
+            BootWithUser();
+            Run("scene Top");
+            Assert.StartsWith("clicked", Run("click Canvas/Start"));
+            Assert.False(NBPTMainSystem.eventSystemObj.activeSelf);
+            Reach("MyPage");
+            Assert.True(NBPTMainSystem.eventSystemObj.activeSelf);
+            Assert.Equal(new[] { "user/status", "info/get", "banner/get", "user/present/get" }, Requests());
+            Assert.Equal(2, NBPTMainSystem.infoGet.info.Count);
+            Assert.Equal("Welcome gift", NBPTMainSystem.presentGet.presents[0].presentDescription);
+
+            Run("scene Top");
+            Run("call ChangeSceneAsync.LoadSceneAsync ScenarioAlbum");
+            Reach("ScenarioAlbum");
+            Assert.Equal(new[] { "user/story/get", "user/storystatus/get" }, Requests().Take(2));
+
+            Run("call ChangeSceneAsync.LoadSceneAsync Story");
+            Reach("Story");
+            Assert.Equal("user/scenario/start", Requests()[0]);
+            Assert.Equal("s1_01", (string)User["stories"]["story_1"]["currentScenarioID"]);
+            Assert.Equal("The first meeting", NBPTMainSystem.scenarioStart.title);
+        }
+
+        [Fact]
+        public void StoryWithTwoNextScenariosGoesToTheEndSelectAndAnUnfinishedPrologueToMain()
+        {
+            BootWithUser();
+            FetchStatus();
+            Run("scene Top");
+            NBPTMainSystem.userStatus.scenarioStatus[0].nextScenarios = new[] { new NBPTMainSystem.NextScenario { scenarioID = "s1_03a" }, new NBPTMainSystem.NextScenario { scenarioID = "s1_03b" } };
+            Changer.LoadSceneAsync("Story");
+            Reach("StorySelectEnd");
+            Assert.Empty(Requests());
+
+            // Going to Top with the prologue not yet read starts it and plays it in Main instead.
+            Changer.LoadSceneAsync("Top");
+            Reach("Main");
+            Assert.Equal(new[] { "user/scenario/start" }, Requests());
+            Assert.Equal("prologue_01", (string)User["stories"]["prologue_story_1"]["currentScenarioID"]);
+            Assert.True(NBPTMainSystem.isPrologue);
+            Assert.Equal(1, NBPTMainSystem.scenarioStart.routeChoice);
+        }
+
+        [Fact]
+        public void TheBackStackReturnsToTheScreenLeft()
+        {
+            BootWithUser();
+            PlayerPrefs.SetInt("nbpt_prologue", 1);
+            Run("scene Top");
+            Changer.LoadSceneAsync("ScenarioAlbum");
+            Changer.SetReturnScene();
+            Reach("ScenarioAlbum");
+            Assert.Equal(new[] { "Top" }, ChangeSceneAsync.returnSceneName);
+
+            // Asking for the screen shown loads nothing, and SetReturnScene then pushes nothing.
+            Changer.LoadSceneAsync("ScenarioAlbum");
+            Changer.SetReturnScene();
+            Assert.Equal(new[] { "Top" }, ChangeSceneAsync.returnSceneName);
+
+            Changer.LoadReturnSceneAsync();
+            Reach("Top");
+            Assert.Empty(ChangeSceneAsync.returnSceneName);
+
+            // The shown screen on top of the stack is dropped when asked for again.
+            ChangeSceneAsync.returnSceneName.AddRange(new[] { "MyPage", "Top" });
+            Changer.LoadSceneAsync("Top");
+            Assert.Equal(new[] { "MyPage" }, ChangeSceneAsync.returnSceneName);
+            Changer.ResetReturnScene();
+            Assert.Empty(ChangeSceneAsync.returnSceneName);
+        }
+
+        [Fact]
+        public void ASecondChangeIsRefusedWhileOneRuns()
+        {
+            BootWithUser();
+            Run("scene Top");
+            ChangeSceneAsync.returnSceneName.Add("ScenarioAlbum");
+            Changer.LoadSceneAsync("MyPage");
+            Changer.LoadSceneAsync("ScenarioAlbum");
+            Changer.LoadReturnSceneAsync();
+            Reach("MyPage");
+            Assert.DoesNotContain("user/story/get", Requests());
+            Assert.Equal(new[] { "ScenarioAlbum" }, ChangeSceneAsync.returnSceneName);
+        }
+
+        [Fact]
+        public void StopoverToMyPageWithALoginBonusDueGoesToLoginBonus()
+        {
+            BootWithUser();
+            Stopover.nextScene = "MyPage";
+            Run("scene Stopover");
+            Reach("LoginBonus");
+            Assert.Equal(new[] { "info/get", "banner/get", "user/present/get", "user/loginbonus/get", "user/loginbonus/add", "user/present/use", "user/status" }, Requests().Take(7));
+            Assert.Equal(1, (int)User["loginBonusDay"]);
+            Assert.Equal(5 + 1, (int)User["coin"]);
+            Assert.Equal(new[] { "MyPage" }, ChangeSceneAsync.returnSceneName);
+            Assert.Equal(6, NBPTMainSystem.userStatus.coin);
+
+            // Received today: the next stop goes on to MyPage.
+            Stopover.nextScene = "MyPage";
+            Run("scene Stopover");
+            Reach("MyPage");
+            Assert.Equal(new[] { "info/get", "banner/get", "user/present/get", "user/status" }, Requests().Take(4));
+        }
+
+        [Fact]
+        public void StopoverAfterAChapterStartsTheNextOrEndsTheStory()
+        {
+            BootWithUser();
+            FetchStatus();
+            NBPTMainSystem.selectCharaNumber = 1;
+            Run("scene Top");
+            Changer.LoadSceneAsync("Story");
+            Reach("Story");
+            Requests();
+            int gauge = NBPTMainSystem.StoryGaugeGet();
+
+            // The only chapter of story_2 finished: no next scenario, so MyPage with the end pop-up.
+            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinishPost { scenarioID = "s2_01", route = 1 };
+            Stopover.nextScene = "Story";
+            Run("scene Stopover");
+            Reach("MyPage");
+            Assert.Equal(new[] { "user/scenario/finish", "user/status" }, Requests().Take(2));
+            StepUntil(() => GameObject.Find("OutFrameCanvas/MyDialog/OK") != null);
+            Assert.Equal(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.theStoryGreetedTheEnding), GameObject.Find("OutFrameCanvas/MyDialog/OK/Text").GetComponent<Text>().text);
+            Assert.Equal(gauge - 1, NBPTMainSystem.StoryGaugeGet());
+            Assert.Equal(10, (int)User["stories"]["story_2"]["currentStoryPoint"]);
+
+            // One next scenario: it is started and Story shown again.
+            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinishPost { scenarioID = "s1_01", route = 1, choice = 1 };
+            Stopover.nextScene = "Story";
+            Run("scene Stopover");
+            Reach("Story");
+            Assert.Equal(new[] { "user/scenario/finish", "user/scenario/start", "user/status" }, Requests().Take(3));
+            Assert.Equal("s1_02", (string)User["stories"]["story_1"]["currentScenarioID"]);
+            Assert.Equal(20, (int)User["stories"]["story_1"]["currentStoryPoint"]);
+
+            // Two next scenarios (the first on a later stage): the first interstitial is queued and the player picks.
+            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinishPost { scenarioID = "s1_02", route = 1 };
+            Stopover.nextScene = "Story";
+            Run("scene Stopover");
+            StepUntil(() => Active == "StorySelectEnd", 1200);
+            Assert.Equal(new[] { "user/scenario/finish", "user/status" }, Requests().Take(2));
+            Assert.Equal(1, PlayerPrefs.GetInt("nbpt_story_interstitial_start", 0));
+            StepUntil(() => !ShowInterstitialScript.Instance.isShowInterstitial);
+            Assert.False(IronSource.Agent.isInterstitialReady());
+        }
+
+        [Fact]
+        public void TheHeadersGemCountFollowsUserStatusUpTo999()
+        {
+            BootWithUser();
+            Text gems = HeaderManager.headerObj.transform.Find("GemCount").GetComponent<Text>();
+            Stopover.nextScene = "Menu";
+            Run("scene Stopover");
+            Reach("Menu");
+            Run("frames 2");
+            Assert.Equal("5", gems.text);
+
+            User["coin"] = 1200;
+            Stopover.nextScene = "Menu";
+            Run("scene Stopover");
+            Reach("Menu");
+            Run("frames 2");
+            Assert.Equal("999", gems.text);
+
+            NBPTMainSystem.isIAPSale = true;
+            Run("frames 1");
+            Assert.True(GameObject.Find("Header/IAPSaleIcon") != null);
+            Run("call HeaderManager.ShowPurchaseGems");
+            Assert.Equal(PurchaseManager.Type.Normal, PurchaseManager.type);
+            Assert.True(GameObject.Find("PurchaseGems") != null);
+        }
+
+        [Fact]
+        public void HeaderAndFooterShowPerScene()
+        {
+            BootWithUser();
+            GameObject header = HeaderManager.headerObj, footer = FooterManager.footerObj;
+            foreach (var (scene, shown) in new[] { ("Main", false), ("PrologueEnd", false), ("HowToPlay", false), ("MyPage", true), ("ImageAlbum", true) })
+            {
+                Run("scene " + scene);
+                Assert.True(header.activeSelf == shown && footer.activeSelf == shown, scene);
+            }
+            // The language screen shows them once the first start is done; the story's return hides them everywhere.
+            Run("scene LanguageSelect");
+            Assert.False(footer.activeSelf);
+            PlayerPrefs.SetInt("nbpt_first_startup", 1);
+            Run("scene LanguageSelect");
+            Assert.True(header.activeSelf && footer.activeSelf);
+            ADVManager.advReturn = true;
+            Run("scene MyPage");
+            Assert.False(header.activeSelf || footer.activeSelf);
+        }
+
+        [Fact]
+        public void TheFreeVideoBalloonShowsTheWaitOnlyOnMyPage()
+        {
+            BootWithUser();
+            Transform footer = FooterManager.footerObj.transform;
+            Run("scene MyPage");
+            Assert.True(footer.Find("moviereward_ballon").gameObject.activeSelf);
+            Assert.False(footer.Find("moviereward_ballon_nextTime").gameObject.activeSelf);
+
+            NBPTMainSystem.UpdateWatchRecoveryTime_FREE();
+            Run("frames 1");
+            Assert.False(footer.Find("moviereward_ballon").gameObject.activeSelf);
+            Assert.True(footer.Find("moviereward_ballon_nextTime").gameObject.activeSelf);
+            Assert.Equal("After 02 h 59 m", footer.Find("moviereward_ballon_nextTimeText").GetComponent<Text>().text);
+            Run("scene ScenarioAlbum");
+            Assert.False(footer.Find("moviereward_ballon_nextTime").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ThePageNameAndHelpFollowTheScene()
+        {
+            BootWithUser();
+            var pages = HeaderManager.headerObj.GetComponent<HeaderPagenameManager>();
+            Run("scene ScenarioAlbum");
+            Assert.True(pages.pageNameUI.activeSelf && pages.scenarioalbum.activeSelf);
+            Assert.False(pages.story.activeSelf);
+            Assert.Equal(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.youCanReadBackTheStoryYouHaveFinishedReadingAsManyTimesAsYouLike), pages.pageDescription.text);
+            Run("scene Story");
+            Assert.True(pages.story.activeSelf);
+            Assert.False(pages.scenarioalbum.activeSelf);
+            Run("scene MyPage");
+            Assert.False(pages.pageNameUI.activeSelf);
+        }
+
+        // A PNG's signature and header with its size; the engine stand-in reads no pixels.
+        static byte[] Png(int width, int height)
+        {
+            var bytes = new byte[33];
+            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(bytes, 0);
+            BitConverter.GetBytes(width).Reverse().ToArray().CopyTo(bytes, 16);
+            BitConverter.GetBytes(height).Reverse().ToArray().CopyTo(bytes, 20);
+            return bytes;
+        }
+
+        [Fact]
+        public void TheTitleShowsTheImageOfTheSetLanguageOnceLoaded()
+        {
+            BootWithUser();
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_en.png"), Png(320, 100));
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_de.png"), Png(640, 200));
+            SceneManager.LoadScene("Top");
+            StepUntil(() => ChangeImageLanguageType.isProcessing);
+            CanvasGroup canvas = GameObject.Find("Canvas").GetComponent<CanvasGroup>();
+            Assert.Equal(0f, canvas.alpha);
+            StepUntil(() => canvas.alpha == 1f);
+            Sprite title = GameObject.Find("Canvas/Title").GetComponent<Image>().sprite;
+            Assert.Equal(320f, title.rect.width);
+            Assert.Equal(100f, title.rect.height);
+        }
+
+        // Leaves the statics of screen changes as a fresh run has them.
+        public override void Dispose()
+        {
+            ChangeSceneAsync.isProcessing = false;
+            ChangeSceneAsync.returnSceneName.Clear();
+            CommonUI.changeUI_flag = CommonUI.waitChangeUI = CommonUI.forceCancelNextScene = false;
+            CommonUI.staticNextScene = string.Empty;
+            Stopover.nextScene = null;
+            ADVManager.advReturn = NBPTMainSystem.isIAPSale = false;
+            base.Dispose();
+        }
+
+        static CommonUI Group(string name)
+        {
+            var group = new GameObject(name);
+            group.AddComponent<CanvasGroup>();
+            return group.AddComponent<CommonUI>();
+        }
+
+        [Fact]
+        public void CommonUIChangesGroupsAndLoadsTheNextSceneAfterTheSelectScenesClosed()
+        {
+            BootWithUser();
+            Run("scene Top");
+            var returnButton = new GameObject("ReturnButton").AddComponent<ReturnButtonScript>();
+            returnButton.SetReturnScene();
+            Run("scene MyPage");
+            CommonUI shown = Group("Shown");
+            GameObject hiddenObj = Group("Hidden").gameObject;
+            CommonUI hidden = hiddenObj.GetComponent<CommonUI>();
+            hiddenObj.SetActive(false);
+            returnButton = new GameObject("ReturnButton").AddComponent<ReturnButtonScript>();
+            Run("frames 1");
+            returnButton.ReturnScene(hidden);
+            Assert.Equal("Top", hidden.nextscene);
+
+            // A select scene closing holds the load until it has unloaded.
+            shown.ChangeUI(hiddenObj);
+            Assert.True(CommonUI.changeUI_flag);
+            Assert.Equal("Top", CommonUI.staticNextScene);
+            CommonUI.waitChangeUI = true;
+            Run("frames 30");
+            Assert.False(shown.gameObject.activeSelf);
+            Assert.True(hiddenObj.activeSelf);
+            Assert.Equal("MyPage", Active);
+            CommonUI.waitChangeUI = false;
+            StepUntil(() => Active == "Top");
+            Assert.False(CommonUI.changeUI_flag);
+
+            // The select scene of the scene asked for cancels the change: the groups are as they were.
+            shown = new GameObject("Shown").AddComponent<CommonUI>();
+            hiddenObj = new GameObject("Hidden");
+            hiddenObj.AddComponent<CommonUI>().SetNextScene("Live");
+            hiddenObj.SetActive(false);
+            shown.ChangeUI(hiddenObj);
+            CommonUI.forceCancelNextScene = true;
+            Run("frames 30");
+            Assert.Equal("Top", Active);
+            Assert.True(shown.gameObject.activeSelf);
+            Assert.False(hiddenObj.activeSelf);
+            Assert.False(CommonUI.forceCancelNextScene || CommonUI.changeUI_flag);
+        }
+    }
+}

@@ -1,0 +1,360 @@
+// The story API (issue 4): language choice and registration, MyWebRequest.Post's dialog rules, and the replies that
+// change the game's state, against the story server stand-in.
+using System.Collections;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    using Assert = Xunit.Assert;
+    using Dialog = MyWebRequest.ErrorDialogType;
+
+    public class StoryApiTests : Harness
+    {
+        bool? result;
+        int requests;
+        Dictionary<string, System.Func<Dictionary<string, string>, string, JsonNode>> direct;
+
+        // Posts as a screen does and keeps the coroutine's last value.
+        void Post(string url, Dialog type, WWWForm form = null)
+        {
+            result = null;
+            FileManager.Instance.StartCoroutine(Wait(MyWebRequest.Post(url, type, form)));
+        }
+
+        IEnumerator Wait(IEnumerator post)
+        {
+            yield return post;
+            result = (bool)post.Current;
+        }
+
+        bool PostAndWait(string url, Dialog type, WWWForm form = null)
+        {
+            Post(url, type, form);
+            StepUntil(() => result.HasValue, 3000);
+            return result.Value;
+        }
+
+        static WWWForm Form(params string[] pairs)
+        {
+            var form = new WWWForm();
+            for (int i = 0; i < pairs.Length; i += 2) form.AddField(pairs[i], pairs[i + 1]);
+            return form;
+        }
+
+        JsonNode Call(string url, string token, params string[] pairs)
+        {
+            var form = new Dictionary<string, string>();
+            for (int i = 0; i < pairs.Length; i += 2) form[pairs[i]] = pairs[i + 1];
+            return (direct ?? Server.Story)[url](form, token);
+        }
+
+        string Register() => (string)Call("user/register", null, "deviceID", "0123456789abcdef", "platform", "android", "lang", "en")["userToken"];
+
+        // Boots, registers an account on the server and uses its token; counts the story requests.
+        string BootWithUser()
+        {
+            Boot();
+            string token = Register();
+            NBPTMainSystem.userToken = token;
+            direct = new Dictionary<string, System.Func<Dictionary<string, string>, string, JsonNode>>(Server.Story);
+            foreach (var url in new List<string>(Server.Story.Keys))
+            {
+                var answer = Server.Story[url];
+                Server.Story[url] = (form, t) => { requests++; return answer(form, t); };
+            }
+            return token;
+        }
+
+        static string Etc(SystemTextManager.SystemLanguage text) => SystemTextManager.GetSystemTextAutoLanguageSelect(text);
+
+        // Waits for the dialog's panel (YESNO, OK) and returns its text.
+        string Shown(string panel)
+        {
+            StepUntil(() => GameObject.Find("OutFrameCanvas/MyDialog/" + panel) != null, 3000);
+            return GameObject.Find("OutFrameCanvas/MyDialog/" + panel + "/Text").GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        // The dialog's text, then a click on one of its buttons and the dialog's fade-out.
+        string Answer(string panel, string button)
+        {
+            string text = Shown(panel);
+            Assert.StartsWith("clicked", Run("click OutFrameCanvas/MyDialog/" + panel + "/" + button));
+            StepUntil(() => !FileManager.myDialog.GetShowDialog());
+            return text;
+        }
+
+        [Fact]
+        public void ChoosingALanguageRegistersThisDeviceAndGoesToDownloadAssets()
+        {
+            Boot();
+            StepUntil(() => SceneManager.GetActiveScene().name == "LanguageSelect");
+            Assert.StartsWith("clicked", Run("click Canvas/Button_fr"));
+            Assert.Equal("Start language select (fr): Français.", Answer("YESNO", "YES"));
+            StepUntil(() => SceneManager.GetActiveScene().name == "DownloadAssets", 1200);
+
+            string token = PlayerPrefs.GetString("nbpt_user_token", "");
+            var user = Server.StoryUser(token);
+            Assert.Equal("fr", (string)user["lang"]);
+            Assert.Equal(PlayerPrefs.GetString("nbpt_device_id", ""), (string)user["deviceID"]);
+            Assert.Equal((int)user["userID"], PlayerPrefs.GetInt("nbpt_user_id", 0));
+            Assert.Equal((string)user["transferCode"], PlayerPrefs.GetString("nbpt_transfer_code", ""));
+            Assert.Equal(1, PlayerPrefs.GetInt("nbpt_first_startup", 0));
+            Assert.Equal(1, PlayerPrefs.GetInt("nbpt_language_type", 2));
+
+            // After a restart the kept token is sent and accepted (the store list comes back).
+            EngineHost.Reset();
+            NBPTMainSystem.userToken = "";
+            NBPTMainSystem.purchaseProducts = new Purchaser.PurchaseProduct[0];
+            Boot();
+            Assert.Equal(token, NBPTMainSystem.userToken);
+            StepUntil(() => NBPTMainSystem.purchaseProducts.Length == 2, 3000);
+        }
+
+        [Fact]
+        public void AnsweringNoToTheLanguageKeepsTheFirstStart()
+        {
+            Boot();
+            StepUntil(() => SceneManager.GetActiveScene().name == "LanguageSelect");
+            Run("click Canvas/Button_de");
+            Answer("YESNO", "NO");
+            Run("frames 30");
+            Assert.Equal("LanguageSelect", SceneManager.GetActiveScene().name);
+            Assert.Empty(Server.StoryUsers);
+            Assert.Equal(0, PlayerPrefs.GetInt("nbpt_first_startup", 0));
+        }
+
+        // A locked scenario is refused until the one before it is finished (done while the dialog waits).
+        void UnlockSecondScenario(string token)
+        {
+            Call("user/scenario/start", token, "scenarioID", "s1_01");
+            Call("user/scenario/finish", token, "scenarioID", "s1_01", "route", "1");
+        }
+
+        [Fact]
+        public void YesNoGivesUpOnNoAndResendsOnYes()
+        {
+            string token = BootWithUser();
+            Post("user/scenario/start", Dialog.YESNO, Form("scenarioID", "s1_02", "lang", "en"));
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.couldNotConnectToTheNetworkDoYouWantToReconnect), Answer("YESNO", "NO"));
+            StepUntil(() => result.HasValue, 3000);
+            Assert.False(result.Value);
+            Assert.Equal("scenario is locked", NBPTMainSystem.apiError.errors);
+            Assert.Equal(1, requests);
+
+            Post("user/scenario/start", Dialog.YESNO, Form("scenarioID", "s1_02", "lang", "en"));
+            Shown("YESNO");
+            UnlockSecondScenario(token);
+            Answer("YESNO", "YES");
+            StepUntil(() => result.HasValue, 3000);
+            Assert.True(result.Value);
+            Assert.Equal("The way home", NBPTMainSystem.scenarioStart.title);
+        }
+
+        [Fact]
+        public void OkGivesUpAndOkRetryResendsUntilItSucceeds()
+        {
+            string token = BootWithUser();
+            Post("user/scenario/start", Dialog.OK, Form("scenarioID", "s1_02", "lang", "en"));
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.networkConnectionIsRequiredForGameProgress), Answer("OK", "OK"));
+            StepUntil(() => result.HasValue, 3000);
+            Assert.False(result.Value);
+
+            Post("user/scenario/start", Dialog.OK_RETRY, Form("scenarioID", "s1_02", "lang", "en"));
+            Answer("OK", "OK");
+            Shown("OK");
+            UnlockSecondScenario(token);
+            Answer("OK", "OK");
+            StepUntil(() => result.HasValue, 3000);
+            Assert.True(result.Value);
+            Assert.Equal(4, requests);
+            Assert.Equal("The way home", NBPTMainSystem.scenarioStart.title);
+        }
+
+        [Fact]
+        public void NotifyCountsAnErrorAsSuccessAndNoneGivesUpWithoutADialog()
+        {
+            BootWithUser();
+            Assert.True(PostAndWait("user/stage/get", Dialog.NOTIFY, Form("stageID", "none", "lang", "en")));
+            Assert.Equal("unknown stageID", NBPTMainSystem.apiError.errors);
+            Assert.False(PostAndWait("user/stage/get", Dialog.NONE, Form("stageID", "none", "lang", "en")));
+            Assert.False(FileManager.myDialog.GetShowDialog());
+            Assert.Equal(2, requests);
+            // A later success clears the error.
+            Assert.True(PostAndWait("user/stage/get", Dialog.NONE, Form("stageID", "stage_1_1", "lang", "en")));
+            Assert.Null(NBPTMainSystem.apiError);
+            Assert.Equal(2, NBPTMainSystem.stageGet.scenarios.Length);
+        }
+
+        [Fact]
+        public void ANetworkErrorIsRetriedAfterAnOkDialog()
+        {
+            BootWithUser();
+            string apiURL = NBPTMainSystem.apiURL;
+            NBPTMainSystem.apiURL = "http://127.0.0.1:" + GameServer.Server.FreePort() + "/api/";
+            Post("user/status", Dialog.OK);
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.networkConnectionIsRequiredForGameProgress), Answer("OK", "OK"));
+            NBPTMainSystem.apiURL = apiURL;
+            Answer("OK", "OK");
+            StepUntil(() => result.HasValue, 3000);
+            Assert.True(result.Value);
+            Assert.Equal(5, NBPTMainSystem.userStatus.coin);
+        }
+
+        [Fact]
+        public void ARefusedStoredTokenShowsTheHandOverDialog()
+        {
+            string token = BootWithUser();
+            PlayerPrefs.SetString("nbpt_user_token", token);
+            string code = (string)Server.StoryUser(token)["transferCode"];
+            Call("transfer/password/save", token, "password", "password1");
+            Call("transfer/do", Register(), "transferCode", code, "password", "password1");
+
+            Post("user/status", Dialog.NONE);
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.youCanNotLogInBecauseItIsAHandedOverAccount), Answer("OK", "OK"));
+            StepUntil(() => result.HasValue, 3000);
+            Assert.True(result.Value);
+            Assert.Equal("auth error", NBPTMainSystem.apiError.errors);
+        }
+
+        [Fact]
+        public void StatusPutsThePlayersNamesIntoTheScenarioPlayerAndNameSaveChangesThem()
+        {
+            string token = BootWithUser();
+            Call("user/name/save", token, "firstName", "Alex", "lastName", "Smith");
+            Assert.True(PostAndWait("user/status", Dialog.OK));
+            Assert.Equal("Alex", ADVManager.playername);
+            Assert.Equal("Smith", ADVManager.playerlastnames);
+            Assert.Equal("s1_01", NBPTMainSystem.userStatus.scenarioStatus[0].nextScenarios[0].scenarioID);
+
+            Assert.True(PostAndWait("user/name/save", Dialog.OK, Form("firstName", "Sam", "lastName", "Lee", "lang", "ja")));
+            Assert.Equal("Sam", ADVManager.playername);
+            Assert.Equal("Lee", NBPTMainSystem.userStatus.lastName);
+            Assert.Equal("Sam", (string)Server.StoryUser(token)["firstName"]);
+        }
+
+        [Fact]
+        public void StoreItemsSetTheSaleFlagUntilTheLimitedItemIsBought()
+        {
+            BootWithUser();
+            Assert.True(PostAndWait("storeitem/get", Dialog.OK));
+            Assert.True(NBPTMainSystem.isIAPSale);
+            Assert.Equal(2, NBPTMainSystem.purchaseProducts.Length);
+            Assert.Equal("gem_sale_30", NBPTMainSystem.purchaseProducts[1].UnityProductId);
+            Assert.Equal("store_gem_30", NBPTMainSystem.purchaseProducts[1].ItemId);
+            Assert.Equal(1, NBPTMainSystem.purchaseProducts[1].purchaseLimit);
+
+            Assert.True(PostAndWait("storeitem/log/add", Dialog.OK, Form("storeItemID", "gem_sale_30", "lang", "en")));
+            Assert.Equal(1, NBPTMainSystem.storeItemGet.storeItems[1].purchaseCount);
+            Assert.True(PostAndWait("storeitem/get", Dialog.OK));
+            Assert.False(NBPTMainSystem.isIAPSale);
+        }
+
+        [Fact]
+        public void AppVersionAsksForAnUpdateOnlyWhenTheAndroidListLacksThisVersion()
+        {
+            BootWithUser();
+            Assert.True(PostAndWait("app/version/get", Dialog.OK));
+            Assert.False(NBPTMainSystem.isUpdate);
+            Server.State["appVersions"][0]["version"] = "1.0.1;1.1.0";
+            Assert.True(PostAndWait("app/version/get", Dialog.OK));
+            Assert.True(NBPTMainSystem.isUpdate);
+            Server.State["appVersions"].AsArray().RemoveAt(0);
+            Assert.True(PostAndWait("app/version/get", Dialog.OK));
+            Assert.False(NBPTMainSystem.isUpdate);
+        }
+
+        [Fact]
+        public void GemsBuyStoryTicketsAndAffection()
+        {
+            string token = BootWithUser();
+            Assert.True(PostAndWait("user/status", Dialog.OK));
+            NBPTMainSystem.StoryGaugeDec(3);
+            Assert.True(PostAndWait("user/storypoint/addStoryGauge", Dialog.OK, Form("usePoint", "2", "storyGauge", NBPTMainSystem.StoryGaugeGet().ToString(), "lang", "en")));
+            Assert.Equal(3, NBPTMainSystem.userStatus.coin);
+            Assert.Equal(NBPTMainSystem.storyGaugeMax - 1, NBPTMainSystem.StoryGaugeGet());
+            Assert.Equal(3, (int)Server.StoryUser(token)["coin"]);
+
+            Assert.True(PostAndWait("user/storypoint/addStoryPoint", Dialog.OK, Form("usePoint", "1", "storyID", "story_1", "lang", "en")));
+            Assert.Equal(2, NBPTMainSystem.userStatus.coin);
+            Assert.Equal(100, NBPTMainSystem.userStatus.scenarioStatus[0].currentStoryPoint);
+
+            // More gems than held: refused, nothing changes.
+            Assert.False(PostAndWait("user/storypoint/addStoryPoint", Dialog.NONE, Form("usePoint", "3", "storyID", "story_1", "lang", "en")));
+            Assert.Equal("not enough coin", NBPTMainSystem.apiError.errors);
+            Assert.Equal(2, (int)Server.StoryUser(token)["coin"]);
+        }
+
+        [Fact]
+        public void FinishingAScenarioShowsTheAffectionPopUpWhenThePointsChange()
+        {
+            string token = BootWithUser();
+            Assert.True(PostAndWait("user/status", Dialog.OK));
+            Assert.True(PostAndWait("user/scenario/start", Dialog.OK, Form("scenarioID", "s1_01", "lang", "en")));
+            var finish = new WWWForm();
+            finish.AddField("scenarioID", "s1_01");
+            finish.AddField("choice", 1);
+            finish.AddField("route", 1);
+            Assert.True(PostAndWait("user/scenario/finish", Dialog.OK, finish));
+            Assert.Equal(0, NBPTMainSystem.beforeAffection);
+            Assert.Equal(20, NBPTMainSystem.nowAffection);
+            Assert.True(NBPTMainSystem.isShowAffectionPOP);
+
+            // Reading it again gives no points and no pop-up.
+            NBPTMainSystem.isShowAffectionPOP = false;
+            Assert.True(PostAndWait("user/status", Dialog.OK));
+            Assert.True(PostAndWait("user/scenario/finish", Dialog.OK, Form("scenarioID", "s1_01", "route", "1", "lang", "en")));
+            Assert.Equal(20, NBPTMainSystem.nowAffection);
+            Assert.False(NBPTMainSystem.isShowAffectionPOP);
+
+            // Once the story is over, rereading it from the start counts from 0.
+            Call("user/storypoint/addStoryPoint", token, "usePoint", "1", "storyID", "story_1");
+            foreach (var id in new[] { "s1_02", "s1_03a" })
+            {
+                Call("user/scenario/start", token, "scenarioID", id);
+                Call("user/scenario/finish", token, "scenarioID", id, "route", "1");
+            }
+            Assert.True(PostAndWait("user/status", Dialog.OK));
+            Assert.Empty(NBPTMainSystem.userStatus.scenarioStatus[0].nextScenarios);
+            Assert.True(PostAndWait("user/scenario/finish", Dialog.OK, Form("scenarioID", "s1_01", "route", "1", "lang", "en")));
+            Assert.Equal(0, NBPTMainSystem.beforeAffection);
+            Assert.Equal(10, NBPTMainSystem.nowAffection);
+            Assert.True(NBPTMainSystem.isShowAffectionPOP);
+        }
+
+        [Fact]
+        public void TransferTakesOverTheAccountAndClearsTheOldDevicesKeys()
+        {
+            string oldToken = Register();
+            var old = Server.StoryUser(oldToken);
+            Call("transfer/password/save", oldToken, "password", "password1");
+            BootWithUser();
+            Assert.True(PostAndWait("user/status", Dialog.OK));
+            PlayerPrefs.SetString("nbpt_transfer_password", "mine");
+            PlayerPrefs.SetInt("nbpt_loginbonus_ad_reward", 1);
+            NBPTMainSystem.SaveLoginBonusTime();
+            NBPTMainSystem.StoryGaugeDec(2);
+
+            Assert.True(PostAndWait("transfer/do", Dialog.OK, Form("transferCode", (string)old["transferCode"], "password", "password1", "lang", "en")));
+            string token = PlayerPrefs.GetString("nbpt_user_token", "");
+            Assert.Same(old, Server.StoryUser(token));
+            Assert.Equal(token, NBPTMainSystem.userToken);
+            Assert.Equal((int)old["userID"], PlayerPrefs.GetInt("nbpt_user_id", 0));
+            Assert.Equal((int?)old["userID"], NBPTMainSystem.userStatus.userID);
+            Assert.Equal((string)old["transferCode"], PlayerPrefs.GetString("nbpt_transfer_code", ""));
+            Assert.Equal(NBPTMainSystem.storyGaugeMax, PlayerPrefs.GetInt("nbpt_story_gauge", 0));
+            Assert.False(PlayerPrefs.HasKey("nbpt_transfer_password"));
+            Assert.False(PlayerPrefs.HasKey("nbpt_loginbonus_ad_reward"));
+            Assert.False(PlayerPrefs.HasKey("nbpt_last_date_time_year_loginbonus"));
+
+            // The same account again within the wait: an error with the hours left, which Post counts as success.
+            Call("transfer/password/save", token, "password", "password2");
+            Assert.True(PostAndWait("transfer/do", Dialog.OK, Form("transferCode", (string)old["transferCode"], "password", "password2", "lang", "en")));
+            Assert.Equal(24, NBPTMainSystem.apiError.hour);
+            Assert.Equal(token, PlayerPrefs.GetString("nbpt_user_token", ""));
+        }
+    }
+}
