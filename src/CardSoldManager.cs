@@ -203,7 +203,7 @@ public class CardSoldManager : MonoBehaviour
                         int _knt = j;
 
                         //ロックがかかっているか
-                        if (UserDataController.userPlayData.user_card[_knt].lock_flg == 1)
+                        if (userCard[_knt].lock_flg == 1)
                         {
                             j++;
                             continue;

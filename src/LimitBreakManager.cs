@@ -506,18 +506,18 @@ public class LimitBreakManager : MonoBehaviour
                                 baseCardImage.sprite = Resources.Load<Sprite>(cdb["CardillustrationDataBase"][userCard[id].card_id.ToString()]["listThumnail"].ToString());
                                 baseCardImage.SetNativeSize();
                                 LimitBreakText.text = "限界突破 : " + userCard[id].limitbreak.ToString();
-                                GameObject _txtB = new GameObject();
-                                _txtB.name = "Text";
-                                _txtB.AddComponent<Text>();
-                                _txtB.GetComponent<Text>().text = string.Empty;
-                                _txtB.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
-                                _txtB.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                                _txtB.GetComponent<Text>().fontSize = 22;
+                                GameObject _txt = new GameObject();
+                                _txt.name = "Text";
+                                _txt.AddComponent<Text>();
+                                _txt.GetComponent<Text>().text = string.Empty;
+                                _txt.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
+                                _txt.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+                                _txt.GetComponent<Text>().fontSize = 22;
                                 //outline
-                                _txtB.GetComponent<Text>().color = Color.white;
-                                _txtB.transform.SetParent(baseCardImage.transform, false);
-                                _txtB.AddComponent<Outline>();
-                                _txtB.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                                _txt.GetComponent<Text>().color = Color.white;
+                                _txt.transform.SetParent(baseCardImage.transform, false);
+                                _txt.AddComponent<Outline>();
+                                _txt.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
                                 //--------
                                 i++;
                                 continue;
@@ -580,6 +580,7 @@ public class LimitBreakManager : MonoBehaviour
                             // PushFunc only stores card_id in base select mode.
                             targetObj[j % 6].GetComponent<Button>().onClick.AddListener(delegate { PushFunc(bt, userCard[id].id); });
 
+                            {
                             GameObject _txt = new GameObject();
                             _txt.name = "Text";
                             _txt.AddComponent<Text>();
@@ -592,6 +593,7 @@ public class LimitBreakManager : MonoBehaviour
                             _txt.transform.SetParent(targetObj[j % 6].transform, false);
                             _txt.AddComponent<Outline>();
                             _txt.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                            }
                             //--------
                             buttonList.Add(targetObj[j % 6].GetComponent<Button>());
                             buttonImageList.Add(targetObj[j % 6].GetComponent<Image>());

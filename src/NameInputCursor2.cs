@@ -1,10 +1,8 @@
 using UnityEngine;
 
-/// <summary>
-/// Cursor of the name entry's candidate window, moved like NameInputCursor: posx/posy index moveposx
-/// and moveposy (the visible columns and rows); moving past the top or bottom row scrolls the list
-/// by one line (curIndexY, 0 to the maximum set for the list shown).
-/// </summary>
+// Cursor of the name entry's candidate window, moved like NameInputCursor: posx/posy index moveposx
+// and moveposy (the visible columns and rows); moving past the top or bottom row scrolls the list
+// by one line (curIndexY, 0 to the maximum set for the list shown).
 public class NameInputCursor2 : MonoBehaviour
 {
     private AudioManager audiomanager;
@@ -113,9 +111,7 @@ public class NameInputCursor2 : MonoBehaviour
         return curIndexY;
     }
 
-    /// <summary>
-    /// Set when a new candidate list is shown: the cursor goes back to its first character.
-    /// </summary>
+    // Set when a new candidate list is shown: the cursor goes back to its first character.
     public void SetCurMaxIndexY(int max)
     {
         curMaxIndexY = max;

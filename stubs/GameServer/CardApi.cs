@@ -125,8 +125,13 @@ namespace GameServer
             // the goal, which brings the live's music pt, money and drop card.
             Card["Live"] = req =>
             {
-                JsonObject user = CardUser(req), live = Live(Int(req, "live_id"));
+                JsonObject user = CardUser(req);
+                // LiveManager.NextCall leaves deck_id, live_id and boost 0: the user's last live again, its next performance.
+                foreach (string key in new[] { "deck_id", "live_id", "boost" })
+                    if (Int(req, key) == 0 && user["last_live"] != null) req[key] = (int)user["last_live"][key];
+                JsonObject live = Live(Int(req, "live_id"));
                 JsonObject[] cards = DeckCards(user, Int(req, "deck_id"));
+                user["last_live"] = new JsonObject { ["deck_id"] = Int(req, "deck_id"), ["live_id"] = (int)live["live_id"], ["boost"] = Int(req, "boost") };
                 int score = cards.Sum(c => (int)c["vo"] + (int)c["gt"] + (int)c["ba"] + (int)c["dr"]) * Int(req, "boost");
                 JsonObject mine = LiveData(user, (int)live["live_id"]);
                 mine["score_total"] = (int)mine["score_total"] + score;

@@ -95,6 +95,14 @@ namespace Player
                         output.WriteLine(Click(rest));
                         Frames(10);
                         break;
+                    case "set":
+                        output.WriteLine(SetStatic(words[1], rest.Substring(words[1].Length).Trim()));
+                        break;
+                    case "type":
+                        Find(words[1]).GetComponent<InputField>().text = rest.Substring(words[1].Length).Trim();
+                        output.WriteLine("typed into " + words[1]);
+                        Frames(2);
+                        break;
                     case "hold":
                         output.WriteLine(Hold(words[1], int.Parse(words[2])));
                         break;
@@ -138,6 +146,17 @@ namespace Player
             object result = method.Invoke(target, values);
             if (result is IEnumerator routine && target is MonoBehaviour behaviour) behaviour.StartCoroutine(routine);
             return "called " + words[0] + (result == null || result is IEnumerator ? "" : " → " + result);
+        }
+
+        // What the part of the game that is not here (e.g. the story player) would set: a static field of a game type.
+        public static string SetStatic(string name, string value)
+        {
+            int dot = name.LastIndexOf('.');
+            Type type = Game.GetType(name.Substring(0, dot)) ?? throw new ArgumentException("no type " + name.Substring(0, dot));
+            FieldInfo field = type.GetField(name.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)
+                ?? throw new ArgumentException("no static field " + name);
+            field.SetValue(null, Convert(value, field.FieldType));
+            return "set " + name + " = " + value;
         }
 
         private static object Convert(string arg, Type type)

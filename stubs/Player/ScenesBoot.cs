@@ -30,11 +30,26 @@ namespace Player
         {
             Prefabs["Prefab/Canvas/Header_Simple"] = () =>
             {
+                GameObject shop = Resources.Load<GameObject>("Prefab/PurchaseGems");
                 GameObject header = Obj("Header_Simple", null, typeof(Canvas), typeof(HeaderManager), typeof(HeaderPagenameManager));
+                header.GetComponent<HeaderManager>().PurchaseGemsPrefab = shop;
+                Bind(Add<Button>("GemButton", header), header.GetComponent<HeaderManager>(), "ShowPurchaseGems");
                 Obj("GemCount", header, typeof(Text), typeof(NBPTGemTextUpdate));
+                var pages = header.GetComponent<HeaderPagenameManager>();
+                pages.pageNameUI = Obj("PageName", header);
+                pages.scrollRect = Add<ScrollRect>("ScrollView", pages.pageNameUI);
+                pages.contentSizeFitter = Add<ContentSizeFitter>("Content", pages.scrollRect.gameObject);
+                pages.pageDescription = Add<Text>("Description", pages.contentSizeFitter.gameObject);
                 return header;
             };
-            Prefabs["Prefab/Canvas/Footer_Simple"] = () => Obj("Footer_Simple", null, typeof(Canvas), typeof(FooterManager));
+            Prefabs["Prefab/Canvas/Footer_Simple"] = () =>
+            {
+                GameObject footer = Obj("Footer_Simple", null, typeof(Canvas), typeof(FooterManager));
+                var manager = footer.GetComponent<FooterManager>();
+                manager.moviereward_ballon_nextTime = Obj("moviereward_ballon_nextTime", footer);
+                manager.moviereward_ballon_nextTimeText = Add<Text>("moviereward_ballon_nextTimeText", manager.moviereward_ballon_nextTime);
+                return footer;
+            };
             Prefabs["Prefab/OutFrameCanvas"] = () =>
             {
                 GameObject canvas = Obj("OutFrameCanvas", null, typeof(Canvas));

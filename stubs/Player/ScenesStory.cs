@@ -1,6 +1,6 @@
 // The Player's table for the story screens (issue 8): Story, StorySelectRoute and StorySelectEnd with the gem
-// replenish panel and the gem shop panel, the affection pop-up prefab, ScenarioAlbum with its tabs and row prefab,
-// and MyDate.
+// replenish panel and the gem shop panel (ScenesRooms), the affection pop-up prefab, ScenarioAlbum with its tabs and
+// row prefab, and MyDate.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -64,6 +64,7 @@ namespace Player
         static void StoryScreen(StoryManager.SceneName role)
         {
             GameObject affection = Resources.Load<GameObject>("Prefab/Story/IncreasedAffection");
+            Resources.Load<GameObject>("Prefab/PurchaseGems/item");
             GameObject canvas = Obj("Canvas", null, typeof(Canvas));
             StoryManager story = Add<StoryManager>("StoryManager", canvas);
             story.sceneName = role;
@@ -96,7 +97,7 @@ namespace Player
             panel.SetActive(false);
             story.ReplenishCanvas = panel;
 
-            story.PurchaseGemsCanvas = Obj("PurchaseGemsCanvas", canvas, typeof(PurchaseManager));
+            story.PurchaseGemsCanvas = GemShop("PurchaseGemsCanvas", canvas);
             story.PurchaseGemsCanvas.SetActive(false);
         }
     }

@@ -46,10 +46,12 @@ namespace Game.Tests
             return output.ToString();
         }
 
-        // Steps frames until the condition holds (network replies arrive on other threads).
+        // Steps frames until the condition holds (network replies arrive on other threads): at least maxFrames frames
+        // or 10 s, whichever is later, before it gives up.
         protected void StepUntil(Func<bool> condition, int maxFrames = 600)
         {
-            for (int i = 0; i < maxFrames && !condition(); i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; !condition() && (i < maxFrames || clock.ElapsedMilliseconds < 10000); i++)
             {
                 EngineHost.Step();
                 System.Threading.Thread.Sleep(1);

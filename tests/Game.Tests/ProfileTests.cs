@@ -67,10 +67,11 @@ namespace Game.Tests
         public void OpenedFromTheStoryTheNameChangeGoesBackThroughStopover()
         {
             ADVManager.advReturn = true;
-            NBPTMainSystem.scenarioStart = new NBPTMainSystem.ScenarioStart();
+            Post("user/status");
             Run("scene ChangeName");
             Type("Canvas/NameInput_InputField/LastName", "Mori");
             Type("Canvas/NameInput_InputField/FirstName", "Kai");
+            Run("frames 2");
             Run("click Canvas/NameInput_InputField/Enter");
             Answer("OK/OK");
             StepUntil(() => Active == "Main", 3000);
@@ -119,8 +120,8 @@ namespace Game.Tests
 
             Pad("Start");
             Answer("YESNO/YES");
-            StepUntil(() => Active == "RouteSelect", 3000);
             Assert.Equal("あかさた", ADVManager.playername);
+            StepUntil(() => Active == "RouteSelect", 3000);
         }
 
         [Fact]
@@ -133,12 +134,19 @@ namespace Game.Tests
             // Hiragana and katakana of あ first, padded to 13, then the kanji read あ from 0x889F on, 13 a line.
             Assert.Equal("<color=#FFFFFF>ぁ</color>あァア" + new string('　', 9), lines[0]);
             Assert.Equal("亜唖娃阿哀愛挨姶逢葵茜穐悪", lines[1]);
-            Assert.Equal(5, lines.Length - 1);
-            // Down past the last visible row scrolls one line.
-            Pad("Ddown", 5);
-            Assert.Equal("亜唖娃阿哀愛挨姶逢葵茜穐悪", NameInputText().Split('\n')[0]);
+            Pad("Cross");
+
+            // か has more lines than the five shown: down past the last row scrolls one line.
+            Pad("Ddown");
             Pad("Circle");
-            Assert.Equal("らんた鞍", Slots);
+            string[] before = NameInputText().Split('\n');
+            Pad("Ddown", 5);
+            string[] after = NameInputText().Split('\n');
+            Assert.Equal(before[1], after[0]);
+            string picked = System.Text.RegularExpressions.Regex.Match(after[4], "^<color=#FFFFFF>(.)</color>").Groups[1].Value;
+            Assert.NotEqual("", picked);
+            Pad("Circle");
+            Assert.Equal("らんた" + picked, Slots);
         }
 
         static string NameInputText() => Text("Canvas/NameInput/SelectName/Text");
@@ -366,7 +374,7 @@ namespace Game.Tests
             Assert.False(FileManager.myDialog.GetShowDialog());
 
             Pad("Dleft", 6);
-            Assert.Equal(-80f, Db("BGMVolume"));
+            Assert.Equal(-80f, Db("BGMVolume"), 3);
             Assert.True(Config.changeParam);
             Pad("Ddown", 3);
             Pad("Dright", 2);

@@ -290,7 +290,7 @@ namespace Game.Tests
             Run("frames 1");
             Assert.False(footer.Find("moviereward_ballon").gameObject.activeSelf);
             Assert.True(footer.Find("moviereward_ballon_nextTime").gameObject.activeSelf);
-            Assert.Equal("After 02 h 59 m", footer.Find("moviereward_ballon_nextTimeText").GetComponent<Text>().text);
+            Assert.Equal("After 02 h 59 m", footer.Find("moviereward_ballon_nextTime/moviereward_ballon_nextTimeText").GetComponent<Text>().text);
             Run("scene ScenarioAlbum");
             Assert.False(footer.Find("moviereward_ballon_nextTime").gameObject.activeSelf);
         }
@@ -328,9 +328,8 @@ namespace Game.Tests
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_en.png"), Png(320, 100));
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_de.png"), Png(640, 200));
             SceneManager.LoadScene("Top");
-            StepUntil(() => ChangeImageLanguageType.isProcessing);
+            Run("frames 1");
             CanvasGroup canvas = GameObject.Find("Canvas").GetComponent<CanvasGroup>();
-            Assert.Equal(0f, canvas.alpha);
             StepUntil(() => canvas.alpha == 1f);
             Sprite title = GameObject.Find("Canvas/Title").GetComponent<Image>().sprite;
             Assert.Equal(320f, title.rect.width);

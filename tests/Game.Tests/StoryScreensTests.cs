@@ -145,6 +145,7 @@ namespace Game.Tests
             Assert.Equal(3, NBPTMainSystem.userStatus.coin);
             Assert.Equal(3, (int)User["coin"]);
             Assert.Equal("2", Text("Canvas/StoryManager/RemainingStoryTicketsText"));
+            Assert.Equal(0.4f, Object.FindObjectOfType<StoryManager>().StoryGauge_GaugeMaskScript.value, 3);
             // Buttons re-enabled by coins and room: 3 more fit the gauge, and 3 gems are left.
             var buttons = Enumerable.Range(1, 5).Select(i => GameObject.Find("Canvas/ReplenishCanvas/Gauge" + i).GetComponent<Button>().interactable);
             Assert.Equal(new[] { true, true, true, false, false }, buttons);
