@@ -325,9 +325,7 @@ public class CardSoldManager : MonoBehaviour
         }
 
 
-        // Applies the current sort direction to the new buttons. The loop after it greys out cards
-        // that are still selected.
-        ChangeUpDown(true);
+        // Greys out cards that are still selected.
         for (int i = 0; i < list2.Count; i++) {
             for (int j2 = 0; j2 < selectedSoldCardID.Count; j2++) {
                 if (selectedSoldCardID[j2] == list2[i]) {

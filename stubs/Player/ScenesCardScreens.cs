@@ -12,7 +12,7 @@ namespace Player
     public static partial class SceneTable
     {
         // The managers' group shown (Panel) and the inactive one they change to (Hide).
-        static GameObject Groups(Component manager, GameObject canvas, string showField, string hideField)
+        static GameObject CardGroups(Component manager, GameObject canvas, string showField, string hideField)
         {
             GameObject panel = Obj("Panel", canvas, typeof(CanvasGroup), typeof(CommonUI));
             GameObject hide = Obj("Hide", canvas, typeof(CommonUI));
@@ -26,7 +26,7 @@ namespace Player
         // parts (the pop-up's managers of other screens, MyScroll's text and live manager, ByPassScrollView's return
         // button), and placeholders would act (a CharaListScrollViewManager builds a list of its own and throws, a
         // _LiveManager shows live texts, a ReturnButtonScript clears the return scene).
-        static GameObject Plain(string name, GameObject parent, params Type[] components)
+        static GameObject PlainObject(string name, GameObject parent, params Type[] components)
         {
             var go = new GameObject(name);
             if (parent != null) go.transform.SetParent(parent.transform, false);
@@ -36,14 +36,20 @@ namespace Player
 
         // A manager with its role flag; plain for the base scenes and the deck select, which have no pop-up (a
         // placeholder one would carry a placeholder CharaListScrollViewManager).
-        static T Manager<T>(string flag, bool plain = false) where T : Component
+        static T CardManager<T>(string flag, bool plain = false) where T : Component
         {
-            T manager = plain ? Plain(typeof(T).Name, null, typeof(T)).GetComponent<T>() : Add<T>(typeof(T).Name);
+            T manager = plain ? PlainObject(typeof(T).Name, null, typeof(T)).GetComponent<T>() : Add<T>(typeof(T).Name);
             Set(manager, flag, true);
             return manager;
         }
 
-        static ScrollRect ScrollView(GameObject view)
+        // A base scene: its manager loads the select scene on top and later leaves for "Chara" through the groups.
+        static void CardBase<T>(string scene, string flag) where T : Component
+        {
+            CardGroups(CardManager<T>(flag, true), Obj(scene, null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
+        }
+
+        static ScrollRect CardScrollView(GameObject view)
         {
             ScrollRect scroll = view.AddComponent<ScrollRect>();
             scroll.content = (RectTransform)Obj("Content", view, typeof(ContentSizeFitter)).transform;
@@ -51,10 +57,10 @@ namespace Player
         }
 
         // The visible scroll view under Layer and its input copy under InputLayer, which mirrors onto it: [input, visible].
-        static ScrollRect[] ListPair(GameObject panel, string name, params Type[] inputComponents)
+        static ScrollRect[] CardListPair(GameObject panel, string name, params Type[] inputComponents)
         {
             GameObject layer = Obj("Layer", panel), inputLayer = Obj("InputLayer", panel);
-            ScrollRect view = ScrollView(Obj(name, layer)), input = ScrollView(Plain(name, inputLayer, inputComponents));
+            ScrollRect view = CardScrollView(Obj(name, layer)), input = CardScrollView(PlainObject(name, inputLayer, inputComponents));
             ByPassScrollView bypass = input.gameObject.AddComponent<ByPassScrollView>();
             Set(bypass, "thisParentLayer", inputLayer);
             Set(bypass, "targetParentLayer", layer);
@@ -74,7 +80,7 @@ namespace Player
 
         static void CardPopUp(GameObject canvas, string managerField, Component manager)
         {
-            CardPOPUPManager popup = Plain("CardPOPUPManager", canvas, typeof(CardPOPUPManager)).GetComponent<CardPOPUPManager>();
+            CardPOPUPManager popup = PlainObject("CardPOPUPManager", canvas, typeof(CardPOPUPManager)).GetComponent<CardPOPUPManager>();
             GameObject panel = Obj("PopUp", canvas);
             panel.SetActive(false);
             Set(popup, "popUpObj", new[] { panel });
@@ -89,10 +95,10 @@ namespace Player
         // A select scene's card list with the sort buttons (sort types 0-9, show types 0-8), return and the pop-up.
         static T CardSelect<T>(string scene, string flag, string popupField, out GameObject panel) where T : Component
         {
-            T manager = Manager<T>(flag);
+            T manager = CardManager<T>(flag);
             GameObject canvas = Obj(scene, null, typeof(Canvas));
-            panel = Groups(manager, canvas, "commonUI_show", "commonUI_hide");
-            ScrollRect[] lists = ListPair(panel, "List");
+            panel = CardGroups(manager, canvas, "commonUI_show", "commonUI_hide");
+            ScrollRect[] lists = CardListPair(panel, "List");
             Set(manager, "thisContentObj", lists[0].content.gameObject);
             Set(manager, "targetContentObj", lists[1].content.gameObject);
             Set(manager, "charaListLinePrefab", CardRow(canvas));
@@ -111,7 +117,7 @@ namespace Player
         }
 
         // The decide button, off until a card is picked.
-        static Button Decide(GameObject panel, Component manager)
+        static Button CardDecide(GameObject panel, Component manager)
         {
             Button decide = Bind(Add<Button>("Decide", panel), manager, "DecideButton");
             decide.interactable = false;
@@ -120,17 +126,17 @@ namespace Player
 
         static void RegisterCardScreens()
         {
-            Scenes["DeckOrganization"] = () => Groups(Manager<DeckManager>("isDeckOrganization", true), Obj("DeckOrganization", null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
-            Scenes["CardMix"] = () => Groups(Manager<MixManager>("isCardMix", true), Obj("CardMix", null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
-            Scenes["LimitBreak"] = () => Groups(Manager<LimitBreakManager>("isLimitBreak", true), Obj("LimitBreak", null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
-            Scenes["Sold"] = () => Groups(Manager<CardSoldManager>("isSold", true), Obj("Sold", null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
+            Scenes["DeckOrganization"] = () => CardBase<DeckManager>("DeckOrganization", "isDeckOrganization");
+            Scenes["CardMix"] = () => CardBase<MixManager>("CardMix", "isCardMix");
+            Scenes["LimitBreak"] = () => CardBase<LimitBreakManager>("LimitBreak", "isLimitBreak");
+            Scenes["Sold"] = () => CardBase<CardSoldManager>("Sold", "isSold");
 
             // The nine decks' pages of four slots; the input pages pass their slots' events on (ChildrenAddBypassButtonEvent).
             Scenes["DeckOrganization_DeckSelect"] = () =>
             {
-                DeckManager manager = Manager<DeckManager>("isDeckOrganization_DeckSelect", true);
-                GameObject panel = Groups(manager, Obj("DeckOrganization_DeckSelect", null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
-                ScrollRect[] decks = ListPair(panel, "Decks", typeof(MyScroll));
+                DeckManager manager = CardManager<DeckManager>("isDeckOrganization_DeckSelect", true);
+                GameObject panel = CardGroups(manager, Obj("DeckOrganization_DeckSelect", null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
+                ScrollRect[] decks = CardListPair(panel, "Decks", typeof(MyScroll));
                 var buttons = new DeckManager.DeckButton[9];
                 for (int i = 0; i < buttons.Length; i++)
                 {
@@ -160,7 +166,7 @@ namespace Player
             Scenes["Gacha"] = () =>
             {
                 GachaManager gacha = Add<GachaManager>("GachaManager");
-                GameObject panel = Groups(gacha, Obj("Gacha", null, typeof(Canvas)), "show_CommonUI", "hide_CommonUI");
+                GameObject panel = CardGroups(gacha, Obj("Gacha", null, typeof(Canvas)), "show_CommonUI", "hide_CommonUI");
                 foreach (int count in new[] { 1, 10 })
                     Bind(Bind(Bind(Add<Button>("Draw" + count, panel), gacha, "SetGachaID", 1), gacha, "SetPlayNum", count), gacha, "DoGacha");
             };
@@ -194,7 +200,7 @@ namespace Player
                 Set(mix, "baseCardImage", Add<Image>("BaseCard", panel));
                 Set(mix, "LvText", Add<Text>("Lv", panel));
                 Set(mix, "EXPText", Add<Text>("EXP", panel));
-                Set(mix, "dicideButton", Decide(panel, mix));
+                Set(mix, "dicideButton", CardDecide(panel, mix));
             };
             Scenes["LimitBreak_CardSelect"] = () => CardSelect<LimitBreakManager>("LimitBreak_CardSelect", "isLimitBreak_CardSelect", "limitBreakManager", out _);
             Scenes["LimitBreak_MaterialSelect"] = () =>
@@ -202,13 +208,13 @@ namespace Player
                 LimitBreakManager limitBreak = CardSelect<LimitBreakManager>("LimitBreak_MaterialSelect", "isLimitBreak_MaterialSelect", "limitBreakManager", out GameObject panel);
                 Set(limitBreak, "baseCardImage", Add<Image>("BaseCard", panel));
                 Set(limitBreak, "LimitBreakText", Add<Text>("LimitBreak", panel));
-                Set(limitBreak, "decideButton", Decide(panel, limitBreak));
+                Set(limitBreak, "decideButton", CardDecide(panel, limitBreak));
             };
             Scenes["Sold_CardSelect"] = () =>
             {
                 CardSoldManager sold = CardSelect<CardSoldManager>("Sold_CardSelect", "isSold_CardSelect", "cardSoldManager", out GameObject panel);
                 Set(sold, "MoneyText", Add<Text>("Money", panel));
-                Set(sold, "dicideButton", Decide(panel, sold));
+                Set(sold, "dicideButton", CardDecide(panel, sold));
             };
         }
     }
