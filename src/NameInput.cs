@@ -67,8 +67,6 @@ public class NameInput : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
         audiomanager = AudioManager.Instance;
-        // .NET serves Shift-JIS (the candidate lists' code ranges) only through the code-pages provider.
-        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
         isMain = true;
         // Backup restored when the player returns to the title, so leaving discards edits.

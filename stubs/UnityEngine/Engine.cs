@@ -23,7 +23,7 @@ namespace UnityEngine
         internal static int s_frame, s_defer, s_prefabBuilding;
         internal static double s_time, s_unscaledTime;
         internal static SceneData s_buildingScene;
-        static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+        static Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
         const double FrameTime = 1.0 / 60.0;
 
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -51,7 +51,13 @@ namespace UnityEngine
             s_coroutines.RemoveAll(c => c.m_done);
         }
 
-        public static void Press(string buttonOrKey) { Input.s_next.Add(buttonOrKey); }
+        // "KeyCode.Space" and "Space" name the same key.
+        public static void Press(string buttonOrKey)
+        {
+            const string prefix = "KeyCode.";
+            if (buttonOrKey.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) buttonOrKey = buttonOrKey.Substring(prefix.Length);
+            Input.s_next.Add(buttonOrKey);
+        }
 
         public static void Reset()
         {
@@ -59,6 +65,7 @@ namespace UnityEngine
             s_objects.Clear(); s_destroyQueue.Clear(); s_coroutines.Clear(); s_pending.Clear();
             s_frame = 0; s_defer = 0; s_prefabBuilding = 0; s_time = 0; s_unscaledTime = 0; s_buildingScene = null;
             Time.timeScale = 1f;
+            UnityEngine.Random.InitState(0); // a fresh engine repeats the same random sequence, so a test runs the same each time
             Input.Clear();
             SceneManager.Clear();
             Resources.Clear();
@@ -77,7 +84,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name, int args)
         {
-            string key = type.FullName + ":" + name + ":" + args;
+            (Type, string, int) key = (type, name, args);
             MethodInfo m;
             if (s_methods.TryGetValue(key, out m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
@@ -180,11 +187,17 @@ namespace UnityEngine
             FlushPending();
         }
 
+        // The prefab from PrefabBuilder, else a blank asset GameObject named after the path's last segment.
         internal static GameObject BuildPrefab(string path)
         {
             s_prefabBuilding++;
-            try { return PrefabBuilder == null ? null : PrefabBuilder(path); }
-            catch (Exception e) { Debug.LogException(e); return null; }
+            try
+            {
+                GameObject go = null;
+                try { if (PrefabBuilder != null) go = PrefabBuilder(path); }
+                catch (Exception e) { Debug.LogException(e); }
+                return go ?? new GameObject(Path.GetFileName(path));
+            }
             finally { s_prefabBuilding--; }
         }
 

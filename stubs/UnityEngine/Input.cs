@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input and KeyCode: no device; EngineHost.Press(name) makes that button or key report
-// down/held during the next frame (and up in the frame after).
+// down/held during the next frame.
 using System;
 using System.Collections.Generic;
 
@@ -18,25 +18,19 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static HashSet<string> s_next = Set(), s_now = Set(), s_prev = Set();
+        internal static HashSet<string> s_next = Set(), s_now = Set();
         static HashSet<string> Set() { return new HashSet<string>(StringComparer.OrdinalIgnoreCase); }
-        internal static void NextFrame() { s_prev = s_now; s_now = s_next; s_next = Set(); }
-        internal static void Clear() { s_next = Set(); s_now = Set(); s_prev = Set(); }
-        static bool Now(string n) { return s_now.Contains(n) || s_now.Contains("KeyCode." + n); }
-        static bool Up(string n) { return !Now(n) && (s_prev.Contains(n) || s_prev.Contains("KeyCode." + n)); }
+        internal static void NextFrame() { s_now = s_next; s_next = Set(); }
+        internal static void Clear() { s_next = Set(); s_now = Set(); }
+        static bool Now(string n) { return s_now.Contains(n); }
 
         public static bool GetButtonDown(string buttonName) { return Now(buttonName); }
         public static bool GetButton(string buttonName) { return Now(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return Up(buttonName); }
         public static bool GetKeyDown(KeyCode key) { return Now(key.ToString()); }
         public static bool GetKey(KeyCode key) { return Now(key.ToString()); }
-        public static bool GetKeyUp(KeyCode key) { return Up(key.ToString()); }
         public static bool GetKeyDown(string name) { return Now(name); }
         public static bool GetKey(string name) { return Now(name); }
         public static bool GetMouseButtonDown(int button) { return Now("Mouse" + button); }
-        public static bool GetMouseButton(int button) { return Now("Mouse" + button); }
-        public static bool GetMouseButtonUp(int button) { return Up("Mouse" + button); }
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
         public static float GetAxisRaw(string axisName)
         {
             if (axisName == "Horizontal") return (Now("Dright") || Now("RightArrow") ? 1f : 0f) - (Now("Dleft") || Now("LeftArrow") ? 1f : 0f);
@@ -44,6 +38,5 @@ namespace UnityEngine
             return 0f;
         }
         public static int touchCount { get { return 0; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
     }
 }

@@ -37,11 +37,7 @@ namespace UnityEngine.Networking
             {
                 byte[] b = received;
                 if (b == null) return null;
-                if (textCache == null)
-                {
-                    int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-                    textCache = Encoding.UTF8.GetString(b, skip, b.Length - skip);
-                }
+                if (textCache == null) textCache = TextAsset.Decode(b);
                 return textCache;
             }
         }
@@ -78,13 +74,12 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
         public UnityWebRequest webRequest { get; private set; }
-        bool fired;
         public override bool isDone
         {
             get
             {
                 if (!webRequest.isDone) return false;
-                if (!fired) { fired = true; InvokeCompletionEvent(); }
+                InvokeCompletionEvent();
                 return true;
             }
         }
@@ -95,7 +90,6 @@ namespace UnityEngine.Networking
     {
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
 
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseCookies = false, AllowAutoRedirect = true })
         { Timeout = Timeout.InfiniteTimeSpan };
@@ -127,14 +121,8 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), up);
         }
 
-        public static UnityWebRequest Put(string uri, byte[] bodyData)
-        {
-            return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-        }
-
         public string url { get; set; }
         public string method { get; set; }
-        public int timeout { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
 
@@ -212,18 +200,17 @@ namespace UnityEngine.Networking
                 msg.Content.Headers.Remove(h.Key);
                 msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
             }
-            using (CancellationTokenSource cts = timeout > 0 ? new CancellationTokenSource(timeout * 1000) : new CancellationTokenSource())
-            using (HttpResponseMessage resp = await client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, cts.Token).ConfigureAwait(false))
+            using (HttpResponseMessage resp = await client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
             {
                 uploaded = true;
                 code = (long)resp.StatusCode;
                 long? total = resp.Content.Headers.ContentLength;
                 MemoryStream ms = new MemoryStream();
-                using (Stream s = await resp.Content.ReadAsStreamAsync(cts.Token).ConfigureAwait(false))
+                using (Stream s = await resp.Content.ReadAsStreamAsync().ConfigureAwait(false))
                 {
                     byte[] buf = new byte[16384];
                     int n;
-                    while ((n = await s.ReadAsync(buf, 0, buf.Length, cts.Token).ConfigureAwait(false)) > 0)
+                    while ((n = await s.ReadAsync(buf, 0, buf.Length).ConfigureAwait(false)) > 0)
                     {
                         ms.Write(buf, 0, n);
                         if (total > 0) downProgress = Math.Min(0.999f, (float)ms.Length / total.Value);
@@ -235,7 +222,6 @@ namespace UnityEngine.Networking
 
         static string Describe(Exception e)
         {
-            if (e is OperationCanceledException) return "Request timeout";
             if (e is HttpRequestException)
             {
                 SocketException se = e.InnerException as SocketException;

@@ -2,6 +2,8 @@
 // QualitySettings, Camera, RenderTexture, Handheld, AndroidJavaClass/AndroidJavaObject, SpriteRenderer, GUIStyle.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -17,6 +19,12 @@ namespace UnityEngine
 
     public static class Application
     {
+        // Unity's runtime serves Shift-JIS (the name pad's candidate lists) as Encoding.GetEncoding("shift_jis"); .NET only through this provider.
+#pragma warning disable CA2255 // a library's module initializer: this library stands in for the runtime
+        [ModuleInitializer]
+        internal static void RegisterCodePages() { Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); }
+#pragma warning restore CA2255
+
         public static string persistentDataPath
         {
             get

@@ -28,20 +28,13 @@ namespace UnityEngine
             Object o;
             if (s_cache.TryGetValue(key, out o) && o != null) return o;
             if (type == typeof(TextAsset)) o = LoadText(path);
-            else if (type == typeof(GameObject)) o = EngineHost.BuildPrefab(path) ?? Placeholder(path);
+            else if (type == typeof(GameObject)) o = EngineHost.BuildPrefab(path);
             else if (type == typeof(Object)) o = (Object)LoadText(path) ?? Load(path, typeof(GameObject));
             else if (typeof(Component).IsAssignableFrom(type)) o = ((GameObject)Load(path, typeof(GameObject))).GetComponent(type);
             else if (type.IsAbstract) o = null;
             else { o = (Object)Activator.CreateInstance(type, true); o.name = Path.GetFileName(path); }
             if (o != null) s_cache[key] = o;
             return o;
-        }
-
-        static GameObject Placeholder(string path)
-        {
-            EngineHost.s_prefabBuilding++;
-            try { return new GameObject(Path.GetFileName(path)); }
-            finally { EngineHost.s_prefabBuilding--; }
         }
 
         static TextAsset LoadText(string path)
@@ -93,13 +86,12 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { m_bytes = bytes; }
-        public string text
+        public string text { get { return Decode(m_bytes); } }
+        // UTF-8 text without a leading byte order mark (also DownloadHandler.text).
+        internal static string Decode(byte[] b)
         {
-            get
-            {
-                int skip = m_bytes.Length >= 3 && m_bytes[0] == 0xEF && m_bytes[1] == 0xBB && m_bytes[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(m_bytes, skip, m_bytes.Length - skip);
-            }
+            int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+            return Encoding.UTF8.GetString(b, skip, b.Length - skip);
         }
         public byte[] bytes { get { return (byte[])m_bytes.Clone(); } }
         public override string ToString() { return text; }

@@ -112,7 +112,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler
     {
         private bool m_Interactable = true;
         private Graphic m_TargetGraphic;
@@ -138,8 +138,6 @@ namespace UnityEngine.UI
 
         public Image image { get { return targetGraphic as Image; } set { m_TargetGraphic = value; } }
 
-        protected bool hasSelection { get; private set; }
-
         // False when this or an enclosing CanvasGroup is not interactable.
         public virtual bool IsInteractable()
         {
@@ -158,9 +156,6 @@ namespace UnityEngine.UI
             if (es == null || es.alreadySelecting) return;
             es.SetSelectedGameObject(gameObject);
         }
-
-        public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
-        public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
 
         public virtual void OnPointerDown(PointerEventData eventData)
         {
@@ -201,6 +196,15 @@ namespace UnityEngine.UI
             }
             return best;
         }
+
+        // The value of a Slider or Scrollbar: clamped to 0..1, reported when it changes.
+        private protected static void SetValue(ref float field, float input, UnityEvent<float> changed)
+        {
+            float v = Math.Clamp(input, 0f, 1f);
+            if (field == v) return;
+            field = v;
+            changed.Invoke(v);
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -227,14 +231,15 @@ namespace UnityEngine.UI
         private bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
-
-        private void Set(bool value, bool sendCallback)
+        public bool isOn
         {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            if (sendCallback) onValueChanged.Invoke(m_IsOn);
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
+            }
         }
 
         private void InternalToggle() { if (IsActive() && IsInteractable()) isOn = !isOn; }
@@ -246,32 +251,13 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        private float m_MinValue = 0f, m_MaxValue = 1f, m_Value;
-        private bool m_WholeNumbers;
+        private float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value, true); } } }
-        public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value, true); } } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value, true); } } }
-        public virtual float value { get { return m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; } set { Set(value, true); } }
-        public float normalizedValue
-        {
-            get { return m_MaxValue == m_MinValue ? 0f : (value - m_MinValue) / (m_MaxValue - m_MinValue); }
-            set { this.value = m_MinValue + (m_MaxValue - m_MinValue) * Math.Clamp(value, 0f, 1f); }
-        }
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+        // The range is Unity's default 0..1.
+        public virtual float value { get { return m_Value; } set { SetValue(ref m_Value, value, onValueChanged); } }
 
-        protected virtual void Set(float input, bool sendCallback)
-        {
-            float lo = Math.Min(m_MinValue, m_MaxValue), hi = Math.Max(m_MinValue, m_MaxValue);
-            float v = Math.Clamp(input, lo, hi);
-            if (m_WholeNumbers) v = (float)Math.Round(v);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (sendCallback) onValueChanged.Invoke(v);
-        }
-
-        // A horizontal (left to right) slider steps its value on Left/Right and navigates on Up/Down, as in Unity.
+        // A horizontal (left to right) slider steps its value by a tenth on Left/Right and navigates on Up/Down, as in Unity.
         public override void OnMove(AxisEventData eventData)
         {
             if (!IsActive() || !IsInteractable() || (eventData.moveDir != MoveDirection.Left && eventData.moveDir != MoveDirection.Right))
@@ -279,8 +265,7 @@ namespace UnityEngine.UI
                 base.OnMove(eventData);
                 return;
             }
-            float step = m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
-            Set(value + (eventData.moveDir == MoveDirection.Right ? step : -step), true);
+            value += eventData.moveDir == MoveDirection.Right ? 0.1f : -0.1f;
         }
     }
 
@@ -291,17 +276,8 @@ namespace UnityEngine.UI
         private float m_Value, m_Size = 0.2f;
         public ScrollEvent onValueChanged = new ScrollEvent();
 
-        public float value { get { return m_Value; } set { Set(value, true); } }
+        public float value { get { return m_Value; } set { SetValue(ref m_Value, value, onValueChanged); } }
         public float size { get { return m_Size; } set { m_Size = Math.Clamp(value, 0f, 1f); } }
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
-
-        private void Set(float input, bool sendCallback)
-        {
-            float v = Math.Clamp(input, 0f, 1f);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (sendCallback) onValueChanged.Invoke(v);
-        }
     }
 
     public class ScrollRect : UIBehaviour
@@ -312,37 +288,16 @@ namespace UnityEngine.UI
         public bool horizontal = true;
         public bool vertical = true;
         public MovementType movementType = MovementType.Elastic;
-        private Scrollbar m_HorizontalScrollbar, m_VerticalScrollbar;
+        public Scrollbar horizontalScrollbar { get; set; }
+        public Scrollbar verticalScrollbar { get; set; }
         // Content starts at its top-left: vertical 1 (top), horizontal 0 (left).
         private float m_H = 0f, m_V = 1f;
 
-        public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { Link(false); m_HorizontalScrollbar = value; Link(isActiveAndEnabled); } }
-        public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { Link(false); m_VerticalScrollbar = value; Link(isActiveAndEnabled); } }
-
         // Outside 0..1 the content is scrolled past its ends (Elastic springs back in Unity; Clamped never goes there).
-        public float horizontalNormalizedPosition
-        {
-            get { return m_H; }
-            set { m_H = Limit(value); if (m_HorizontalScrollbar != null) m_HorizontalScrollbar.SetValueWithoutNotify(m_H); }
-        }
-        public float verticalNormalizedPosition
-        {
-            get { return m_V; }
-            set { m_V = Limit(value); if (m_VerticalScrollbar != null) m_VerticalScrollbar.SetValueWithoutNotify(m_V); }
-        }
+        public float horizontalNormalizedPosition { get { return m_H; } set { m_H = Limit(value); } }
+        public float verticalNormalizedPosition { get { return m_V; } set { m_V = Limit(value); } }
 
         private float Limit(float v) { return movementType == MovementType.Clamped ? Math.Clamp(v, 0f, 1f) : v; }
-        private void SetHorizontal(float v) { m_H = v; }
-        private void SetVertical(float v) { m_V = v; }
-
-        // The scrollbars drive the position: a value set on them (by the game or a drag) scrolls the content.
-        private void Link(bool on)
-        {
-            if (m_HorizontalScrollbar != null) { m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontal); if (on) m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontal); }
-            if (m_VerticalScrollbar != null) { m_VerticalScrollbar.onValueChanged.RemoveListener(SetVertical); if (on) m_VerticalScrollbar.onValueChanged.AddListener(SetVertical); }
-        }
-        void OnEnable() { Link(true); }
-        void OnDisable() { Link(false); }
     }
 
     public class InputField : Selectable
