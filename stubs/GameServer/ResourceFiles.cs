@@ -33,7 +33,7 @@ namespace GameServer
             Php["UpLoadFile.php"] = (body, type) =>
             {
                 var form = ParseMultipart(body, type);
-                ResourceNames();
+                Directory.CreateDirectory(ResourceFolder);
                 File.WriteAllBytes(ResourcePath(Encoding.UTF8.GetString(form["filename"])), form["file"]);
                 return Utf8("uploaded " + Encoding.UTF8.GetString(form["filename"]));
             };
@@ -46,22 +46,8 @@ namespace GameServer
             if (!path.StartsWith("php/") || !Php.TryGetValue(path.Substring(4), out var php)) return false;
             var body = new MemoryStream();
             ctx.Request.InputStream.CopyTo(body);
-            int status = 200;
-            byte[] reply;
-            try
-            {
-                lock (gate) reply = php(body.ToArray(), ctx.Request.ContentType ?? "");
-            }
-            catch (Exception e)
-            {
-                status = e is FileNotFoundException || e is KeyNotFoundException ? 404 : 500;
-                reply = Utf8(e.Message);
-            }
-            Console.WriteLine(status + " " + path);
-            ctx.Response.StatusCode = status;
-            ctx.Response.ContentLength64 = reply.Length;
-            ctx.Response.OutputStream.Write(reply, 0, reply.Length);
-            ctx.Response.Close();
+            Reply(ctx, path, null, () => php(body.ToArray(), ctx.Request.ContentType ?? ""),
+                e => (e is FileNotFoundException || e is KeyNotFoundException ? 404 : 500, Utf8(e.Message)));
             return true;
         }
 

@@ -73,33 +73,39 @@ namespace GameServer
 
         private void Handle(HttpListenerContext ctx)
         {
-            int status = 200;
-            string body;
             string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
             if (ServeResourceFiles(ctx, path)) return;
             string text = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            string token = ctx.Request.Headers["X-USER-TOKEN"];
+            Reply(ctx, path, "application/json", () => Utf8(Route(path, text, token)), e =>
+            {
+                // An ApiError's status with {"errors": …} (and its hour); any other exception a 500.
+                var api = e as ApiError;
+                var err = new JsonObject { ["errors"] = e.Message };
+                if (api?.Hour != null) err["hour"] = api.Hour.Value;
+                return (api?.Status ?? 500, Utf8(err.ToJsonString()));
+            });
+        }
+
+        // Answers the request with answer's bytes (run under the lock of the state), status 200, or with the status
+        // and bytes failure makes of its exception; logs the status and path. contentType null: none sent.
+        private void Reply(HttpListenerContext ctx, string path, string contentType, Func<byte[]> answer, Func<Exception, (int, byte[])> failure)
+        {
+            int status = 200;
+            byte[] reply;
             try
             {
-                lock (gate) body = Route(path, text, ctx.Request.Headers["X-USER-TOKEN"]);
-            }
-            catch (ApiError e)
-            {
-                status = e.Status;
-                var err = new JsonObject { ["errors"] = e.Message };
-                if (e.Hour.HasValue) err["hour"] = e.Hour.Value;
-                body = err.ToJsonString();
+                lock (gate) reply = answer();
             }
             catch (Exception e)
             {
-                status = 500;
-                body = new JsonObject { ["errors"] = e.Message }.ToJsonString();
+                (status, reply) = failure(e);
             }
             Console.WriteLine(status + " " + path);
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
             ctx.Response.StatusCode = status;
-            ctx.Response.ContentType = "application/json";
-            ctx.Response.ContentLength64 = bytes.Length;
-            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            if (contentType != null) ctx.Response.ContentType = contentType;
+            ctx.Response.ContentLength64 = reply.Length;
+            ctx.Response.OutputStream.Write(reply, 0, reply.Length);
             ctx.Response.Close();
         }
 

@@ -177,9 +177,9 @@ namespace Player
         {
             GameObject target = Find(path);
             var data = new PointerEventData(EventSystem.current);
-            bool handled = Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            handled |= Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            handled |= Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+            bool handled = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) != null;
+            handled |= ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler) != null;
+            handled |= ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
             return handled ? "clicked " + path : "nothing handles a click on " + path;
         }
 
@@ -188,22 +188,10 @@ namespace Player
         {
             GameObject target = Find(path);
             var data = new PointerEventData(EventSystem.current);
-            bool handled = Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            bool handled = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) != null;
             Frames(frames);
-            handled |= Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            handled |= ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler) != null;
             return handled ? "held " + path : "nothing handles a press on " + path;
-        }
-
-        private static bool Send<T>(GameObject target, Action<T> call) where T : class
-        {
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                var handlers = t.gameObject.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
-                if (handlers.Count == 0) continue;
-                foreach (var h in handlers) call(h);
-                return true;
-            }
-            return false;
         }
 
         public static string PathOf(Transform t)

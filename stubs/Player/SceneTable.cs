@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -15,7 +16,8 @@ namespace Player
     {
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         public static readonly Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
-        private static readonly List<GameObject> built = new List<GameObject>();
+        // The objects of the scene or prefab being built; a prefab loaded during a build is built with its own list.
+        private static List<GameObject> built = new List<GameObject>();
 
         static SceneTable()
         {
@@ -25,26 +27,48 @@ namespace Player
 
         public static void BuildScene(string name)
         {
-            built.Clear();
-            if (Scenes.TryGetValue(name, out var build)) build();
-            FillPlaceholders();
+            Build(() =>
+            {
+                if (Scenes.TryGetValue(name, out var build)) build();
+                return null;
+            });
         }
 
         public static GameObject BuildPrefab(string path)
         {
-            built.Clear();
-            if (!Prefabs.TryGetValue(path, out var build)) return null;
-            GameObject root = build();
-            FillPlaceholders();
-            return root;
+            return Prefabs.TryGetValue(path, out var build) ? Build(build) : null;
         }
 
-        // A GameObject of the scene or prefab being built, with these components.
-        public static GameObject Obj(string name, GameObject parent = null, params Type[] components)
+        // Runs build with a list of its own, then fills the placeholders of what it made.
+        private static GameObject Build(Func<GameObject> build)
+        {
+            List<GameObject> outer = built;
+            built = new List<GameObject>();
+            try
+            {
+                GameObject root = build();
+                FillPlaceholders();
+                return root;
+            }
+            finally { built = outer; }
+        }
+
+        // An object whose unset references stay null, as the scenes leave them: the code null-checks them as absent
+        // parts (the pop-up's managers of other screens, MyScroll's text and live manager, ByPassScrollView's return
+        // button), and placeholders would act (a CharaListScrollViewManager builds a list of its own and throws, a
+        // _LiveManager shows live texts, a ReturnButtonScript clears the return scene).
+        public static GameObject PlainObject(string name, GameObject parent = null, params Type[] components)
         {
             var go = new GameObject(name);
             if (parent != null) go.transform.SetParent(parent.transform, false);
             foreach (var type in components) go.AddComponent(type);
+            return go;
+        }
+
+        // A GameObject of the scene or prefab being built, with these components; its unset references get placeholders.
+        public static GameObject Obj(string name, GameObject parent = null, params Type[] components)
+        {
+            GameObject go = PlainObject(name, parent, components);
             built.Add(go);
             return go;
         }
@@ -52,6 +76,20 @@ namespace Player
         public static T Add<T>(string name, GameObject parent = null) where T : Component
         {
             return Obj(name, parent, typeof(T)).GetComponent<T>();
+        }
+
+        // An object with an Image and T (a button, a face part).
+        public static T Part<T>(string name, GameObject parent) where T : Component
+        {
+            return Obj(name, parent, typeof(Image), typeof(T)).GetComponent<T>();
+        }
+
+        // The inactive holder of list templates under parent.
+        public static GameObject Templates(GameObject parent)
+        {
+            GameObject templates = Obj("Templates", parent);
+            templates.SetActive(false);
+            return templates;
         }
 
         public static void Set(object target, string field, object value)

@@ -30,9 +30,8 @@ namespace Player
         {
             Prefabs["Prefab/Canvas/Header_Simple"] = () =>
             {
-                GameObject shop = Resources.Load<GameObject>("Prefab/PurchaseGems");
                 GameObject header = Obj("Header_Simple", null, typeof(Canvas), typeof(HeaderManager), typeof(HeaderPagenameManager));
-                header.GetComponent<HeaderManager>().PurchaseGemsPrefab = shop;
+                header.GetComponent<HeaderManager>().PurchaseGemsPrefab = Resources.Load<GameObject>("Prefab/PurchaseGems");
                 Bind(Add<Button>("GemButton", header), header.GetComponent<HeaderManager>(), "ShowPurchaseGems");
                 Obj("GemCount", header, typeof(Text), typeof(NBPTGemTextUpdate));
                 var pages = header.GetComponent<HeaderPagenameManager>();

@@ -23,16 +23,9 @@ namespace Player
             {
                 GameObject canvas = Obj("Canvas", null, typeof(Canvas));
                 CardPOPUPManager popup = Add<CardPOPUPManager>("CardPOPUPManager", canvas);
-                GameObject panel = Obj("PopUp", canvas);
-                panel.SetActive(false);
-                Set(popup, "popUpObj", new[] { panel });
-                foreach (string field in new[] { "popNameText", "popLvText", "popEXPText", "popVOText", "popGTText", "popBAText", "popDRText", "popTrustText", "popLimitBreakText" })
-                    Set(popup, field, Add<Text>(field, panel));
-                Set(popup, "Lock", Obj("Lock", panel, typeof(Image), typeof(Button)).GetComponent<Button>());
+                CardPopUpPanel(popup, canvas);
                 // The row of six cells, kept under an inactive holder as the list's template.
-                GameObject templates = Obj("Templates", canvas);
-                templates.SetActive(false);
-                GameObject row = Obj("charaLine", templates);
+                GameObject row = Obj("charaLine", Templates(canvas));
                 for (int i = 0; i < 6; i++) Obj("Card" + i, row, typeof(Image));
                 CharaListScrollViewManager list = Add<CharaListScrollViewManager>("CharaList", canvas);
                 Set(list, "charaListLinePrefab", row);

@@ -22,18 +22,6 @@ namespace Player
             return panel;
         }
 
-        // An object whose unset references stay null, as the scenes leave them: the code null-checks them as absent
-        // parts (the pop-up's managers of other screens, MyScroll's text and live manager, ByPassScrollView's return
-        // button), and placeholders would act (a CharaListScrollViewManager builds a list of its own and throws, a
-        // _LiveManager shows live texts, a ReturnButtonScript clears the return scene).
-        static GameObject PlainObject(string name, GameObject parent, params Type[] components)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent.transform, false);
-            foreach (Type type in components) go.AddComponent(type);
-            return go;
-        }
-
         // A manager with its role flag; plain for the base scenes and the deck select, which have no pop-up (a
         // placeholder one would carry a placeholder CharaListScrollViewManager).
         static T CardManager<T>(string flag, bool plain = false) where T : Component
@@ -68,26 +56,30 @@ namespace Player
             return new[] { input, view };
         }
 
-        // The row of six cells, kept under an inactive holder as the lists' template.
-        static GameObject CardRow(GameObject canvas)
+        // The row of six card cells, a list's template (under templates).
+        static GameObject CardRow(GameObject templates)
         {
-            GameObject templates = Obj("Templates", canvas);
-            templates.SetActive(false);
             GameObject row = Obj("charaLine", templates, typeof(CanvasGroup));
-            for (int i = 0; i < 6; i++) Obj("Card" + i, row, typeof(Button), typeof(Image));
+            for (int i = 0; i < 6; i++) Part<Button>("Card" + i, row);
             return row;
         }
 
-        static void CardPopUp(GameObject canvas, string managerField, Component manager)
+        // The card pop-up's panel (PopUp, inactive): the card's picture, its texts and the lock button.
+        static void CardPopUpPanel(CardPOPUPManager popup, GameObject canvas)
         {
-            CardPOPUPManager popup = PlainObject("CardPOPUPManager", canvas, typeof(CardPOPUPManager)).GetComponent<CardPOPUPManager>();
             GameObject panel = Obj("PopUp", canvas);
             panel.SetActive(false);
             Set(popup, "popUpObj", new[] { panel });
             Set(popup, "popUpImage", Add<Image>("Image", panel));
             foreach (string field in new[] { "popNameText", "popLvText", "popEXPText", "popVOText", "popGTText", "popBAText", "popDRText", "popTrustText", "popLimitBreakText" })
                 Set(popup, field, Add<Text>(field, panel));
-            Set(popup, "Lock", Obj("Lock", panel, typeof(Image), typeof(Button)).GetComponent<Button>());
+            Set(popup, "Lock", Part<Button>("Lock", panel));
+        }
+
+        static void CardPopUp(GameObject canvas, string managerField, Component manager)
+        {
+            CardPOPUPManager popup = PlainObject("CardPOPUPManager", canvas, typeof(CardPOPUPManager)).GetComponent<CardPOPUPManager>();
+            CardPopUpPanel(popup, canvas);
             Set(popup, managerField, manager);
             Set(manager, "cardPOPUPManager", popup);
         }
@@ -101,7 +93,7 @@ namespace Player
             ScrollRect[] lists = CardListPair(panel, "List");
             Set(manager, "thisContentObj", lists[0].content.gameObject);
             Set(manager, "targetContentObj", lists[1].content.gameObject);
-            Set(manager, "charaListLinePrefab", CardRow(canvas));
+            Set(manager, "charaListLinePrefab", CardRow(Templates(canvas)));
             GameObject sort = Obj("Sort", panel);
             Button[] sortTypes = new Button[10], showTypes = new Button[9];
             for (int i = 0; i < sortTypes.Length; i++) sortTypes[i] = Bind(Add<Button>("SortType" + i, sort), manager, "SetSortType", i);
@@ -146,7 +138,7 @@ namespace Player
                     buttons[i] = new DeckManager.DeckButton();
                     for (int slot = 1; slot <= 4; slot++)
                     {
-                        Set(buttons[i], "card_id" + slot, Obj("card_id" + slot, page, typeof(Button), typeof(Image)).GetComponent<Button>());
+                        Set(buttons[i], "card_id" + slot, Part<Button>("card_id" + slot, page));
                         Obj("card_id" + slot, inputPage, typeof(Button));
                     }
                 }

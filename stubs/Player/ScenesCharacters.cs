@@ -51,11 +51,6 @@ namespace Player
             return names;
         }
 
-        static T Part<T>(string name, GameObject parent) where T : Component
-        {
-            return Obj(name, parent, typeof(Image), typeof(T)).GetComponent<T>();
-        }
-
         // The face: root (its camera draws it) / Canvas / chara / base / face (ChangeFace) / group / part, so a part's
         // sixth ancestor is the root whose name gives the atlas and the speaking character's name.
         static GameObject FacePrefab(string name)

@@ -36,7 +36,7 @@ namespace Player
         // A button of the shown group that changes to the hidden one (which loads its next scene).
         private static Button LiveLeave(GameObject show, string name)
         {
-            return Bind(Obj(name, show, typeof(Image), typeof(Button)).GetComponent<Button>(), show.GetComponent<CommonUI>(), "ChangeUI", show.transform.parent.Find("Hide").gameObject);
+            return Bind(Part<Button>(name, show), show.GetComponent<CommonUI>(), "ChangeUI", show.transform.parent.Find("Hide").gameObject);
         }
 
         // The horizontal MyScroll with its arrows; count = the items (the Inspector's max).
@@ -57,17 +57,9 @@ namespace Player
         {
             Set(manager, "thisContentObj", Obj("ThisContent", LiveScroll(manager, show, 1).gameObject));
             Set(manager, "targetContentObj", Obj("TargetContent", show));
-            GameObject stage = Obj("Stage", LiveTemplates(manager), typeof(CanvasGroup));
+            GameObject stage = Obj("Stage", Templates(manager.gameObject), typeof(CanvasGroup));
             Obj("Text", Obj("Button", stage, typeof(Image), typeof(Button)), typeof(Text));
             Set(manager, "stageSelectButtonPrefab", stage);
-        }
-
-        // The inactive holder of a screen's list templates.
-        private static GameObject LiveTemplates(Component manager)
-        {
-            GameObject templates = Obj("Templates", manager.gameObject);
-            templates.SetActive(false);
-            return templates;
         }
 
         // The decks' scroll and the four slot buttons of each of the nine decks.
@@ -79,11 +71,11 @@ namespace Player
             {
                 var deck = new TDeck();
                 GameObject row = Obj("Deck" + j, show);
-                for (int n = 1; n <= 4; n++) Set(deck, "card_id" + n, Obj("Card" + n, row, typeof(Image), typeof(Button)).GetComponent<Button>());
+                for (int n = 1; n <= 4; n++) Set(deck, "card_id" + n, Part<Button>("Card" + n, row));
                 decks.SetValue(deck, j);
             }
             Set(manager, "deckbutton", decks);
-            Set(manager, "dicideButton", Bind(Obj("DecideButton", show, typeof(Image), typeof(Button)).GetComponent<Button>(), manager, "DecideButton"));
+            Set(manager, "dicideButton", Bind(Part<Button>("DecideButton", show), manager, "DecideButton"));
             Bind(Add<Button>("ReturnButton", show), manager, "ReturnButton");
         }
 
@@ -92,9 +84,7 @@ namespace Player
         {
             Set(manager, "thisContentObj", Obj("ThisContent", show));
             Set(manager, "targetContentObj", Obj("TargetContent", show));
-            GameObject row = Obj("charaLine", LiveTemplates(manager), typeof(CanvasGroup));
-            for (int i = 0; i < 6; i++) Obj("Card" + i, row, typeof(Image), typeof(Button));
-            Set(manager, "charaListLinePrefab", row);
+            Set(manager, "charaListLinePrefab", CardRow(Templates(manager.gameObject)));
             Set(manager, "sort_type_interactable", new Button[10]);
             Set(manager, "show_type_interactable", new Button[9]);
             Bind(Add<Button>("ReturnButton", show), manager, "ReturnButton");
@@ -103,22 +93,22 @@ namespace Player
         static void RegisterLive()
         {
             Scenes["Live"] = () => LiveScreen("Live", "isLive", out LiveManager _);
-            Scenes["Live_Select"] = () => LiveStages(LiveManaged("Live_Select", "isLive_Select", out GameObject show), show);
+            Scenes["Live_Select"] = () => LiveStages(LiveManaged<LiveManager>("Live_Select", "isLive_Select", out GameObject show), show);
             Scenes["Live_GettingReady"] = () =>
             {
-                LiveManager manager = LiveManaged("Live_GettingReady", "isLive_GettingReady", out GameObject show);
+                LiveManager manager = LiveManaged<LiveManager>("Live_GettingReady", "isLive_GettingReady", out GameObject show);
                 LiveDecks<LiveManager.DeckButton>(manager, show);
                 foreach (int boost in new[] { 1, 3, 5, 8, 10 }) Bind(Add<Button>("Boost" + boost, show), manager, "SetBoost", boost);
             };
-            Scenes["Live_CardSelect"] = () => LiveCards(LiveManaged("Live_CardSelect", "isLive_CardSelect", out GameObject show), show);
+            Scenes["Live_CardSelect"] = () => LiveCards(LiveManaged<LiveManager>("Live_CardSelect", "isLive_CardSelect", out GameObject show), show);
             Scenes["Live_Main"] = () =>
             {
-                LiveManager manager = LiveManaged("Live_Main", "isLive_Main", out GameObject show, "Live_Result");
+                LiveManager manager = LiveManaged<LiveManager>("Live_Main", "isLive_Main", out GameObject show, "Live_Result");
                 Set(manager, "EndButton", LiveLeave(show, "EndButton").gameObject);
             };
             Scenes["Live_Result"] = () =>
             {
-                LiveManager manager = LiveManaged("Live_Result", "isLive_Result", out GameObject show, "Live");
+                LiveManager manager = LiveManaged<LiveManager>("Live_Result", "isLive_Result", out GameObject show, "Live");
                 // The drop slots start hidden; each drop shows its own.
                 for (int i = 1; i <= 4; i++)
                 {
@@ -145,25 +135,20 @@ namespace Player
                 Set(result, "EndButton", LiveLeave(show, "EndButton").gameObject);
             };
             Scenes["Training"] = () => LiveScreen("Training", "isTraining", out TrainingManager _);
-            Scenes["Training_Select"] = () => LiveStages(TrainingScreen("Training_Select", "isTraining_Select", out GameObject show), show);
-            Scenes["Training_DeckSelect"] = () => LiveDecks<TrainingManager.DeckButton>(TrainingScreen("Training_DeckSelect", "isTraining_DeckSelect", out GameObject show), show);
-            Scenes["Training_CardSelect"] = () => LiveCards(TrainingScreen("Training_CardSelect", "isTraining_CardSelect", out GameObject show), show);
+            Scenes["Training_Select"] = () => LiveStages(LiveManaged<TrainingManager>("Training_Select", "isTraining_Select", out GameObject show), show);
+            Scenes["Training_DeckSelect"] = () => LiveDecks<TrainingManager.DeckButton>(LiveManaged<TrainingManager>("Training_DeckSelect", "isTraining_DeckSelect", out GameObject show), show);
+            Scenes["Training_CardSelect"] = () => LiveCards(LiveManaged<TrainingManager>("Training_CardSelect", "isTraining_CardSelect", out GameObject show), show);
             Scenes["Training_Main"] = () =>
             {
-                TrainingManager manager = TrainingScreen("Training_Main", "isTraining_Main", out GameObject show);
+                TrainingManager manager = LiveManaged<TrainingManager>("Training_Main", "isTraining_Main", out GameObject show);
                 Bind(Add<Button>("NextButton", show), manager, "NextCall");
             };
         }
 
-        private static LiveManager LiveManaged(string scene, string flag, out GameObject show, string next = "")
+        // LiveScreen returning the manager.
+        private static T LiveManaged<T>(string scene, string flag, out GameObject show, string next = "") where T : Component
         {
-            show = LiveScreen(scene, flag, out LiveManager manager, next);
-            return manager;
-        }
-
-        private static TrainingManager TrainingScreen(string scene, string flag, out GameObject show)
-        {
-            show = LiveScreen(scene, flag, out TrainingManager manager);
+            show = LiveScreen(scene, flag, out T manager, next);
             return manager;
         }
     }

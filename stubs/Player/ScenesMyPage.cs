@@ -16,8 +16,7 @@ namespace Player
             Scenes["MyPage"] = () =>
             {
                 GameObject canvas = Obj("Canvas", null, typeof(Canvas));
-                GameObject templates = Obj("Templates", canvas);
-                templates.SetActive(false);
+                GameObject templates = Templates(canvas);
                 Add<MyPageManager>("MyPageManager", canvas);
                 ChangeSceneAsync change = canvas.AddComponent<ChangeSceneAsync>();
                 Bind(Bind(Add<Button>("LoginBonus", canvas), change, "LoadSceneAsync", "LoginBonus"), change, "SetReturnScene");

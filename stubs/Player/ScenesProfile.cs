@@ -137,12 +137,7 @@ namespace Player
                 GameObject language = Obj("Language", canvas);
                 ConfigLanguageSelect select = language.AddComponent<ConfigLanguageSelect>();
                 select.initialActivationHeaderObj = Obj("InitialHeader", language);
-                string[] names = { "de", "fr", "en" };
-                for (int i = 0; i < names.Length; i++)
-                {
-                    Button button = Bind(Add<Button>("Button_" + names[i], language), select, "SetLanguageType", i);
-                    Set(select, "buttonText_" + names[i], Add<Text>("Text", button.gameObject));
-                }
+                LanguageButtons(select, language);
                 Button back = Bind(Add<Button>("Settings", language), panel, "SetActive", true);
                 Bind(back, language, "SetActive", false);
                 language.SetActive(false);

@@ -66,7 +66,7 @@ namespace Player
                 room.Buttons = new Button[3];
                 for (int i = 0; i < 3; i++)
                 {
-                    room.Buttons[i] = Obj("Movie" + (i + 1), panel, typeof(Image), typeof(Button)).GetComponent<Button>();
+                    room.Buttons[i] = Part<Button>("Movie" + (i + 1), panel);
                     room.Buttons[i].transform.localPosition = new Vector3(200f * i, 0f, 0f);
                 }
                 Set(room.setfocusbutton, "focusButton", room.Buttons[0]);
@@ -93,16 +93,14 @@ namespace Player
             Scenes["Movie"] = () => Add<Movie>("Movie");
         }
 
-        // The gem shop: a header text, the item rows' content and a close button. Builders load the row prefab before
-        // making their first object.
+        // The gem shop: a header text, the item rows' content and a close button.
         static GameObject GemShop(string name, GameObject parent)
         {
-            GameObject row = Resources.Load<GameObject>("Prefab/PurchaseGems/item");
             GameObject shop = Obj(name, parent, typeof(Canvas));
             PurchaseManager manager = shop.AddComponent<PurchaseManager>();
             manager.headerText = Add<Text>("Header", shop);
             manager.itemContent = Obj("Content", shop);
-            manager.itemPrefab = row;
+            manager.itemPrefab = Resources.Load<GameObject>("Prefab/PurchaseGems/item");
             Bind(Add<Button>("Close", shop), shop, "SetActive", false);
             return shop;
         }

@@ -28,7 +28,6 @@ namespace Player
             Scenes["StorySelectEnd"] = () => StoryScreen(StoryManager.SceneName.StorySelectEnd);
             Scenes["ScenarioAlbum"] = () =>
             {
-                GameObject frame = Resources.Load<GameObject>("Prefab/ScenarioAlbum/scenario_frame");
                 GameObject canvas = Obj("Canvas", null, typeof(Canvas));
                 ScenarioAlbunManager album = Add<ScenarioAlbunManager>("ScenarioAlbunManager", canvas);
                 album.changeSceneAsync = album.gameObject.AddComponent<ChangeSceneAsync>();
@@ -36,7 +35,7 @@ namespace Player
                 album.TAB2 = Tabs(canvas, "TAB2", "ALL", "NOW_CHARA");
                 album.scenarioScrollRect = Add<ScrollRect>("ScrollView", canvas);
                 album.scenarioContent = Obj("Content", album.scenarioScrollRect.gameObject, typeof(ContentSizeFitter));
-                album.scenario_frame_prefab = frame;
+                album.scenario_frame_prefab = Resources.Load<GameObject>("Prefab/ScenarioAlbum/scenario_frame");
                 album.returnStageButton = Bind(Add<Button>("ReturnStage", canvas), album, "InitScenarioList");
                 album.POPUP_SelectRoute = Obj("POPUP_SelectRoute", canvas);
                 album.happyRouteButton = Bind(Add<Button>("Happy", album.POPUP_SelectRoute), album, "SelectRouteDecide", 2);
@@ -64,7 +63,6 @@ namespace Player
         static void StoryScreen(StoryManager.SceneName role)
         {
             GameObject affection = Resources.Load<GameObject>("Prefab/Story/IncreasedAffection");
-            Resources.Load<GameObject>("Prefab/PurchaseGems/item");
             GameObject canvas = Obj("Canvas", null, typeof(Canvas));
             StoryManager story = Add<StoryManager>("StoryManager", canvas);
             story.sceneName = role;

@@ -13,13 +13,19 @@ namespace Player
             {
                 GameObject canvas = Obj("Canvas", null, typeof(Canvas));
                 ConfigLanguageSelect select = Add<ConfigLanguageSelect>("ConfigLanguageSelect", canvas);
-                string[] names = { "de", "fr", "en" };
-                for (int i = 0; i < names.Length; i++)
-                {
-                    Button button = Bind(Add<Button>("Button_" + names[i], canvas), select, "SetLanguageType", i);
-                    Set(select, "buttonText_" + names[i], Add<Text>("Text", button.gameObject));
-                }
+                LanguageButtons(select, canvas);
             };
+        }
+
+        // The three language buttons under parent (SetLanguageType 0 de, 1 fr, 2 en), each with its label.
+        static void LanguageButtons(ConfigLanguageSelect select, GameObject parent)
+        {
+            string[] names = { "de", "fr", "en" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                Button button = Bind(Add<Button>("Button_" + names[i], parent), select, "SetLanguageType", i);
+                Set(select, "buttonText_" + names[i], Add<Text>("Text", button.gameObject));
+            }
         }
     }
 }
