@@ -26,6 +26,7 @@ public static class GetTexture2DorSprite
         req.Send();
         while (!req.isDone)
         {
+            System.Threading.Thread.Sleep(1);
         }
         if (req.isNetworkError || req.isHttpError)
         {

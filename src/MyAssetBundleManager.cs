@@ -178,7 +178,8 @@ public static class MyAssetBundleManager
         File.WriteAllBytes(CachePath(fileName, category), request.downloadHandler.data);
     }
 
-    private static AssetBundle Open(string fileName, string category)
+    // The loaded bundle of that file, kept by its cache path.
+    public static AssetBundle Open(string fileName, string category)
     {
         string path = CachePath(fileName, category);
         AssetBundle bundle;

@@ -273,9 +273,9 @@ public static class NBPTMainSystem
             {
                 storyGauge = Math.Min(storyGaugeMax, storyGauge + recovered);
                 SaveDateTime("nbpt_last_date_time_", string.Empty, storyGauge >= storyGaugeMax ? now : last.AddMinutes(recovered * STORY_GAUGE_RECOVERY_MINUTES));
+                StoryGaugeSave();
             }
         }
-        StoryGaugeSave();
     }
 
     static void StoryGaugeSave()

@@ -52,14 +52,12 @@ public class SpriteAtlasManager : MonoBehaviour
         foreach (string fileName in fileNames.ToArray())
         {
             yield return MyAssetBundleManager.Load(fileName, category);
-            foreach (AssetBundle bundle in AssetBundle.GetAllLoadedAssetBundles())
+            AssetBundle bundle = MyAssetBundleManager.Open(fileName, category);
+            if (bundle != null)
             {
-                if (bundle.name == fileName)
+                foreach (SpriteAtlas atlas in bundle.LoadAllAssets<SpriteAtlas>())
                 {
-                    foreach (SpriteAtlas atlas in bundle.LoadAllAssets<SpriteAtlas>())
-                    {
-                        keep(atlas);
-                    }
+                    keep(atlas);
                 }
             }
             processingCount--;

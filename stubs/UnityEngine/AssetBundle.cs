@@ -49,11 +49,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
-        {
-            return s_loaded.ToArray();
-        }
-
         JsonObject Assets { get { return m_content["assets"] as JsonObject ?? new JsonObject(); } }
 
         public bool Contains(string name)
