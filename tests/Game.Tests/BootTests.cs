@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -16,7 +15,7 @@ namespace Game.Tests
         public void FirstStartGoesToLanguageSelectWithHeaderAndFooter()
         {
             Boot();
-            StepUntil(() => SceneManager.GetActiveScene().name == "LanguageSelect");
+            StepUntil(() => Active == "LanguageSelect");
             Assert.True(HeaderManager.headerObj != null && FooterManager.footerObj != null);
         }
 
@@ -25,7 +24,7 @@ namespace Game.Tests
         {
             PlayerPrefs.SetInt("nbpt_first_startup", 1);
             Boot();
-            StepUntil(() => SceneManager.GetActiveScene().name == "DownloadAssets");
+            StepUntil(() => Active == "DownloadAssets");
         }
 
         [Fact]
@@ -45,9 +44,7 @@ namespace Game.Tests
             foreach (bool yes in new[] { false, true })
             {
                 FileManager.Instance.StartCoroutine(FileManager.myDialog.ShowDialogYESNO("?"));
-                Run("frames 20");
-                Assert.StartsWith("clicked", Run("click OutFrameCanvas/MyDialog/YESNO/" + (yes ? "YES" : "NO")));
-                StepUntil(() => !FileManager.myDialog.GetShowDialog());
+                Answer("YESNO", yes ? "YES" : "NO");
                 Assert.Equal(yes, FileManager.myDialog.GetReturnYESNO());
             }
         }

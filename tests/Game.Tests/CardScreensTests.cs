@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,25 +13,21 @@ namespace Game.Tests
 {
     using Assert = Xunit.Assert;
 
-    public class CardScreensTests : Harness
+    public class CardScreensTests : CardUserHarness
     {
         private static readonly Color Gold = new Color(1f, 0.75f, 0f, 1f), Grey = new Color(0.55f, 0.55f, 0.55f, 1f);
 
-        public CardScreensTests() { ResetStatics(); }
+        public CardScreensTests() { ResetSort(); }
 
         public override void Dispose()
         {
             base.Dispose();
-            ResetStatics();
+            ResetSort();
         }
 
-        // The screens keep the chosen deck and sort in statics (they carry over between scenes, so between tests).
-        private static void ResetStatics()
+        // The screens keep the chosen sort in statics (they carry over between scenes, so between tests).
+        private static void ResetSort()
         {
-            UserDataController.isProcessing = false;
-            UserDataController.getUserData = null;
-            UserDataController.userPlayData = null;
-            DeckManager.deckNo = -1;
             foreach (Type type in new[] { typeof(DeckManager), typeof(MixManager), typeof(LimitBreakManager), typeof(CardSoldManager) })
                 foreach (var (field, value) in new[] { ("sort_type", 2), ("sort_updown", 0), ("show_type", 0) })
                     type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
@@ -42,20 +37,14 @@ namespace Game.Tests
         // server's user, then fetches Home so the client sees it.
         private JsonObject LogIn(Action<JsonObject> change = null)
         {
-            Boot();
-            Run("scene Title2");
-            Run("click Canvas/StartButton");
-            StepUntil(() => SceneManager.GetActiveScene().name == "Mypage" && !UserDataController.isProcessing, 1200);
-            JsonObject user = Server.State["card_users"].AsArray().Single(u => (string)u["user_id"] == UserDataController.getUserData.user_id).AsObject();
+            TitleChain();
+            JsonObject user = ServerUser();
             change?.Invoke(user);
-            UserDataController.Instance.SendUserDataFunc();
-            StepUntil(() => !UserDataController.isProcessing && UserDataController.userPlayData != null);
+            FetchHome();
             return user;
         }
 
         private static JsonNode Card(JsonObject user, int id) => user["user_card"].AsArray().SingleOrDefault(c => (int)c["id"] == id);
-
-        private static JsonNode Deck(JsonObject user, int deckId) => user["user_deck"].AsArray().Single(d => (int)d["deck_id"] == deckId);
 
         // The shown input cells of a select scene's list, in screen order.
         private static Transform[] Cells(string scene)
@@ -79,10 +68,8 @@ namespace Game.Tests
 
         private void Tap(string scene, params int[] ids)
         {
-            foreach (int id in ids) Assert.StartsWith("clicked", Run("click " + Player.Host.PathOf(Cell(scene, id))));
+            foreach (int id in ids) Click(Player.Host.PathOf(Cell(scene, id)));
         }
-
-        private static string TextAt(string path) => GameObject.Find(path)?.GetComponent<Text>().text;
 
         [Fact]
         public void ADeckSlotSwappedIsStoredAndShownAfterHome()
@@ -91,13 +78,13 @@ namespace Game.Tests
             JsonObject user = LogIn(u => { Deck(u, 2)["card_id1"] = 5; Deck(u, 2)["card_id2"] = 6; });
             string slot = "DeckOrganization_DeckSelect/Panel/Layer/Decks/Content/Deck0/card_id1";
             Run("scene DeckOrganization");
-            StepUntil(() => GameObject.Find(slot + "/Text") != null);
+            StepUntil(() => Shown(slot + "/Text"));
             Assert.Equal("100101", GameObject.Find(slot).GetComponent<Image>().sprite.name);
             Run("click " + slot.Replace("/Layer/", "/InputLayer/"));
             StepUntil(() => Cells("DeckOrganization_CardSelect").Any());
             Assert.Equal(new[] { 6, 5 }, Listed("DeckOrganization_CardSelect"));
             Tap("DeckOrganization_CardSelect", 6);
-            StepUntil(() => GameObject.Find(slot + "/Text") != null);
+            StepUntil(() => Shown(slot + "/Text"));
             Assert.Equal(new[] { 6, 2, 3, 4 }, Enumerable.Range(1, 4).Select(i => (int)Deck(user, 1)["card_id" + i]));
             Assert.Equal(6, UserDataController.userPlayData.user_deck[0].card_id1);
             Assert.Equal("300102", GameObject.Find(slot).GetComponent<Image>().sprite.name);
@@ -110,7 +97,7 @@ namespace Game.Tests
             JsonObject user = LogIn();
             Run("scene Gacha");
             Run("click Gacha/Panel/Draw10");
-            StepUntil(() => SceneManager.GetActiveScene().name == "Gacha_Show", 1200);
+            StepUntil(() => Active == "Gacha_Show", 1200);
             int[] drawn = user["user_card"].AsArray().Skip(6).Select(c => (int)c["card_id"]).ToArray();
             int[] rarity = drawn.Select(id => CardDataManager.mstCard.mst_card.Single(m => m.card_id == id).rarity).ToArray();
             Assert.Equal(10, drawn.Length);
@@ -132,11 +119,11 @@ namespace Game.Tests
             Assert.Equal(Gold, card.color);
             Assert.Equal(string.Concat(GachaManager.resultcard.Take(rare + 1).Select(r => r + "\n")), result.text);
             Run("click Gacha_Show/Skip");
-            StepUntil(() => GameObject.Find("Gacha_Show/Return") != null, 3000);
-            Assert.Equal(string.Concat(GachaManager.resultcard.Select(r => r + "\n")), TextAt("Gacha_Show/Result"));
+            StepUntil(() => Shown("Gacha_Show/Return"), 3000);
+            Assert.Equal(string.Concat(GachaManager.resultcard.Select(r => r + "\n")), ShownText("Gacha_Show/Result"));
             Assert.True(effect.FlagHideForce && !effect.AnimationCheckPlay());
             Run("click Gacha_Show/Return");
-            Assert.Equal("Gacha", SceneManager.GetActiveScene().name);
+            Assert.Equal("Gacha", Active);
         }
 
         [Fact]
@@ -147,12 +134,12 @@ namespace Game.Tests
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Listed("CardMix_CardSelect").OrderBy(id => id));
             Tap("CardMix_CardSelect", 1);
             StepUntil(() => Cells("CardMix_MaterialSelect").Any());
-            Assert.Equal("Lv : 1", TextAt("CardMix_MaterialSelect/Panel/Lv"));
+            Assert.Equal("Lv : 1", ShownText("CardMix_MaterialSelect/Panel/Lv"));
             Tap("CardMix_MaterialSelect", 5, 6);
             Run("click CardMix_MaterialSelect/Panel/Decide");
             // 50 exp per material rarity (2 + 3), a level per 100.
-            StepUntil(() => TextAt("CardMix_MaterialSelect/Panel/EXP") == "EXP : 250");
-            Assert.Equal("Lv : 3", TextAt("CardMix_MaterialSelect/Panel/Lv"));
+            StepUntil(() => ShownText("CardMix_MaterialSelect/Panel/EXP") == "EXP : 250");
+            Assert.Equal("Lv : 3", ShownText("CardMix_MaterialSelect/Panel/Lv"));
             Assert.Equal(250, (int)Card(user, 1)["exp"]);
             Assert.Null(Card(user, 5) ?? Card(user, 6));
             Assert.Empty(Listed("CardMix_MaterialSelect"));
@@ -165,10 +152,10 @@ namespace Game.Tests
             Open("LimitBreak", "LimitBreak_CardSelect");
             Tap("LimitBreak_CardSelect", 1);
             StepUntil(() => Cells("LimitBreak_MaterialSelect").Any());
-            Assert.Equal("限界突破 : 0", TextAt("LimitBreak_MaterialSelect/Panel/LimitBreak"));
+            Assert.Equal("限界突破 : 0", ShownText("LimitBreak_MaterialSelect/Panel/LimitBreak"));
             Tap("LimitBreak_MaterialSelect", 2);
             Run("click LimitBreak_MaterialSelect/Panel/Decide");
-            StepUntil(() => TextAt("LimitBreak_MaterialSelect/Panel/LimitBreak") == "限界突破 : 1");
+            StepUntil(() => ShownText("LimitBreak_MaterialSelect/Panel/LimitBreak") == "限界突破 : 1");
             Assert.Equal(1, (int)Card(user, 1)["limitbreak"]);
             Assert.Null(Card(user, 2));
         }
@@ -178,11 +165,11 @@ namespace Game.Tests
         {
             JsonObject user = LogIn();
             Open("Sold", "Sold_CardSelect");
-            Assert.Equal("Money : 1000", TextAt("Sold_CardSelect/Panel/Money"));
+            Assert.Equal("Money : 1000", ShownText("Sold_CardSelect/Panel/Money"));
             Tap("Sold_CardSelect", 6, 5);
             Run("click Sold_CardSelect/Panel/Decide");
             // 100 per rarity (3 + 2).
-            StepUntil(() => TextAt("Sold_CardSelect/Panel/Money") == "Money : 1500");
+            StepUntil(() => ShownText("Sold_CardSelect/Panel/Money") == "Money : 1500");
             Assert.Equal(1500, (int)user["user_data"]["money"]);
             Assert.Equal(new[] { 1, 2, 3, 4 }, user["user_card"].AsArray().Select(c => (int)c["id"]));
             Assert.Empty(Listed("Sold_CardSelect"));
@@ -215,7 +202,7 @@ namespace Game.Tests
             Assert.Equal(free.Skip(1), Listed("CardMix_MaterialSelect").OrderBy(id => id));
             Tap("CardMix_MaterialSelect", free.Skip(1).ToArray());
             Run("click CardMix_MaterialSelect/Panel/Decide");
-            StepUntil(() => TextAt("CardMix_MaterialSelect/Panel/EXP") == "EXP : 1500");
+            StepUntil(() => ShownText("CardMix_MaterialSelect/Panel/EXP") == "EXP : 1500");
             Assert.Equal(new[] { 110 }, user["user_card"].AsArray().Select(c => (int)c["id"]).Where(id => id >= 100));
         }
 
@@ -252,7 +239,7 @@ namespace Game.Tests
             int[] byRarity = Listed("CardMix_CardSelect");
             Assert.Equal(new[] { 3, 4, 5, 6 }, byRarity.Skip(2));
             Run("click " + sort + "UpDown");
-            Assert.Equal("降順", TextAt(sort + "UpDown/Text"));
+            Assert.Equal("降順", ShownText(sort + "UpDown/Text"));
             Assert.Equal(byRarity.Reverse(), Listed("CardMix_CardSelect"));
             // A pending choice cancelled: the applied type's button is off again, the pending one on.
             Run("click " + sort + "SortType3");
@@ -274,7 +261,7 @@ namespace Game.Tests
             Run("click " + sort + "UpDown");
             Tap("Sold_CardSelect", 5);
             Run("click " + sort + "Apply");
-            Assert.Equal("降順", TextAt(sort + "UpDown/Text"));
+            Assert.Equal("降順", ShownText(sort + "UpDown/Text"));
             Assert.Equal(new[] { 5, 6 }, Listed("Sold_CardSelect"));
             Assert.Equal(new[] { Color.gray, Color.white }, new[] { 5, 6 }.Select(id => Colour("Sold_CardSelect", id)));
         }

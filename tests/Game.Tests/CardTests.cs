@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,35 +14,13 @@ namespace Game.Tests
     using Assert = Xunit.Assert;
     using UserCard = UserDataController.UserCard;
 
-    public class CardTests : Harness
+    public class CardTests : CardUserHarness
     {
         private readonly StringWriter log = new StringWriter();
-
-        public CardTests()
-        {
-            UserDataController.isProcessing = false;
-            UserDataController.getUserData = null;
-            UserDataController.userPlayData = null;
-        }
 
         private string[] LogLines()
         {
             return log.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
-        }
-
-        // Boots, opens the card title and taps start: ConstantList, Login, the notices, PushStart, Mypage.
-        private void TitleChain()
-        {
-            Boot();
-            EngineHost.Log = log;
-            Run("scene Title2");
-            Assert.StartsWith("clicked", Run("click Canvas/StartButton"));
-            StepUntil(() => SceneManager.GetActiveScene().name == "Mypage" && !UserDataController.isProcessing, 1200);
-        }
-
-        private JsonObject ServerUser()
-        {
-            return Server.State["card_users"].AsArray().Single(u => (string)u["user_id"] == UserDataController.getUserData.user_id).AsObject();
         }
 
         private static UserCard Card(int id, int cardId, int chara, int rarity, string created = "2019-04-01T00:00:00")
@@ -62,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void TitleChainLoadsTheMasterAndTheUserThenGoesToMypage()
         {
-            TitleChain();
+            TitleChain(log);
             Assert.Equal(Server.State["card_master"].AsArray().Count, CardDataManager.mstCard.mst_card.Length);
             Assert.Equal(100101, CardDataManager.mstCard.mst_card[0].card_id);
             JsonObject user = ServerUser();
@@ -75,10 +52,10 @@ namespace Game.Tests
         [Fact]
         public void GachaDrawAddsTheDrawnCardsAndGoesOnToPushStart()
         {
-            TitleChain();
+            TitleChain(log);
             Run("scene Title2");
             UnityEngine.Object.FindObjectOfType<TopController>().GachaDraw(1, 10, 7);
-            StepUntil(() => SceneManager.GetActiveScene().name == "Mypage" && !UserDataController.isProcessing, 1200);
+            ReachMypage();
             Assert.Equal(16, ServerUser()["user_card"].AsArray().Count);
             Assert.Equal(16, UserDataController.userPlayData.user_card.Count);
         }
@@ -86,11 +63,11 @@ namespace Game.Tests
         [Fact]
         public void HomeFromTheTitleGoesOnThroughTheNoticesToPushStart()
         {
-            TitleChain();
+            TitleChain(log);
             Run("scene Title2");
             log.GetStringBuilder().Clear();
             UnityEngine.Object.FindObjectOfType<TopController>().Home();
-            StepUntil(() => SceneManager.GetActiveScene().name == "Mypage" && !UserDataController.isProcessing, 1200);
+            ReachMypage();
             Assert.Contains((string)ServerUser()["user_data"]["created"], LogLines());
             Assert.Contains("NoticeGet", LogLines());
         }
@@ -100,7 +77,6 @@ namespace Game.Tests
         {
             Boot();
             EngineHost.Log = log;
-            TopController.login2URL = Url + "Login";
             Run("scene Title2");
             Run("call TopController.Login2");
             StepUntil(() => log.ToString().Contains("decrypt:"));
@@ -112,7 +88,7 @@ namespace Game.Tests
         [Fact]
         public void HomeWithNoDecksMakesNineDecksOfTheFirstFourCardsOnce()
         {
-            TitleChain();
+            TitleChain(log);
             JsonObject user = ServerUser();
             JsonArray decks = user["user_deck"].AsArray();
             Assert.Equal(Enumerable.Range(1, 9), decks.Select(d => (int)d["deck_id"]));
@@ -120,20 +96,18 @@ namespace Game.Tests
             Assert.All(decks, d => Assert.Equal(firstFour, Enumerable.Range(1, 4).Select(i => (int)d["card_id" + i])));
             // With decks stored, Home makes none; a user with three cards gets none either.
             decks[0]["card_id1"] = firstFour[3];
-            UserDataController.Instance.SendUserDataFunc();
-            StepUntil(() => !UserDataController.isProcessing && UserDataController.userPlayData != null);
+            FetchHome();
             Assert.Equal(firstFour[3], UserDataController.userPlayData.user_deck[0].card_id1);
             decks.Clear();
             while (user["user_card"].AsArray().Count > 3) user["user_card"].AsArray().RemoveAt(0);
-            UserDataController.Instance.SendUserDataFunc();
-            StepUntil(() => !UserDataController.isProcessing && UserDataController.userPlayData != null);
+            FetchHome();
             Assert.Empty(user["user_deck"].AsArray());
         }
 
         [Fact]
         public void LongPressOpensTheCardAndLockTogglesAfterHome()
         {
-            TitleChain();
+            TitleChain(log);
             Run("scene Chara");
             GameObject cell = GameObject.Find("Canvas/CharaList/contentObj/charaLine0/Card2");
             CardListLongPressEvent press = cell.GetComponent<CardListLongPressEvent>();
@@ -142,8 +116,8 @@ namespace Game.Tests
             EngineHost.Step(60);
             Assert.Null(GameObject.Find("Canvas/PopUp"));
             EngineHost.Step();
-            Assert.Equal(card.card_id.ToString(), GameObject.Find("Canvas/PopUp/popNameText").GetComponent<Text>().text);
-            Assert.Equal((card.vo + "," + card.gt + "," + card.ba + "," + card.dr), string.Join(",", new[] { "popVOText", "popGTText", "popBAText", "popDRText" }.Select(n => GameObject.Find("Canvas/PopUp/" + n).GetComponent<Text>().text)));
+            Assert.Equal(card.card_id.ToString(), Text("Canvas/PopUp/popNameText"));
+            Assert.Equal((card.vo + "," + card.gt + "," + card.ba + "," + card.dr), string.Join(",", new[] { "popVOText", "popGTText", "popBAText", "popDRText" }.Select(n => Text("Canvas/PopUp/" + n))));
             Image lockImage = GameObject.Find("Canvas/PopUp/Lock").GetComponent<Image>();
             Assert.Equal(Color.white, lockImage.color);
             foreach (int flag in new[] { 1, 0 })
@@ -159,7 +133,7 @@ namespace Game.Tests
         [Fact]
         public void APressLetGoOrLeftBeforeSixtyFramesOpensNothing()
         {
-            TitleChain();
+            TitleChain(log);
             Run("scene Chara");
             CardListLongPressEvent press = GameObject.Find("Canvas/CharaList/contentObj/charaLine0/Card0").GetComponent<CardListLongPressEvent>();
             press.OnPointerDown(null);
@@ -225,21 +199,21 @@ namespace Game.Tests
         [Fact]
         public void MypageShowsTheUserAndItsGachaButtonLoadsGacha()
         {
-            TitleChain();
+            TitleChain(log);
             string shown = Run("show");
             Assert.Contains("MypageController/textUserId: User ID : " + UserDataController.getUserData.user_id, shown);
             Assert.Contains("MypageController/textUserName: User Name : " + (string)ServerUser()["user_data"]["name"], shown);
             Run("click Canvas/GachaButton");
-            StepUntil(() => SceneManager.GetActiveScene().name == "Gacha");
+            StepUntil(() => Active == "Gacha");
         }
 
         [Fact]
         public void ARefusedRequestLoadsError()
         {
-            TitleChain();
+            TitleChain(log);
             UserDataController.getUserData.verification_data = "wrong";
             UserDataController.Instance.SendUserDataFunc();
-            StepUntil(() => SceneManager.GetActiveScene().name == "Error");
+            StepUntil(() => Active == "Error");
             Assert.Null(UserDataController.userPlayData);
         }
     }

@@ -236,7 +236,7 @@ namespace Game.Tests
             Run("scene DressUp");
             const string slots = "RenderCanvas/Title1/Show/ScrollView/Content/GameObject/";
             Run("click " + slots + "Chara1");
-            Assert.True(GameObject.Find("RenderCanvas/Panel1") != null);
+            Assert.True(Shown("RenderCanvas/Panel1"));
             Run("click RenderCanvas/Panel1/Cloth2");
             Assert.Equal("四之宮稜平_U_Edit_S", GameObject.Find(slots + "Chara1").GetComponent<Image>().sprite.name);
             Run("click RenderCanvas/Panel1/Close");
@@ -258,7 +258,7 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("RenderCanvas/CharaPanel"));
 
             Run("click " + slots + "Chara2");
-            Assert.True(GameObject.Find("RenderCanvas/Panel3") != null);
+            Assert.True(Shown("RenderCanvas/Panel3"));
             Assert.Null(GameObject.Find("RenderCanvas/Panel2"));
             Run("click RenderCanvas/Panel3/Cloth7");
             Assert.Equal("四之宮蒼_School_Edit_S", GameObject.Find(slots + "Chara2").GetComponent<Image>().sprite.name);

@@ -1,14 +1,11 @@
 // The asset download (issue 5): the "DownloadAssets" scene (Loading) with MyAssetBundleManager and SpriteAtlasManager
 // against the asset bundle server: the gauge, the bundles kept in the cache between runs, the next scene, the store wait.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -30,8 +27,7 @@ namespace Game.Tests
                 (form["fileName"] == form["category"] ? manifests : downloads).Add(form["category"] + "/" + form["fileName"]);
                 return get(form, t);
             };
-            var register = new Dictionary<string, string> { ["deviceID"] = "0123456789abcdef", ["platform"] = "android", ["lang"] = "en" };
-            token = (string)Server.Story["user/register"](register, null)["userToken"];
+            token = Register();
         }
 
         public override void Dispose()
@@ -40,45 +36,24 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        // What a new process starts with, of the statics a run of DownloadAssets leaves set.
-        public static void NewRun()
-        {
-            NBPTMainSystem.assetBundleList = null;
-            MyAssetBundleManager.count = 0;
-            SpriteAtlasManager.processingCount = 0;
-        }
-
-        // Starts the game as a new run after the language choice: boot → DownloadAssets.
-        void Launch()
-        {
-            NewRun();
-            PlayerPrefs.SetInt("nbpt_first_startup", 1);
-            PlayerPrefs.SetString("nbpt_user_token", token);
-            PlayerPrefs.Save();
-            EngineHost.Reset();
-            Boot();
-        }
-
         // A run up to the scene Loading goes on to.
         string RunToNextScene()
         {
-            Launch();
-            StepUntil(() => new[] { "PrivacyPolicy", "Main", "Top" }.Contains(SceneManager.GetActiveScene().name), 3000);
-            return SceneManager.GetActiveScene().name;
+            Launch(token);
+            StepUntil(() => new[] { "PrivacyPolicy", "Main", "Top" }.Contains(Active), 3000);
+            return Active;
         }
 
-        string Gauge() => GameObject.Find("Canvas/Loading/text")?.GetComponent<Text>().text;
+        string Gauge() => ShownText("Canvas/Loading/text");
 
         bool Cached(string bundle) => File.Exists(Path.Combine(DataPath, "Cache", bundle));
-
-        string DialogText(string panel) => GameObject.Find("OutFrameCanvas/MyDialog/" + panel + "/Text")?.GetComponent<Text>().text;
 
         [Fact]
         public void DownloadAssetsLoadsTheBundlesWithTheGaugeThenShowsThePrivacyPolicy()
         {
-            Launch();
+            Launch(token);
             StepUntil(() => Gauge() == "100%", 3000);
-            StepUntil(() => SceneManager.GetActiveScene().name == "PrivacyPolicy");
+            StepUntil(() => Active == "PrivacyPolicy");
             // bgm, se, sysse, voice now; ui and adv_bt through the atlas caches; cg, bg and banner only by name.
             Assert.Equal(new[] { "adv_bt/adv_bt_chara_01", "bgm/bgm_title", "se/se_decide", "sysse/sysse_ok", "ui/ui_item", "voice/voice_sys_001" }, downloads.OrderBy(d => d));
             Assert.True(Cached("bgm/bgm_title") && Cached("ui/ui_item"));
@@ -122,12 +97,11 @@ namespace Game.Tests
             Server.Story["assetbundle/get"] = (form, t) => form["fileName"] == "ui" && uiManifests++ == 0 ? throw new GameServer.ApiError(500, "busy") : get(form, t);
             var list = Server.Story["assetbundle/list"];
             Server.Story["assetbundle/list"] = (form, t) => throw new GameServer.ApiError(500, "busy");
-            Launch();
-            StepUntil(() => DialogText("OK") != null, 3000);
-            Assert.Equal(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.networkConnectionIsRequiredForGameProgress), DialogText("OK"));
+            Launch(token);
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.networkConnectionIsRequiredForGameProgress), WaitDialog("OK"));
             Server.Story["assetbundle/list"] = list;
-            Assert.StartsWith("clicked", Run("click OutFrameCanvas/MyDialog/OK/OK"));
-            StepUntil(() => SceneManager.GetActiveScene().name == "PrivacyPolicy", 3000);
+            Answer("OK", "OK");
+            StepUntil(() => Active == "PrivacyPolicy", 3000);
             Assert.Equal(2, uiManifests);
             Assert.NotNull(MyAssetBundleManager.assetBundleManifestDic_UI);
         }
@@ -138,15 +112,14 @@ namespace Game.Tests
             // No products: the store cannot be set up, so Loading holds the next scene.
             Server.State["storeItems"] = new JsonArray();
             UnityPurchasing.StandInPending.Add("gem_pack_10");
-            Launch();
-            StepUntil(() => DialogText("OK") != null, 3000);
-            Assert.Equal(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.couldNotInitializeStoreInformation), DialogText("OK"));
-            Assert.Equal("DownloadAssets", SceneManager.GetActiveScene().name);
+            Launch(token);
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.couldNotInitializeStoreInformation), WaitDialog("OK"));
+            Assert.Equal("DownloadAssets", Active);
             // The store can be set up now (the stand-in's fails only without products); the retry after OK sets it up and
             // the purchase it still holds is confirmed before the scene shows.
             NBPTMainSystem.purchaser.ConsumableProducts = new[] { new Purchaser.PurchaseProduct { UnityProductId = "gem_pack_10" } };
-            Assert.StartsWith("clicked", Run("click OutFrameCanvas/MyDialog/OK/OK"));
-            StepUntil(() => SceneManager.GetActiveScene().name == "PrivacyPolicy");
+            Answer("OK", "OK");
+            StepUntil(() => Active == "PrivacyPolicy");
             Assert.Empty(UnityPurchasing.StandInPending);
         }
     }

@@ -3,7 +3,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,16 +10,12 @@ namespace Game.Tests
 {
     using Assert = Xunit.Assert;
 
-    public class LiveTests : Harness
+    public class LiveTests : CardUserHarness
     {
         private JsonObject user;
 
         public LiveTests()
         {
-            UserDataController.isProcessing = false;
-            UserDataController.getUserData = null;
-            UserDataController.userPlayData = null;
-            DeckManager.deckNo = -1;
             LiveManager.boost = 1;
             LiveManager.forceChangeUIFlag = TrainingManager.forceChangeUIFlag = false;
             CommonUI.changeUI_flag = CommonUI.waitChangeUI = CommonUI.forceCancelNextScene = false;
@@ -32,32 +27,18 @@ namespace Game.Tests
         // "Training") up to its stage list, after prepare has changed the server's user.
         private void Open(string scene, System.Action prepare = null)
         {
-            Boot();
-            Run("scene Title2");
-            Run("click Canvas/StartButton");
-            StepUntil(() => SceneManager.GetActiveScene().name == "Mypage" && !UserDataController.isProcessing, 1200);
-            UserDataController.Instance.SendUserDataFunc();
-            StepUntil(() => !UserDataController.isProcessing && UserDataController.userPlayData != null);
-            user = Server.State["card_users"].AsArray().Single(u => (string)u["user_id"] == UserDataController.getUserData.user_id).AsObject();
+            TitleChain();
+            FetchHome();
+            user = ServerUser();
             prepare?.Invoke();
             Run("scene " + scene);
-            StepUntil(() => GameObject.Find(scene + "_Select/Show/TargetContent/LiveStageSelectObj0") != null);
+            StepUntil(() => Shown(scene + "_Select/Show/TargetContent/LiveStageSelectObj0"));
         }
 
         private void Click(string path, string until)
         {
-            Assert.StartsWith("clicked", Run("click " + path));
-            StepUntil(() => GameObject.Find(until) != null);
-        }
-
-        private static string Text(string path)
-        {
-            return GameObject.Find(path)?.GetComponent<Text>().text;
-        }
-
-        private JsonNode Deck(int deckId)
-        {
-            return user["user_deck"].AsArray().Single(d => (int)d["deck_id"] == deckId);
+            Click(path);
+            StepUntil(() => Shown(until));
         }
 
         [Fact]
@@ -70,21 +51,21 @@ namespace Game.Tests
 
             Click("Live_Select/Show/Scroll/ThisContent/LiveStageSelectObj0/Button", deck1);
             Run("click " + ready + "Boost3");
-            Assert.Equal("LP-2", Text("Live_GettingReady/boostText"));
+            Assert.Equal("LP-2", ShownText("Live_GettingReady/boostText"));
             Click(ready + "Deck0/Card1", "Live_CardSelect/Show/ThisContent/charaLine0/Card1");
             Run("click Live_CardSelect/Show/ThisContent/charaLine0/Card1");
-            StepUntil(() => Text(deck1) == "400\n101");
-            Assert.Equal(5, (int)Deck(1)["card_id1"]);
+            StepUntil(() => ShownText(deck1) == "400\n101");
+            Assert.Equal(5, (int)Deck(user, 1)["card_id1"]);
 
             Run("click " + ready + "DecideButton");
-            StepUntil(() => Text("Live_Main/ResultText") == "達成");
+            StepUntil(() => ShownText("Live_Main/ResultText") == "達成");
             const int score = (52 + 40 + 40 + 52) * 3; // 400101 in the place of 100101, with 100101, 200101, 300101
             Assert.Equal(score, (int)user["live_data"]["1"]["score_total"]);
-            Assert.Equal("合計獲得ポイント：" + score, Text("Live_Main/SumResultText"));
-            Assert.Equal("クリアライン：300", Text("Live_Main/ClearLineText"));
+            Assert.Equal("合計獲得ポイント：" + score, ShownText("Live_Main/SumResultText"));
+            Assert.Equal("クリアライン：300", ShownText("Live_Main/ClearLineText"));
             Click("Live_Main/Show/EndButton", "Live_Result/Show/Item1");
-            Assert.Equal("+ 10 pt", Text("Live_Result/music_ptText"));
-            Assert.Equal("+ 100 money", Text("Live_Result/money_ptText"));
+            Assert.Equal("+ 10 pt", ShownText("Live_Result/music_ptText"));
+            Assert.Equal("+ 100 money", ShownText("Live_Result/money_ptText"));
             Assert.Equal(1100, (int)user["user_data"]["money"]);
             Assert.Equal(100101, (int)user["user_card"].AsArray().Last()["card_id"]);
 
@@ -100,23 +81,23 @@ namespace Game.Tests
             Boot();
             _LiveManager.SetLiveNo(0);
             Run("scene Live_Start");
-            Assert.Equal("ライブ1", Text("Live_Start/Show/LiveName"));
-            Assert.Equal("クリアライン 4000", Text("Live_Start/clearLine"));
-            Assert.Equal("獲得想定 11424", Text("Live_Start/resultPoint"));
+            Assert.Equal("ライブ1", ShownText("Live_Start/Show/LiveName"));
+            Assert.Equal("クリアライン 4000", ShownText("Live_Start/clearLine"));
+            Assert.Equal("獲得想定 11424", ShownText("Live_Start/resultPoint"));
             Run("click Live_Start/Show/Right");
             Run("click Live_Start/Show/Boost2");
-            Assert.Equal("獲得想定 26842", Text("Live_Start/resultPoint"));
+            Assert.Equal("獲得想定 26842", ShownText("Live_Start/resultPoint"));
             Run("click Live_Start/Show/StartButton");
-            StepUntil(() => Text("LiveResult/ResultText") == "達成");
-            Assert.Equal("合計獲得ポイント：26842", Text("LiveResult/SumResultText"));
+            StepUntil(() => ShownText("LiveResult/ResultText") == "達成");
+            Assert.Equal("合計獲得ポイント：26842", ShownText("LiveResult/SumResultText"));
             Assert.Equal(0, _LiveManager.liveResultSumPointList[0]);
 
             // Below the line the total is kept for the next try.
             _LiveManager.SetLiveNo(4);
             Run("scene Live_Start");
             Run("click Live_Start/Show/StartButton");
-            StepUntil(() => Text("LiveResult/ResultText") == "未達成");
-            Assert.Equal("クリアライン：45000", Text("LiveResult/ClearLineText"));
+            StepUntil(() => ShownText("LiveResult/ResultText") == "未達成");
+            Assert.Equal("クリアライン：45000", ShownText("LiveResult/ClearLineText"));
             Assert.Equal(11424, _LiveManager.liveResultSumPointList[4]);
         }
 
@@ -128,13 +109,13 @@ namespace Game.Tests
             Click("Training_Select/Show/Scroll/ThisContent/LiveStageSelectObj0/Button", deck + "Deck0/Card2/Text");
             Click(deck + "Deck0/Card2", "Training_CardSelect/Show/ThisContent/charaLine0/Card0");
             Run("click Training_CardSelect/Show/ThisContent/charaLine0/Card0");
-            StepUntil(() => Text(deck + "Deck0/Card2/Text") == "300\n102");
-            Assert.Equal(6, (int)Deck(1)["card_id2"]);
+            StepUntil(() => ShownText(deck + "Deck0/Card2/Text") == "300\n102");
+            Assert.Equal(6, (int)Deck(user, 1)["card_id2"]);
 
             Run("click " + deck + "DecideButton");
-            StepUntil(() => Text("Training_Main/trainingMainText")?.StartsWith("練習 1 回目、開始\nEXPを 30 獲得\n") == true);
+            StepUntil(() => ShownText("Training_Main/trainingMainText")?.StartsWith("練習 1 回目、開始\nEXPを 30 獲得\n") == true);
             Run("click Training_Main/Show/NextButton");
-            StepUntil(() => Text("Training_Main/trainingMainText")?.StartsWith("練習 2 回目") == true);
+            StepUntil(() => ShownText("Training_Main/trainingMainText")?.StartsWith("練習 2 回目") == true);
             Assert.Equal(60, (int)user["user_data"]["exp"]);
             Assert.Equal(2, (int)user["user_card"].AsArray().Single(c => (int)c["id"] == 6)["trust"]);
             Assert.Equal(0, (int)user["user_card"].AsArray().Single(c => (int)c["id"] == 2)["trust"]);
@@ -149,7 +130,7 @@ namespace Game.Tests
             foreach (string scene in new[] { "Live", "Training" })
             {
                 Run("scene " + scene);
-                StepUntil(() => GameObject.Find(scene + "_Select/Show/TargetContent/LiveStageSelectObj0") != null);
+                StepUntil(() => Shown(scene + "_Select/Show/TargetContent/LiveStageSelectObj0"));
                 Assert.Equal(new[] { "Street Live", "Hall Live" }, GameObject.Find(scene + "_Select/Show/TargetContent").GetComponentsInChildren<Text>().Select(t => t.text));
             }
         }
@@ -160,14 +141,14 @@ namespace Game.Tests
             // Deck 2: card 5 (400101, 52) in two slots, card 6 (300102, 108), an empty slot.
             Open("Live", () =>
             {
-                for (int i = 1; i <= 4; i++) Deck(2)["card_id" + i] = new[] { 5, 5, 6, 0 }[i - 1];
+                for (int i = 1; i <= 4; i++) Deck(user, 2)["card_id" + i] = new[] { 5, 5, 6, 0 }[i - 1];
             });
             Click("Live_Select/Show/TargetContent/LiveStageSelectObj0/Button", "Live_GettingReady/Show/Deck0/Card1/Text");
-            Assert.Equal("想定獲得pt : 172", Text("Live_GettingReady/ResultText"));
+            Assert.Equal("想定獲得pt : 172", ShownText("Live_GettingReady/ResultText"));
             Run("click Live_GettingReady/Show/Boost10");
             Run("click Live_GettingReady/Show/Right");
             Assert.Equal(1, DeckManager.deckNo);
-            Assert.Equal("想定獲得pt : " + (2 * 52 + 108) * 10, Text("Live_GettingReady/ResultText"));
+            Assert.Equal("想定獲得pt : " + (2 * 52 + 108) * 10, ShownText("Live_GettingReady/ResultText"));
         }
 
         [Fact]
@@ -177,26 +158,26 @@ namespace Game.Tests
             {
                 Click("Training_Select/Show/TargetContent/LiveStageSelectObj0/Button", "Training_DeckSelect/Show/DecideButton");
                 Run("click Training_DeckSelect/Show/DecideButton");
-                StepUntil(() => Text("Training_Main/trainingMainText")?.StartsWith("練習 1 回目") == true);
+                StepUntil(() => ShownText("Training_Main/trainingMainText")?.StartsWith("練習 1 回目") == true);
             }
             Open("Training");
             StartRun();
             user["user_training"]["progress"] = 9;
             Run("click Training_Main/Show/NextButton");
-            StepUntil(() => Text("Training_Main/trainingMainText")?.StartsWith("練習 10 回目") == true);
+            StepUntil(() => ShownText("Training_Main/trainingMainText")?.StartsWith("練習 10 回目") == true);
             Run("click Training_Main/Show/NextButton");
-            Assert.Equal("練習終了\n", Text("Training_Main/trainingMainText"));
+            Assert.Equal("練習終了\n", ShownText("Training_Main/trainingMainText"));
             Run("click Training_Main/Show/NextButton");
-            StepUntil(() => GameObject.Find("Training_Select/Show/TargetContent/LiveStageSelectObj0") != null);
+            StepUntil(() => Shown("Training_Select/Show/TargetContent/LiveStageSelectObj0"));
             Assert.Null(user["user_training"]);
 
             user["user_data"]["tension"] = 95;
             StartRun();
-            Assert.Contains("テンションボーナスが発生\n", Text("Training_Main/trainingMainText"));
+            Assert.Contains("テンションボーナスが発生\n", ShownText("Training_Main/trainingMainText"));
             Run("click Training_Main/Show/NextButton");
-            Assert.Equal("イベントライブが発生！\n", Text("Training_Main/trainingMainText"));
+            Assert.Equal("イベントライブが発生！\n", ShownText("Training_Main/trainingMainText"));
             Run("click Training_Main/Show/NextButton");
-            StepUntil(() => GameObject.Find("Live_Select/Show/TargetContent/LiveStageSelectObj0") != null);
+            StepUntil(() => Shown("Live_Select/Show/TargetContent/LiveStageSelectObj0"));
         }
     }
 }

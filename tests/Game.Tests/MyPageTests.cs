@@ -1,12 +1,10 @@
 // MyPage (issue 7): the notices (InfoManager), the present box (MailManager), the login bonus with its video reward
 // (LoginBonusManager, ShowRewardedVideoScript), the free coin fragment (FragmentManager) and the end-of-story pop-up
 // (MyPageManager), reached from Top after the asset download as a player would.
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,17 +15,11 @@ namespace Game.Tests
     public class MyPageTests : Harness
     {
         readonly string token;
-        readonly List<string> requests = new List<string>();
 
         public MyPageTests()
         {
-            var register = new Dictionary<string, string> { ["deviceID"] = "0123456789abcdef", ["platform"] = "android", ["lang"] = "en" };
-            token = (string)Server.Story["user/register"](register, null)["userToken"];
-            foreach (var url in Server.Story.Keys.ToList())
-            {
-                var answer = Server.Story[url];
-                Server.Story[url] = (form, t) => { requests.Add(url); return answer(form, t); };
-            }
+            token = Register();
+            RecordStoryRequests();
         }
 
         JsonObject User => Server.StoryUser(token);
@@ -35,15 +27,10 @@ namespace Game.Tests
         // A new run past the first start and the prologue: DownloadAssets → Top → Start → MyPage.
         void ToMyPage()
         {
-            DownloadTests.NewRun();
             InfoManager.forceViewChecked = false;
-            PlayerPrefs.SetInt("nbpt_first_startup", 1);
             PlayerPrefs.SetInt("nbpt_first_privacy_policy", 1);
             PlayerPrefs.SetInt("nbpt_prologue", 1);
-            PlayerPrefs.SetString("nbpt_user_token", token);
-            PlayerPrefs.Save();
-            EngineHost.Reset();
-            Boot();
+            Launch(token);
             Reach("Top");
             Click("Canvas/Start");
             Reach("MyPage");
@@ -51,17 +38,8 @@ namespace Game.Tests
 
         void Reach(string scene)
         {
-            StepUntil(() => SceneManager.GetActiveScene().name == scene && NBPTMainSystem.eventSystemObj.activeSelf, 3000);
+            StepUntil(() => Active == scene && NBPTMainSystem.eventSystemObj.activeSelf, 3000);
         }
-
-        void Click(string path)
-        {
-            Assert.StartsWith("clicked", Run("click " + path));
-        }
-
-        static bool Shown(string path) => GameObject.Find(path) != null;
-
-        static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
         static Transform[] Rows(string content) => GameObject.Find(content).transform.Cast<Transform>().ToArray();
 
@@ -123,7 +101,7 @@ namespace Game.Tests
         [Fact]
         public void ThePresentBoxReceivesOneThenAllAndTheGemsRise()
         {
-            Server.Story["user/present/add"](new Dictionary<string, string> { ["presentID"] = "login_day_coin_2" }, token);
+            Call("user/present/add", token, "presentID", "login_day_coin_2");
             ToMyPage();
             Click("Canvas/NewsViewCanvas/Close");
             Assert.True(Shown("Canvas/MailButton/Mark"));
@@ -158,7 +136,7 @@ namespace Game.Tests
         public void ReceiveAllWithNothingLeftSendsNothing()
         {
             foreach (var present in User["presents"].AsArray().ToList())
-                Server.Story["user/present/use"](new Dictionary<string, string> { ["presentID"] = present["presentID"].ToString() }, token);
+                Call("user/present/use", token, "presentID", present["presentID"].ToString());
             ToMyPage();
             Click("Canvas/NewsViewCanvas/Close");
             Assert.False(Shown("Canvas/MailButton/Mark"));
@@ -166,11 +144,11 @@ namespace Game.Tests
             StepUntil(() => Shown("Canvas/MailCanvas"));
             Assert.Empty(Rows("Canvas/MailCanvas/ScrollView/Content"));
             Assert.False(GameObject.Find("Canvas/MailCanvas/ReceiveAll").GetComponent<Button>().interactable);
-            requests.Clear();
+            StoryRequests.Clear();
             MailManager mail = Object.FindObjectOfType<MailManager>();
             mail.StartCoroutine(mail.ReceiveAllCoroutine());
             Run("frames 10");
-            Assert.Empty(requests);
+            Assert.Empty(StoryRequests);
             Assert.True(Shown("Canvas/MailCanvas/NoUnreceived"));
         }
 
@@ -249,17 +227,15 @@ namespace Game.Tests
         {
             NBPTMainSystem.isEndPOPShow = true;
             ToMyPage();
-            Assert.Equal(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.theStoryGreetedTheEnding),
-                Text("OutFrameCanvas/MyDialog/OK/Text"));
-            Click("OutFrameCanvas/MyDialog/OK/OK");
-            StepUntil(() => !Shown("OutFrameCanvas/MyDialog/OK"));
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.theStoryGreetedTheEnding), DialogText("OK"));
+            Answer("OK", "OK");
             Click("Canvas/NewsViewCanvas/Close");
             Click("Canvas/LoginBonus");
             Reach("LoginBonus");
             Click("Canvas/Close");
             Reach("MyPage");
             Run("frames 10");
-            Assert.False(Shown("OutFrameCanvas/MyDialog/OK"));
+            Assert.False(Shown(DialogPath + "OK"));
         }
     }
 }

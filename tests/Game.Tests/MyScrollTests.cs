@@ -8,22 +8,24 @@ namespace Game.Tests
 
     public class MyScrollTests : Harness
     {
-        private MyScroll Make(bool loop, int last)
+        // A scroll over 0..last and its left arrow.
+        private (MyScroll scroll, Button left) Make(bool loop, int last)
         {
             var go = new GameObject("Scroll");
             go.AddComponent<ScrollRect>().horizontal = true;
             var scroll = go.AddComponent<MyScroll>();
+            var left = new GameObject("Left").AddComponent<Button>();
             Player.SceneTable.Set(scroll, "Loop", loop);
-            Player.SceneTable.Set(scroll, "leftButton", new GameObject("Left").AddComponent<Button>());
+            Player.SceneTable.Set(scroll, "leftButton", left);
             scroll.SetMax(last);
             EngineHost.Step();
-            return scroll;
+            return (scroll, left);
         }
 
         [Fact]
         public void LoopWrapsAtBothEnds()
         {
-            var scroll = Make(true, 2);
+            var (scroll, _) = Make(true, 2);
             scroll.DecNum();
             Assert.Equal(2, scroll.GetNum());
             scroll.AddNum();
@@ -33,8 +35,7 @@ namespace Game.Tests
         [Fact]
         public void WithoutLoopItClampsAndHidesTheArrowAtTheStart()
         {
-            var scroll = Make(false, 2);
-            var left = (Button)typeof(MyScroll).GetField("leftButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(scroll);
+            var (scroll, left) = Make(false, 2);
             scroll.DecNum();
             Assert.Equal(0, scroll.GetNum());
             Assert.False(left.gameObject.activeSelf);

@@ -24,22 +24,18 @@ namespace Game.Tests
             AudioManager.sysvoiceCharaNo = 0;
         }
 
-        static string Etc(SystemTextManager.SystemLanguage text) => SystemTextManager.GetSystemTextAutoLanguageSelect(text);
-
         static SystemTextManager.SystemTextItem_ETC etc => SystemTextManager.systemTextJson.etc;
 
-        static void Type(string path, string text) => GameObject.Find(path).GetComponent<InputField>().text = text;
+        // Types into the input field as the Player's type command does, which lets 2 frames pass.
+        void Type(string path, string text) => Assert.StartsWith("typed into", Run("type " + path + " " + text));
 
         static bool Interactable(string path) => GameObject.Find(path).GetComponent<Button>().interactable;
-
-        // The system sound last started (AudioManager keeps one source for it).
-        static bool SysSE(string name) => AudioManager.Instance.GetComponents<AudioSource>().Any(s => s.clip != null && s.clip.name == name && s.isPlaying);
 
         [Fact]
         public void ANameChangedOnTheScreenIsSavedAndSeenInTheStatus()
         {
             Call("user/name/save", token, "firstName", "Ren", "lastName", "Aoi");
-            Post("user/status");
+            PostAndWait("user/status");
             Run("scene ChangeName");
             Assert.Equal("Aoi", GameObject.Find("Canvas/NameInput_InputField/LastName").GetComponent<InputField>().text);
             Assert.Equal("Ren", GameObject.Find("Canvas/NameInput_InputField/FirstName").GetComponent<InputField>().text);
@@ -47,18 +43,14 @@ namespace Game.Tests
 
             Type("Canvas/NameInput_InputField/FirstName", "");
             Type("Canvas/NameInput_InputField/LastName", "Mori");
-            Run("frames 2");
             Assert.False(Interactable("Canvas/NameInput_InputField/Enter"));
             Type("Canvas/NameInput_InputField/FirstName", "Kai");
-            Run("frames 2");
             Assert.True(Interactable("Canvas/NameInput_InputField/Enter"));
 
             Run("click Canvas/NameInput_InputField/Enter");
-            StepUntil(() => Shown("OutFrameCanvas/MyDialog/OK"), 3000);
-            Assert.Equal(Etc(etc.nameChangeCompleted), Text("OutFrameCanvas/MyDialog/OK/Text"));
-            Answer("OK/OK");
+            Assert.Equal(Etc(etc.nameChangeCompleted), Answer("OK", "OK"));
             Assert.Equal("ChangeName", Active);
-            Post("user/status");
+            PostAndWait("user/status");
             Assert.Equal("Kai", NBPTMainSystem.userStatus.firstName);
             Assert.Equal("Mori", NBPTMainSystem.userStatus.lastName);
         }
@@ -67,13 +59,12 @@ namespace Game.Tests
         public void OpenedFromTheStoryTheNameChangeGoesBackThroughStopover()
         {
             ADVManager.advReturn = true;
-            Post("user/status");
+            PostAndWait("user/status");
             Run("scene ChangeName");
             Type("Canvas/NameInput_InputField/LastName", "Mori");
             Type("Canvas/NameInput_InputField/FirstName", "Kai");
-            Run("frames 2");
             Run("click Canvas/NameInput_InputField/Enter");
-            Answer("OK/OK");
+            Answer("OK", "OK");
             StepUntil(() => Active == "Main", 3000);
             Assert.Equal("Kai", (string)User["firstName"]);
         }
@@ -119,7 +110,7 @@ namespace Game.Tests
             Assert.Equal("あかさた", Slots);
 
             Pad("Start");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             Assert.Equal("あかさた", ADVManager.playername);
             StepUntil(() => Active == "RouteSelect", 3000);
         }
@@ -174,10 +165,10 @@ namespace Game.Tests
         {
             Run("scene NameInput");
             Pad("Cross", 5);
-            Answer("YESNO/NO");
+            Answer("YESNO", "NO");
             Assert.Equal("NameInput", Active);
             Pad("Cross");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             StepUntil(() => Active == "Title", 3000);
             Assert.Equal("らんたん", NameInput.name);
         }
@@ -202,15 +193,15 @@ namespace Game.Tests
             Run("click Canvas/ConfirmCode");
             Type("Canvas/ConfirmCodeCanvas/Password", "secret124");
             Run("click Canvas/ConfirmCodeCanvas/Decide");
-            Assert.Equal(Etc(etc.itIsADifferentPasswordPleaseEnterTheCorrectPassword), Text("OutFrameCanvas/MyDialog/OK/Text"));
-            Answer("OK/OK");
+            Assert.Equal(Etc(etc.itIsADifferentPasswordPleaseEnterTheCorrectPassword), DialogText("OK"));
+            Answer("OK", "OK");
             Type("Canvas/ConfirmCodeCanvas/Password", "secret123");
             Run("click Canvas/ConfirmCodeCanvas/Decide");
             Assert.Equal((string)User["transferCode"], Text("Canvas/CreatedCodeCanvas/Code"));
 
             Run("click Canvas/CreatedCodeCanvas/Copy");
             Assert.Equal((string)User["transferCode"], UniClipboard.GetText());
-            Assert.Equal(Etc(etc.copyCompletedOnClipboard), Text("OutFrameCanvas/MyDialog/OK/Text"));
+            Assert.Equal(Etc(etc.copyCompletedOnClipboard), DialogText("OK"));
         }
 
         [Theory]
@@ -225,7 +216,7 @@ namespace Game.Tests
             Type("Canvas/CreateCodeCanvas/Retype", retype);
             Run("click Canvas/CreateCodeCanvas/Decide");
             var text = (SystemTextManager.SystemLanguage)typeof(SystemTextManager.SystemTextItem_ETC).GetField(message).GetValue(etc);
-            Assert.Equal(Etc(text), Text("OutFrameCanvas/MyDialog/OK/Text"));
+            Assert.Equal(Etc(text), DialogText("OK"));
             Assert.Null(User["transferPassword"]);
             Assert.False(PlayerPrefs.HasKey("nbpt_transfer_password"));
             Assert.True(Shown("Canvas/CreateCodeCanvas"));
@@ -261,11 +252,11 @@ namespace Game.Tests
             foreach (string lang in new[] { "ja", "en", "de", "fr" }) PlayerPrefs.SetInt("nbpt_timestamp_" + lang, 1);
             Run("scene Menu");
             Run("click Canvas/Menu/ClearCache");
-            Answer("YESNO/NO");
+            Answer("YESNO", "NO");
             Assert.True(Directory.Exists(cache));
 
             Run("click Canvas/Menu/ClearCache");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             StepUntil(() => Active == "DownloadAssets", 600);
             Assert.False(Directory.Exists(cache));
             Assert.False(new[] { "ja", "en", "de", "fr" }.Any(lang => PlayerPrefs.HasKey("nbpt_timestamp_" + lang)));
@@ -333,7 +324,7 @@ namespace Game.Tests
             Assert.Equal(0.6f, Linear("BGMVolume"), 3);
             Assert.True(Config.changeParam);
             Pad("Circle");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             Assert.False(Config.changeParam);
 
             // The next rows: SE down a step, then the skip mode on (left turns it on).
@@ -344,10 +335,10 @@ namespace Game.Tests
             Assert.True(ADVManager.forceskip);
             Assert.Equal(0.8f, Linear("SEVolume"), 3);
             Pad("Cross");
-            Answer("YESNO/NO");
+            Answer("YESNO", "NO");
             Assert.True(ADVManager.forceskip);
             Pad("Cross");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             Assert.False(ADVManager.forceskip);
             Assert.Equal(1f, Linear("SEVolume"), 3);
             Assert.Equal(0.6f, Linear("BGMVolume"), 3);
@@ -355,7 +346,7 @@ namespace Game.Tests
 
             Run("scene Config");
             Pad("Triangle");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             Assert.Equal(0.8f, Linear("BGMVolume"), 3);
             Assert.Equal(0f, Db("ETCVolume"));
             Assert.Equal(0.8f, ADVManager.messageTransparent);

@@ -25,8 +25,6 @@ namespace Game.Tests
 
         static AudioSource Bgm => AudioManager.Instance.GetComponents<AudioSource>()[0];
 
-        static bool SysSE(string name) => AudioManager.Instance.GetComponents<AudioSource>().Any(s => s.clip != null && s.clip.name == name && s.isPlaying);
-
         void Unlock(params string[] tracks)
         {
             foreach (string track in tracks) ADVManager.AlreadyRead_BGM[track] = 1;
@@ -154,8 +152,8 @@ namespace Game.Tests
         // The header's gem button with the gem shop prefab, as the store items are known after storeitem/get.
         void OpenGemShop()
         {
-            Post("user/status");
-            Post("storeitem/get");
+            PostAndWait("user/status");
+            PostAndWait("storeitem/get");
             Run("scene Story");
             HeaderManager.headerObj.GetComponent<HeaderManager>().PurchaseGemsPrefab = Resources.Load<GameObject>("Prefab/PurchaseGems");
             Run("call HeaderManager.ShowPurchaseGems");
@@ -177,12 +175,12 @@ namespace Game.Tests
             Assert.Equal("gem_pack_10", PurchaseManager.purchaseItems[0].productID);
 
             Run("click PurchaseGems/Content/item(Clone)");
-            Assert.Equal("通信中です", Text("OutFrameCanvas/MyDialog/NOTIFY/Text"));
+            Assert.Equal("通信中です", DialogText("NOTIFY"));
             StepUntil(() => PurchaseManager.isPurchaseFailed, 120);
             Assert.False(PurchaseManager.isProcessPurchase);
-            StepUntil(() => Shown("OutFrameCanvas/MyDialog/OK"), 120);
-            Assert.False(Shown("OutFrameCanvas/MyDialog/NOTIFY"));
-            Assert.Equal(SystemTextManager.systemTextJson.etc.errorOrCanceled.en.text, Text("OutFrameCanvas/MyDialog/OK/Text"));
+            WaitDialog("OK", 120);
+            Assert.False(Shown(DialogPath + "NOTIFY"));
+            Assert.Equal(SystemTextManager.systemTextJson.etc.errorOrCanceled.en.text, DialogText("OK"));
         }
 
         [Fact]
@@ -196,8 +194,7 @@ namespace Game.Tests
                 StepUntil(() => PurchaseManager.isProcessPurchase, 120);
                 Assert.False(PurchaseManager.isPurchaseFailed);
                 Assert.Empty(UnityPurchasing.StandInPending);
-                StepUntil(() => Shown("OutFrameCanvas/MyDialog/OK"), 120);
-                Assert.Equal(SystemTextManager.systemTextJson.etc.purchaseIsCompletedTheItemHasArrivedAtTheMailBox.en.text, Text("OutFrameCanvas/MyDialog/OK/Text"));
+                Assert.Equal(SystemTextManager.systemTextJson.etc.purchaseIsCompletedTheItemHasArrivedAtTheMailBox.en.text, WaitDialog("OK", 120));
             }
             finally
             {

@@ -1,12 +1,9 @@
 // Moving between screens (issue 6): ChangeSceneAsync with the data fetched first, the hand-off scene Stopover, the
 // persistent header and footer, the localised images and the CommonUI transition.
 using System;
-using System.Collections;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -16,76 +13,43 @@ namespace Game.Tests
 {
     using Assert = Xunit.Assert;
 
-    public class ScreensTests : Harness
+    public class ScreensTests : StoryUserHarness
     {
-        readonly ConcurrentQueue<string> requests = new ConcurrentQueue<string>();
-        string token;
-
         // Boots with a registered account (as after the first start) and records the story urls the game posts.
-        void BootWithUser()
+        public ScreensTests()
         {
-            ChangeSceneAsync.isProcessing = false;
-            ChangeSceneAsync.returnSceneName.Clear();
-            Stopover.nextScene = null;
-            NBPTMainSystem.userStatus = null;
-            NBPTMainSystem.selectCharaNumber = 0;
-            NBPTMainSystem.isEndPOPShow = false;
-            NBPTMainSystem.isPrologue = false;
-            ADVManager.advReturn = false;
-            ChangeImageLanguageType.isProcessing = false;
-            Boot();
-            token = (string)Server.Story["user/register"](new Dictionary<string, string> { ["deviceID"] = "0123456789abcdef", ["platform"] = "android" }, null)["userToken"];
-            NBPTMainSystem.userToken = token;
-            foreach (var url in Server.Story.Keys.ToList())
-            {
-                var answer = Server.Story[url];
-                Server.Story[url] = (form, t) => { requests.Enqueue(url); return answer(form, t); };
-            }
-            StepUntil(() => SceneManager.GetActiveScene().name == "LanguageSelect");
+            RecordStoryRequests();
+            StepUntil(() => Active == "LanguageSelect");
         }
-
-        JsonObject User => Server.StoryUser(token);
 
         List<string> Requests()
         {
-            var list = requests.ToList();
-            requests.Clear();
+            var list = StoryRequests.ToList();
+            StoryRequests.Clear();
             return list;
         }
-
-        static string Active => SceneManager.GetActiveScene().name;
-
-        static List<string> Loaded => Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name).ToList();
 
         static ChangeSceneAsync Changer => UnityEngine.Object.FindObjectOfType<ChangeSceneAsync>();
 
         // What Loading does before Top: the user's status.
         void FetchStatus()
         {
-            bool done = false;
-            FileManager.Instance.StartCoroutine(Then(MyWebRequest.Post("user/status", MyWebRequest.ErrorDialogType.YESNO), () => done = true));
-            StepUntil(() => done);
+            Post("user/status", MyWebRequest.ErrorDialogType.YESNO);
+            StepUntil(() => Posted.HasValue);
             Requests();
-        }
-
-        static IEnumerator Then(IEnumerator routine, Action after)
-        {
-            yield return routine;
-            after();
         }
 
         // Waits until a change of screen has ended on the scene.
         void Reach(string scene)
         {
-            StepUntil(() => Active == scene && !ChangeSceneAsync.isProcessing && Loaded.Count == 1, 1200);
+            StepUntil(() => Active == scene && !ChangeSceneAsync.isProcessing && SceneManager.sceneCount == 1, 1200);
         }
 
         [Fact]
         public void ScreensAreReachedWithTheirDataFetchedFirst()
         {
-            BootWithUser();
             Run("scene Top");
-            Assert.StartsWith("clicked", Run("click Canvas/Start"));
+            Click("Canvas/Start");
             Assert.False(NBPTMainSystem.eventSystemObj.activeSelf);
             Reach("MyPage");
             Assert.True(NBPTMainSystem.eventSystemObj.activeSelf);
@@ -108,7 +72,6 @@ namespace Game.Tests
         [Fact]
         public void StoryWithTwoNextScenariosGoesToTheEndSelectAndAnUnfinishedPrologueToMain()
         {
-            BootWithUser();
             FetchStatus();
             Run("scene Top");
             NBPTMainSystem.userStatus.scenarioStatus[0].nextScenarios = new[] { new NBPTMainSystem.NextScenario { scenarioID = "s1_03a" }, new NBPTMainSystem.NextScenario { scenarioID = "s1_03b" } };
@@ -128,7 +91,6 @@ namespace Game.Tests
         [Fact]
         public void TheBackStackReturnsToTheScreenLeft()
         {
-            BootWithUser();
             PlayerPrefs.SetInt("nbpt_prologue", 1);
             Run("scene Top");
             Changer.LoadSceneAsync("ScenarioAlbum");
@@ -156,7 +118,6 @@ namespace Game.Tests
         [Fact]
         public void ASecondChangeIsRefusedWhileOneRuns()
         {
-            BootWithUser();
             Run("scene Top");
             ChangeSceneAsync.returnSceneName.Add("ScenarioAlbum");
             Changer.LoadSceneAsync("MyPage");
@@ -170,7 +131,6 @@ namespace Game.Tests
         [Fact]
         public void StopoverToMyPageWithALoginBonusDueGoesToLoginBonus()
         {
-            BootWithUser();
             Stopover.nextScene = "MyPage";
             Run("scene Stopover");
             Reach("LoginBonus");
@@ -190,7 +150,6 @@ namespace Game.Tests
         [Fact]
         public void StopoverAfterAChapterStartsTheNextOrEndsTheStory()
         {
-            BootWithUser();
             FetchStatus();
             NBPTMainSystem.selectCharaNumber = 1;
             Run("scene Top");
@@ -205,8 +164,7 @@ namespace Game.Tests
             Run("scene Stopover");
             Reach("MyPage");
             Assert.Equal(new[] { "user/scenario/finish", "user/status" }, Requests().Take(2));
-            StepUntil(() => GameObject.Find("OutFrameCanvas/MyDialog/OK") != null);
-            Assert.Equal(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.theStoryGreetedTheEnding), GameObject.Find("OutFrameCanvas/MyDialog/OK/Text").GetComponent<Text>().text);
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.theStoryGreetedTheEnding), WaitDialog("OK", 600));
             Assert.Equal(gauge - 1, NBPTMainSystem.StoryGaugeGet());
             Assert.Equal(10, (int)User["stories"]["story_2"]["currentStoryPoint"]);
 
@@ -233,7 +191,6 @@ namespace Game.Tests
         [Fact]
         public void TheHeadersGemCountFollowsUserStatusUpTo999()
         {
-            BootWithUser();
             Text gems = HeaderManager.headerObj.transform.Find("GemCount").GetComponent<Text>();
             Stopover.nextScene = "Menu";
             Run("scene Stopover");
@@ -250,16 +207,15 @@ namespace Game.Tests
 
             NBPTMainSystem.isIAPSale = true;
             Run("frames 1");
-            Assert.True(GameObject.Find("Header/IAPSaleIcon") != null);
+            Assert.True(Shown("Header/IAPSaleIcon"));
             Run("call HeaderManager.ShowPurchaseGems");
             Assert.Equal(PurchaseManager.Type.Normal, PurchaseManager.type);
-            Assert.True(GameObject.Find("PurchaseGems") != null);
+            Assert.True(Shown("PurchaseGems"));
         }
 
         [Fact]
         public void HeaderAndFooterShowPerScene()
         {
-            BootWithUser();
             GameObject header = HeaderManager.headerObj, footer = FooterManager.footerObj;
             foreach (var (scene, shown) in new[] { ("Main", false), ("PrologueEnd", false), ("HowToPlay", false), ("MyPage", true), ("ImageAlbum", true) })
             {
@@ -280,7 +236,6 @@ namespace Game.Tests
         [Fact]
         public void TheFreeVideoBalloonShowsTheWaitOnlyOnMyPage()
         {
-            BootWithUser();
             Transform footer = FooterManager.footerObj.transform;
             Run("scene MyPage");
             Assert.True(footer.Find("moviereward_ballon").gameObject.activeSelf);
@@ -298,12 +253,11 @@ namespace Game.Tests
         [Fact]
         public void ThePageNameAndHelpFollowTheScene()
         {
-            BootWithUser();
             var pages = HeaderManager.headerObj.GetComponent<HeaderPagenameManager>();
             Run("scene ScenarioAlbum");
             Assert.True(pages.pageNameUI.activeSelf && pages.scenarioalbum.activeSelf);
             Assert.False(pages.story.activeSelf);
-            Assert.Equal(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.youCanReadBackTheStoryYouHaveFinishedReadingAsManyTimesAsYouLike), pages.pageDescription.text);
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.youCanReadBackTheStoryYouHaveFinishedReadingAsManyTimesAsYouLike), pages.pageDescription.text);
             Run("scene Story");
             Assert.True(pages.story.activeSelf);
             Assert.False(pages.scenarioalbum.activeSelf);
@@ -324,7 +278,6 @@ namespace Game.Tests
         [Fact]
         public void TheTitleShowsTheImageOfTheSetLanguageOnceLoaded()
         {
-            BootWithUser();
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_en.png"), Png(320, 100));
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_de.png"), Png(640, 200));
             SceneManager.LoadScene("Top");
@@ -358,7 +311,6 @@ namespace Game.Tests
         [Fact]
         public void CommonUIChangesGroupsAndLoadsTheNextSceneAfterTheSelectScenesClosed()
         {
-            BootWithUser();
             Run("scene Top");
             var returnButton = new GameObject("ReturnButton").AddComponent<ReturnButtonScript>();
             returnButton.SetReturnScene();

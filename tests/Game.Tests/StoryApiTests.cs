@@ -1,10 +1,6 @@
 // The story API (issue 4): language choice and registration, MyWebRequest.Post's dialog rules, and the replies that
 // change the game's state, against the story server stand-in.
-using System.Collections;
-using System.Collections.Generic;
-using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -14,30 +10,6 @@ namespace Game.Tests
 
     public class StoryApiTests : Harness
     {
-        bool? result;
-        int requests;
-        Dictionary<string, System.Func<Dictionary<string, string>, string, JsonNode>> direct;
-
-        // Posts as a screen does and keeps the coroutine's last value.
-        void Post(string url, Dialog type, WWWForm form = null)
-        {
-            result = null;
-            FileManager.Instance.StartCoroutine(Wait(MyWebRequest.Post(url, type, form)));
-        }
-
-        IEnumerator Wait(IEnumerator post)
-        {
-            yield return post;
-            result = (bool)post.Current;
-        }
-
-        bool PostAndWait(string url, Dialog type, WWWForm form = null)
-        {
-            Post(url, type, form);
-            StepUntil(() => result.HasValue, 3000);
-            return result.Value;
-        }
-
         static WWWForm Form(params string[] pairs)
         {
             var form = new WWWForm();
@@ -45,56 +17,24 @@ namespace Game.Tests
             return form;
         }
 
-        JsonNode Call(string url, string token, params string[] pairs)
-        {
-            var form = new Dictionary<string, string>();
-            for (int i = 0; i < pairs.Length; i += 2) form[pairs[i]] = pairs[i + 1];
-            return (direct ?? Server.Story)[url](form, token);
-        }
-
-        string Register() => (string)Call("user/register", null, "deviceID", "0123456789abcdef", "platform", "android", "lang", "en")["userToken"];
-
-        // Boots, registers an account on the server and uses its token; counts the story requests.
+        // Boots, registers an account on the server and uses its token; records the story requests.
         string BootWithUser()
         {
             Boot();
             string token = Register();
             NBPTMainSystem.userToken = token;
-            direct = new Dictionary<string, System.Func<Dictionary<string, string>, string, JsonNode>>(Server.Story);
-            foreach (var url in new List<string>(Server.Story.Keys))
-            {
-                var answer = Server.Story[url];
-                Server.Story[url] = (form, t) => { requests++; return answer(form, t); };
-            }
+            RecordStoryRequests();
             return token;
-        }
-
-        static string Etc(SystemTextManager.SystemLanguage text) => SystemTextManager.GetSystemTextAutoLanguageSelect(text);
-
-        // Waits for the dialog's panel (YESNO, OK) and returns its text.
-        string Shown(string panel)
-        {
-            StepUntil(() => GameObject.Find("OutFrameCanvas/MyDialog/" + panel) != null, 3000);
-            return GameObject.Find("OutFrameCanvas/MyDialog/" + panel + "/Text").GetComponent<UnityEngine.UI.Text>().text;
-        }
-
-        // The dialog's text, then a click on one of its buttons and the dialog's fade-out.
-        string Answer(string panel, string button)
-        {
-            string text = Shown(panel);
-            Assert.StartsWith("clicked", Run("click OutFrameCanvas/MyDialog/" + panel + "/" + button));
-            StepUntil(() => !FileManager.myDialog.GetShowDialog());
-            return text;
         }
 
         [Fact]
         public void ChoosingALanguageRegistersThisDeviceAndGoesToDownloadAssets()
         {
             Boot();
-            StepUntil(() => SceneManager.GetActiveScene().name == "LanguageSelect");
-            Assert.StartsWith("clicked", Run("click Canvas/Button_fr"));
+            StepUntil(() => Active == "LanguageSelect");
+            Click("Canvas/Button_fr");
             Assert.Equal("Start language select (fr): Français.", Answer("YESNO", "YES"));
-            StepUntil(() => SceneManager.GetActiveScene().name == "DownloadAssets", 1200);
+            StepUntil(() => Active == "DownloadAssets", 1200);
 
             string token = PlayerPrefs.GetString("nbpt_user_token", "");
             var user = Server.StoryUser(token);
@@ -118,11 +58,11 @@ namespace Game.Tests
         public void AnsweringNoToTheLanguageKeepsTheFirstStart()
         {
             Boot();
-            StepUntil(() => SceneManager.GetActiveScene().name == "LanguageSelect");
+            StepUntil(() => Active == "LanguageSelect");
             Run("click Canvas/Button_de");
             Answer("YESNO", "NO");
             Run("frames 30");
-            Assert.Equal("LanguageSelect", SceneManager.GetActiveScene().name);
+            Assert.Equal("LanguageSelect", Active);
             Assert.Empty(Server.StoryUsers);
             Assert.Equal(0, PlayerPrefs.GetInt("nbpt_first_startup", 0));
         }
@@ -140,17 +80,15 @@ namespace Game.Tests
             string token = BootWithUser();
             Post("user/scenario/start", Dialog.YESNO, Form("scenarioID", "s1_02", "lang", "en"));
             Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.couldNotConnectToTheNetworkDoYouWantToReconnect), Answer("YESNO", "NO"));
-            StepUntil(() => result.HasValue, 3000);
-            Assert.False(result.Value);
+            Assert.False(PostResult());
             Assert.Equal("scenario is locked", NBPTMainSystem.apiError.errors);
-            Assert.Equal(1, requests);
+            Assert.Single(StoryRequests);
 
             Post("user/scenario/start", Dialog.YESNO, Form("scenarioID", "s1_02", "lang", "en"));
-            Shown("YESNO");
+            WaitDialog("YESNO");
             UnlockSecondScenario(token);
             Answer("YESNO", "YES");
-            StepUntil(() => result.HasValue, 3000);
-            Assert.True(result.Value);
+            Assert.True(PostResult());
             Assert.Equal("The way home", NBPTMainSystem.scenarioStart.title);
         }
 
@@ -160,17 +98,15 @@ namespace Game.Tests
             string token = BootWithUser();
             Post("user/scenario/start", Dialog.OK, Form("scenarioID", "s1_02", "lang", "en"));
             Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.networkConnectionIsRequiredForGameProgress), Answer("OK", "OK"));
-            StepUntil(() => result.HasValue, 3000);
-            Assert.False(result.Value);
+            Assert.False(PostResult());
 
             Post("user/scenario/start", Dialog.OK_RETRY, Form("scenarioID", "s1_02", "lang", "en"));
             Answer("OK", "OK");
-            Shown("OK");
+            WaitDialog("OK");
             UnlockSecondScenario(token);
             Answer("OK", "OK");
-            StepUntil(() => result.HasValue, 3000);
-            Assert.True(result.Value);
-            Assert.Equal(4, requests);
+            Assert.True(PostResult());
+            Assert.Equal(4, StoryRequests.Count);
             Assert.Equal("The way home", NBPTMainSystem.scenarioStart.title);
         }
 
@@ -182,7 +118,7 @@ namespace Game.Tests
             Assert.Equal("unknown stageID", NBPTMainSystem.apiError.errors);
             Assert.False(PostAndWait("user/stage/get", Dialog.NONE, Form("stageID", "none", "lang", "en")));
             Assert.False(FileManager.myDialog.GetShowDialog());
-            Assert.Equal(2, requests);
+            Assert.Equal(2, StoryRequests.Count);
             // A later success clears the error.
             Assert.True(PostAndWait("user/stage/get", Dialog.NONE, Form("stageID", "stage_1_1", "lang", "en")));
             Assert.Null(NBPTMainSystem.apiError);
@@ -199,8 +135,7 @@ namespace Game.Tests
             Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.networkConnectionIsRequiredForGameProgress), Answer("OK", "OK"));
             NBPTMainSystem.apiURL = apiURL;
             Answer("OK", "OK");
-            StepUntil(() => result.HasValue, 3000);
-            Assert.True(result.Value);
+            Assert.True(PostResult());
             Assert.Equal(5, NBPTMainSystem.userStatus.coin);
         }
 
@@ -215,8 +150,7 @@ namespace Game.Tests
 
             Post("user/status", Dialog.NONE);
             Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.youCanNotLogInBecauseItIsAHandedOverAccount), Answer("OK", "OK"));
-            StepUntil(() => result.HasValue, 3000);
-            Assert.True(result.Value);
+            Assert.True(PostResult());
             Assert.Equal("auth error", NBPTMainSystem.apiError.errors);
         }
 

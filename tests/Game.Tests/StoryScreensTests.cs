@@ -1,9 +1,6 @@
 // Story screens (issue 8): the next chapter with its gauge and routes, gems for gauge and affection, the scenario
 // album, my data and the interstitial ads between chapters, against the story server stand-in.
-using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -12,76 +9,6 @@ using Xunit;
 namespace Game.Tests
 {
     using Assert = Xunit.Assert;
-
-    // A registered story account in a booted game, and the steps a player's screens take with it.
-    public abstract class StoryUserHarness : Harness
-    {
-        protected readonly string token;
-
-        protected StoryUserHarness()
-        {
-            ChangeSceneAsync.isProcessing = false;
-            ChangeSceneAsync.returnSceneName.Clear();
-            NBPTMainSystem.selectCharaNumber = 0;
-            NBPTMainSystem.scenarioStart = null;
-            NBPTMainSystem.scenarioFinish = null;
-            NBPTMainSystem.isShowAffectionPOP = false;
-            Boot();
-            token = (string)Call("user/register", null, "deviceID", "0123456789abcdef", "platform", "android", "lang", "en")["userToken"];
-            NBPTMainSystem.userToken = token;
-        }
-
-        protected JsonNode Call(string url, string user, params string[] pairs)
-        {
-            var form = new Dictionary<string, string>();
-            for (int i = 0; i < pairs.Length; i += 2) form[pairs[i]] = pairs[i + 1];
-            return Server.Story[url](form, user);
-        }
-
-        protected JsonObject User => Server.StoryUser(token);
-
-        // What an earlier session did: the scenario started and finished on the server.
-        protected void Read(string scenarioID, int route = 1)
-        {
-            Call("user/scenario/start", token, "scenarioID", scenarioID);
-            Call("user/scenario/finish", token, "scenarioID", scenarioID, "route", route.ToString());
-        }
-
-        protected static string Active => SceneManager.GetActiveScene().name;
-
-        protected void Post(string url)
-        {
-            bool done = false;
-            FileManager.Instance.StartCoroutine(Then(MyWebRequest.Post(url, MyWebRequest.ErrorDialogType.NONE), () => done = true));
-            StepUntil(() => done, 3000);
-        }
-
-        static IEnumerator Then(IEnumerator routine, System.Action after)
-        {
-            yield return routine;
-            after();
-        }
-
-        // A screen change as a button of the current screen makes it.
-        protected void Open(string scene)
-        {
-            Run("call ChangeSceneAsync.LoadSceneAsync " + scene);
-            StepUntil(() => Active == scene && SceneManager.sceneCount == 1, 3000);
-        }
-
-        // Waits for the dialog, then presses one of its buttons (YESNO/YES, YESNO/NO, OK/OK).
-        protected void Answer(string button)
-        {
-            StepUntil(() => FileManager.myDialog.GetShowDialog() && GameObject.Find("OutFrameCanvas/MyDialog/" + button) != null, 3000);
-            Run("frames 20");
-            Run("click OutFrameCanvas/MyDialog/" + button);
-            StepUntil(() => !FileManager.myDialog.GetShowDialog(), 3000);
-        }
-
-        protected static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
-
-        protected static bool Shown(string path) => GameObject.Find(path) != null;
-    }
 
     public class StoryScreensTests : StoryUserHarness
     {
@@ -94,7 +21,7 @@ namespace Game.Tests
         void ToStory()
         {
             Run("scene Story");
-            Post("user/status");
+            PostAndWait("user/status");
             Open("ScenarioAlbum");
             Open("Story");
         }
@@ -138,7 +65,7 @@ namespace Game.Tests
             Assert.True(GameObject.Find("Canvas/ReplenishCanvas/Gauge5").GetComponent<Button>().interactable);
 
             Run("click Canvas/ReplenishCanvas/Gauge2");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             StepUntil(() => NBPTMainSystem.StoryGaugeGet() == 2, 3000);
             Run("frames 5");
 
@@ -172,7 +99,7 @@ namespace Game.Tests
             Assert.False(FileManager.myDialog.GetShowDialog());
 
             replenish.ReplenishStoryGauge(1);
-            Answer("YESNO/NO");
+            Answer("YESNO", "NO");
             Run("frames 20");
             Assert.Equal(0, NBPTMainSystem.StoryGaugeGet());
             Assert.Equal(5, (int)User["coin"]);
@@ -203,7 +130,7 @@ namespace Game.Tests
             var offered = Enumerable.Range(1, 5).Select(i => GameObject.Find("Canvas/ReplenishCanvas/Affection" + i).GetComponent<Button>().interactable);
             Assert.Equal(new[] { true, false, false, false, false }, offered);
             Run("click Canvas/ReplenishCanvas/Affection1");
-            Answer("YESNO/YES");
+            Answer("YESNO", "YES");
             StepUntil(() => Shown("IncreasedAffection(Clone)"), 3000);
             Run("frames 2");
             Assert.Equal("10", Text("IncreasedAffection(Clone)/beforeText"));
@@ -236,7 +163,7 @@ namespace Game.Tests
             Read("s1_01");
             Read("s1_02");
             Run("scene Story");
-            Post("user/status");
+            PostAndWait("user/status");
             Open("ScenarioAlbum");
             // Two next scenarios: ChangeSceneAsync reroutes to the branch choice.
             Run("call ChangeSceneAsync.LoadSceneAsync Story");
@@ -308,7 +235,7 @@ namespace Game.Tests
             Read("s1_01");
             Call("user/name/save", token, "firstName", "Ren", "lastName", "Aoi");
             Run("scene Story");
-            Post("user/status");
+            PostAndWait("user/status");
             Open("MyDate");
             Assert.Equal("Ren Aoi", Text("Canvas/MyDataManager/userNameText"));
             Assert.Equal(User["userID"].ToString(), Text("Canvas/MyDataManager/idText"));

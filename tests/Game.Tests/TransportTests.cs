@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -16,7 +15,7 @@ namespace Game.Tests
             jrc.StartConnection("NoSuchCommand", "{\"version\":\"bbbbbbbbbb\"}");
             StepUntil(() => !jrc.isConnecting());
             Assert.Null(jrc.getRecievedJson());
-            StepUntil(() => SceneManager.GetActiveScene().name == "Error");
+            StepUntil(() => Active == "Error");
         }
     }
 }
