@@ -148,20 +148,29 @@ namespace Player
             return "called " + words[0] + (result == null || result is IEnumerator ? "" : " → " + result);
         }
 
-        // What the part of the game that is not here (e.g. the story player) would set: a static field of a game type.
+        // What the part of the game that is not here (e.g. the story player) would set: a static field of a game type,
+        // or one entry of a static dictionary (TYPE.FIELD[KEY]).
         public static string SetStatic(string name, string value)
         {
-            int dot = name.LastIndexOf('.');
-            Type type = Game.GetType(name.Substring(0, dot)) ?? throw new ArgumentException("no type " + name.Substring(0, dot));
-            FieldInfo field = type.GetField(name.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)
-                ?? throw new ArgumentException("no static field " + name);
-            field.SetValue(null, Convert(value, field.FieldType));
+            int bracket = name.IndexOf('[');
+            string fieldName = bracket < 0 ? name : name.Substring(0, bracket);
+            int dot = fieldName.LastIndexOf('.');
+            Type type = Game.GetType(fieldName.Substring(0, dot)) ?? throw new ArgumentException("no type " + fieldName.Substring(0, dot));
+            FieldInfo field = type.GetField(fieldName.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)
+                ?? throw new ArgumentException("no static field " + fieldName);
+            if (bracket < 0) field.SetValue(null, Convert(value, field.FieldType));
+            else
+            {
+                Type[] kv = field.FieldType.GetGenericArguments();
+                ((IDictionary)field.GetValue(null))[Convert(name.Substring(bracket + 1).TrimEnd(']'), kv[0])] = Convert(value, kv[1]);
+            }
             return "set " + name + " = " + value;
         }
 
         private static object Convert(string arg, Type type)
         {
             if (type.IsEnum) return Enum.Parse(type, arg);
+            if (arg.StartsWith("{")) return JsonUtility.FromJson(arg, type);
             if (type == typeof(GameObject)) return Find(arg);
             if (typeof(Component).IsAssignableFrom(type)) return Find(arg).GetComponent(type);
             return System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);

@@ -28,6 +28,9 @@ namespace Player
                 {
                     if (!Host.Execute(line, Console.Out)) return;
                     Console.Out.Flush();
+                    // A command paces its own frames: the idle loop counts afresh from here.
+                    clock.Restart();
+                    frame = 0;
                 }
                 else if (lines.IsCompleted) return;
                 Host.Frame();

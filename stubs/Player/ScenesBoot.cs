@@ -1,5 +1,5 @@
 // The Player's table for the boot: the persistent header, footer, out-frame canvas with the dialog, event system and
-// ad objects that Startup instantiates, and the privacy policy scene.
+// ad objects that Startup instantiates, and the privacy policy scene with its accept button.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -65,8 +65,9 @@ namespace Player
             Prefabs["Prefab/TapjoyUnity"] = () => Obj("TapjoyUnity");
             Scenes["PrivacyPolicy"] = () =>
             {
-                GameObject content = Obj("Content", Obj("ScrollView", Obj("Canvas", null, typeof(Canvas)), typeof(ScrollRect)));
-                Add<SystemTextManager>("SystemTextManager").targetText = Add<Text>("Text", content);
+                GameObject canvas = Obj("Canvas", null, typeof(Canvas));
+                Add<SystemTextManager>("SystemTextManager").targetText = Add<Text>("Text", Obj("Content", Obj("ScrollView", canvas, typeof(ScrollRect))));
+                Bind(Add<Button>("Accept", canvas), canvas.AddComponent<ChangeSceneAsync>(), "LoadSceneAsync", "Top");
             };
         }
     }

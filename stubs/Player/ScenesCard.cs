@@ -1,5 +1,5 @@
 // The Player's table for the card game's title ("Title2": TopController with its start button), its my-page
-// ("Mypage": MypageController with the gacha button) and the chara list ("Chara": the card rows and the card pop-up).
+// ("Mypage": MypageController with the gacha button and the card screens' buttons) and the chara list ("Chara": the card rows and the card pop-up).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,6 +18,13 @@ namespace Player
             {
                 GameObject canvas = Obj("Canvas", null, typeof(Canvas));
                 Bind(Add<Button>("GachaButton", canvas), Add<MypageController>("MypageController", canvas), "OnClickGachaSceneButton");
+                // The card screens' buttons record this screen for their return button, then change to them.
+                GameObject panel = Obj("Panel", canvas, typeof(CanvasGroup), typeof(CommonUI));
+                CommonUI hide = Add<CommonUI>("Hide", canvas);
+                hide.gameObject.SetActive(false);
+                ReturnButtonScript back = CardReturn(panel, hide);
+                foreach (string screen in new[] { "DeckOrganization", "CardMix", "LimitBreak", "Sold" })
+                    Bind(Bind(Bind(Add<Button>(screen, panel), back, "SetReturnScene"), hide, "SetNextScene", screen), panel.GetComponent<CommonUI>(), "ChangeUI", hide.gameObject);
             };
             Scenes["Chara"] = () =>
             {

@@ -31,10 +31,21 @@ namespace Player
             return manager;
         }
 
-        // A base scene: its manager loads the select scene on top and later leaves for "Chara" through the groups.
+        // A base scene: its manager loads the select scene on top and later leaves for "Chara" through the groups; its
+        // return button goes back to the screen that opened it.
         static void CardBase<T>(string scene, string flag) where T : Component
         {
-            CardGroups(CardManager<T>(flag, true), Obj(scene, null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
+            GameObject panel = CardGroups(CardManager<T>(flag, true), Obj(scene, null, typeof(Canvas)), "commonUI_show", "commonUI_hide");
+            CardReturn(panel, panel.transform.parent.Find("Hide").GetComponent<CommonUI>());
+        }
+
+        // The return button (hidden while no screen is recorded): hide's next scene becomes the recorded one, then the
+        // groups change to it.
+        static ReturnButtonScript CardReturn(GameObject panel, CommonUI hide)
+        {
+            ReturnButtonScript back = Add<ReturnButtonScript>("ReturnButton", panel);
+            Bind(Bind(back.gameObject.AddComponent<Button>(), back, "ReturnScene", hide), panel.GetComponent<CommonUI>(), "ChangeUI", hide.gameObject);
+            return back;
         }
 
         static ScrollRect CardScrollView(GameObject view)

@@ -118,7 +118,8 @@ namespace Player
             panelClose.CharaPanel = charaPanel;
             Bind(panelClose.gameObject.AddComponent<Button>(), panelClose, "CharapanelClose");
             ClothPanelClose clothClose = canvas.AddComponent<ClothPanelClose>();
-            AutoChangePanel auto = Add<AutoChangePanel>("Auto", title);
+            // Auto's images are unset in the scene (equal, so Auto opens its panel).
+            AutoChangePanel auto = PlainObject("Auto", title, typeof(AutoChangePanel)).GetComponent<AutoChangePanel>();
             for (int i = 0; i < 4; i++)
             {
                 Image slot = Picture("Chara" + suffix[i], slots);
@@ -133,7 +134,7 @@ namespace Player
             charaChange.CharaPanel = charaPanel;
             Bind(charaChange.gameObject.AddComponent<Button>(), charaChange, "showPanel");
             Bind(auto.gameObject.AddComponent<Button>(), auto, "AutoChange");
-            open.Panel = ClothPanel(canvas, cloth, clothClose, "Panel", 0);
+            open.Panel = auto.Panel = ClothPanel(canvas, cloth, clothClose, "Panel", 0);
             open.Panel1 = ClothPanel(canvas, cloth, clothClose, "Panel1", 1, 2);
             open.Panel2 = ClothPanel(canvas, cloth, clothClose, "Panel2", 3, 4, 5);
             open.Panel3 = ClothPanel(canvas, cloth, clothClose, "Panel3", 6, 7);

@@ -265,5 +265,17 @@ namespace Game.Tests
             Assert.Equal(new[] { 5, 6 }, Listed("Sold_CardSelect"));
             Assert.Equal(new[] { Color.gray, Color.white }, new[] { 5, 6 }.Select(id => Colour("Sold_CardSelect", id)));
         }
+
+        [Fact]
+        public void TheReturnButtonGoesBackToTheScreenThatOpenedItAndHidesWithNoneRecorded()
+        {
+            TitleChain();
+            Click("Canvas/Panel/Sold");
+            StepUntil(() => Cells("Sold_CardSelect").Any());
+            Click("Sold/Panel/ReturnButton");
+            StepUntil(() => Active == "Mypage" && !Shown("Sold_CardSelect"));
+            Open("Sold", "Sold_CardSelect");
+            Assert.False(Shown("Sold/Panel/ReturnButton"));
+        }
     }
 }

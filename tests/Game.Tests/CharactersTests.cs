@@ -231,7 +231,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DressUpPicksASlotAndSetsTheCostumeAndPanelsOpenAndClose()
+        public void DressUpPicksASlotAndSetsTheCostumeAndPanelsOpenAndCloseAndAutoOpensThePanel()
         {
             Run("scene DressUp");
             const string slots = "RenderCanvas/Title1/Show/ScrollView/Content/GameObject/";
@@ -241,6 +241,8 @@ namespace Game.Tests
             Assert.Equal("四之宮稜平_U_Edit_S", GameObject.Find(slots + "Chara1").GetComponent<Image>().sprite.name);
             Run("click RenderCanvas/Panel1/Close");
             Assert.Null(GameObject.Find("RenderCanvas/Panel1"));
+            Run("click RenderCanvas/Title1/Auto");
+            Assert.True(Shown("RenderCanvas/Panel"));
         }
 
         [Fact]

@@ -49,7 +49,7 @@ namespace Game.Tests
         bool Cached(string bundle) => File.Exists(Path.Combine(DataPath, "Cache", bundle));
 
         [Fact]
-        public void DownloadAssetsLoadsTheBundlesWithTheGaugeThenShowsThePrivacyPolicy()
+        public void DownloadAssetsLoadsTheBundlesWithTheGaugeThenShowsThePrivacyPolicyWhichLeadsOn()
         {
             Launch(token);
             StepUntil(() => Gauge() == "100%", 3000);
@@ -64,6 +64,11 @@ namespace Game.Tests
             Assert.Equal("Item_Atlas", SpriteAtlasManager.spriteAtlas.name);
             Assert.True(SpriteAtlasManager.spriteAtlasDic.ContainsKey("chara_01_face_Atlas"));
             Assert.Equal(1, PlayerPrefs.GetInt("nbpt_first_privacy_policy", 0));
+
+            // Accepting the policy goes on to Top, which starts the new player's prologue instead.
+            Click("Canvas/Accept");
+            StepUntil(() => Active == "Main");
+            Assert.True(NBPTMainSystem.isPrologue);
         }
 
         [Fact]

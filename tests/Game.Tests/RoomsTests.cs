@@ -27,7 +27,7 @@ namespace Game.Tests
 
         void Unlock(params string[] tracks)
         {
-            foreach (string track in tracks) ADVManager.AlreadyRead_BGM[track] = 1;
+            foreach (string track in tracks) Run("set ADVManager.AlreadyRead_BGM[" + track + "] 1");
         }
 
         [Fact]
@@ -109,7 +109,7 @@ namespace Game.Tests
         [Fact]
         public void ASeenMoviePlaysAndReturnsToTheRoomWithItsButtonFocused()
         {
-            ADVManager.AlreadyRead_Movie["movie_02"] = 1;
+            Run("set ADVManager.AlreadyRead_Movie[movie_02] 1");
             Run("scene MovieRoom");
             Assert.Equal("1", Text("Canvas/MovieRoom/SeenCount"));
             var noImage = GameObject.Find("Canvas/MovieRoom/Movie1").GetComponent<Image>().sprite;

@@ -38,9 +38,9 @@ namespace Game.Tests
             StepUntil(() => Active == "Main", 3000);
 
             // The story player's end: Stopover finishes the scenario with the choice made and starts the next one.
-            NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinishPost { scenarioID = "s1_01", choice = 1, route = 1 };
-            Stopover.nextScene = "Story";
-            SceneManager.LoadScene("Stopover");
+            Run("set NBPTMainSystem.scenarioFinish_Post {\"scenarioID\":\"s1_01\",\"choice\":1,\"route\":1}");
+            Run("set Stopover.nextScene Story");
+            Run("scene Stopover");
             StepUntil(() => Active == "Story", 3000);
             Run("frames 5");
 
