@@ -1,9 +1,8 @@
 using System;
 
 /// <summary>
-/// NO WORKING CIPHER HERE: the game hides some resource files and names with this class, and this project does not
-/// decode them. EncryptionString hands the name back unchanged (so the plain file is looked up) and Decryption
-/// refuses with NotSupportedException.
+/// Names and files that the game hides. EncryptionString gives the name a file is looked up by (the name as it is);
+/// Decryption is not available and throws NotSupportedException.
 /// </summary>
 public static class Encrypt_Decrypt
 {

@@ -1,11 +1,12 @@
 using UnityEngine;
 
-// The ad network's start-up, called by Loading (IronSource's sample start script "MyAppStart" made static). The
-// SDK's init(appKey) is not in the ad stand-in, which answers without a start.
+/// <summary>
+/// The ad network's start, called by Loading when the game starts.
+/// </summary>
 public static class MyAppStart
 {
     public static void Init()
     {
-        Debug.Log("unity-script: MyAppStart Start called");
+        Debug.Log("MyAppStart.Init");
     }
 }

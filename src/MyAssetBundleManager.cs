@@ -6,9 +6,11 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.Networking;
 
-// The game's own download and cache of asset bundles: the list from the server, each bundle kept under
-// persistentDataPath/Cache/<category>/ between runs (MenuScript's clear-cache deletes that folder) and loaded from
-// there, the manifests of six categories, and the banner sprites taken out of the banner bundles.
+/// <summary>
+/// The game's own download and cache of asset bundles: the list from the server, each bundle kept under
+/// persistentDataPath/Cache/<category>/ between runs (MenuScript's clear-cache deletes that folder) and loaded from
+/// there, the manifests of six categories, and the banner sprites taken out of the banner bundles.
+/// </summary>
 public static class MyAssetBundleManager
 {
     // Bundle names by category, filled by Loading from the list; the categories loaded later are taken from here.

@@ -8,7 +8,7 @@ using UnityEngine;
 public static class NBPTMainSystem
 {
     /// <summary>
-    /// Prefix of every story API url; the player points it at its server.
+    /// Prefix of every story API url.
     /// </summary>
     public static string apiURL = "http://127.0.0.1:8765/api/";
     public static string userToken = string.Empty;

@@ -1,8 +1,10 @@
 using UnityEngine;
 
-// Cursor of the name entry's candidate window, moved like NameInputCursor: posx/posy index moveposx
-// and moveposy (the visible columns and rows); moving past the top or bottom row scrolls the list
-// by one line (curIndexY, 0 to the maximum set for the list shown).
+/// <summary>
+/// Cursor of the name entry's candidate window, moved like NameInputCursor: posx/posy index moveposx
+/// and moveposy (the visible columns and rows); moving past the top or bottom row scrolls the list
+/// by one line (curIndexY, 0 to the maximum set for the list shown).
+/// </summary>
 public class NameInputCursor2 : MonoBehaviour
 {
     private AudioManager audiomanager;

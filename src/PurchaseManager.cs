@@ -2,8 +2,10 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Gem purchase screen: which purchase the screen was opened for, the items UnityIAP lists (a row each with the
-// store's price) and the results of the last purchase, told to the player once the store has answered.
+/// <summary>
+/// Gem purchase screen: which purchase the screen was opened for, the items UnityIAP lists (a row each with the
+/// store's price) and the results of the last purchase, told to the player once the store has answered.
+/// </summary>
 public class PurchaseManager : MonoBehaviour
 {
     public enum Type

@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// The game's wrapper over the ad network's rewarded videos: shows one for a placement, keeps game audio paused while
-// it is on screen, and on the reward starts that placement's grant (the screen's Update picks it up).
+/// <summary>
+/// The game's wrapper over the ad network's rewarded videos: shows one for a placement, keeps game audio paused while
+/// it is on screen, and on the reward starts that placement's grant (the screen's Update picks it up).
+/// </summary>
 public class ShowRewardedVideoScript : MonoBehaviour
 {
     void OnEnable()

@@ -1,8 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// A row of tab buttons: tabNo is the index of the tab last pressed (0 at start). ListType names the
-// tabs of the scenario album's two rows: LIST in the first, ALL and NOW_CHARA in the second.
+/// <summary>
+/// A row of tab buttons: tabNo is the index of the tab last pressed (0 at start). ListType names the
+/// tabs of the scenario album's two rows: LIST in the first, ALL and NOW_CHARA in the second.
+/// </summary>
 public class TabManager : MonoBehaviour
 {
     public enum ListType

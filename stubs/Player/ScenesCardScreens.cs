@@ -1,4 +1,4 @@
-// The Player's table for the card screens (issue 13): decks ("DeckOrganization" with its deck select and card select),
+// The Player's table for the card screens: decks ("DeckOrganization" with its deck select and card select),
 // the gacha ("Gacha", "Gacha_Show"), fusion ("CardMix"), limit break ("LimitBreak") and selling ("Sold"). A base scene
 // holds its manager and the group it leaves by; each select scene loaded on top holds its manager (outside the faded
 // group, so its coroutines outlive the fade) with its role flag, the input list over the visible one (ByPassScrollView;

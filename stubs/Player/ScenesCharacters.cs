@@ -1,4 +1,4 @@
-// The Player's table for the characters on screen (issue 11): the `chara/` body and face prefabs (the face with
+// The Player's table for the characters on screen: the `chara/` body and face prefabs (the face with
 // ChangeFace and its parts under Canvas/chara/base/face, a camera drawing it; the body with charatest at base/face),
 // "SelectCharacter" with the bust-up viewer (and the "ADVManager" object every face's mouth looks up), and the
 // dress-up screen "DressUp" (RenderCanvas with its slots, character picker and costume panels).

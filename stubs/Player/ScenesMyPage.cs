@@ -1,4 +1,4 @@
-// The Player's table for MyPage (issue 7): the notices (InfoManager: list canvas with the update/bug tabs and the
+// The Player's table for MyPage: the notices (InfoManager: list canvas with the update/bug tabs and the
 // banner and plain row templates, detail view with "don't show again"), the present box (MailManager: tabs, row
 // template with its item icon, receive all), the free coin fragment (FragmentManager: five fragment frames, the two
 // pop-ups), MyPageManager and the login bonus button (ChangeSceneAsync); and the LoginBonus scene (LoginBonusManager: six coming days, the video pop-ups, the

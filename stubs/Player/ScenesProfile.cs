@@ -1,4 +1,4 @@
-// The Player's table for the profile and settings screens (issue 9): ChangeName, NameInput (the kana pad with its
+// The Player's table for the profile and settings screens: ChangeName, NameInput (the kana pad with its
 // candidate window), DateTransfer, Menu, Help and Config (the settings rows, one above the other so the pad moves
 // between them, and the language tab).
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The Player's table for the rooms (issue 10): MusicRoom (two pages of five tracks), MovieRoom (its movie buttons,
+// The Player's table for the rooms: MusicRoom (two pages of five tracks), MovieRoom (its movie buttons,
 // the seen count and the hidden group that goes to the movie), Logo (the opening's CommonLogo) and Movie, and the gem
 // shop (PurchaseManager with its item row prefab): the prefab Prefab/PurchaseGems, and the panel the story screens hold.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The Player's table for moving between screens (issue 6): the hand-off scene Stopover with its % gauge and
+// The Player's table for moving between screens: the hand-off scene Stopover with its % gauge and
 // now-loading marks, and the title Top: its title image in the set language (ChangeImageLanguageType) on a canvas
 // shown once loaded (CanvasGroupAutoLoadSceneAlpha), and the start button that changes to MyPage (ChangeSceneAsync).
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The Player's table for the story screens (issue 8): Story, StorySelectRoute and StorySelectEnd with the gem
+// The Player's table for the story screens: Story, StorySelectRoute and StorySelectEnd with the gem
 // replenish panel and the gem shop panel (ScenesRooms), the affection pop-up prefab, ScenarioAlbum with its tabs and
 // row prefab, and MyDate.
 using UnityEngine;

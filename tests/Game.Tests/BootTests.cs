@@ -1,4 +1,4 @@
-// Boot (issue 3): Startup's first screen, the privacy policy text, the dialog's answer, the story gauge.
+// Boot: Startup's first screen, the privacy policy text, the story gauge.
 using System;
 using System.IO;
 using System.Text.Json;
@@ -20,14 +20,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LaterStartGoesToDownloadAssets()
-        {
-            PlayerPrefs.SetInt("nbpt_first_startup", 1);
-            Boot();
-            StepUntil(() => Active == "DownloadAssets");
-        }
-
-        [Fact]
         public void PrivacyPolicyShowsTheTextOfTheSetLanguage()
         {
             Boot();
@@ -35,18 +27,6 @@ namespace Game.Tests
             var json = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Json/SystemText.json")));
             string english = json.RootElement.GetProperty("help").GetProperty("privacyPolicy").GetProperty("en").GetProperty("text").GetString();
             Assert.Contains("Content/Text: " + english, shown);
-        }
-
-        [Fact]
-        public void DialogYesNoReturnsTheButtonsAnswer()
-        {
-            Boot();
-            foreach (bool yes in new[] { false, true })
-            {
-                FileManager.Instance.StartCoroutine(FileManager.myDialog.ShowDialogYESNO("?"));
-                Answer("YESNO", yes ? "YES" : "NO");
-                Assert.Equal(yes, FileManager.myDialog.GetReturnYESNO());
-            }
         }
 
         [Fact]

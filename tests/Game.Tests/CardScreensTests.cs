@@ -1,4 +1,4 @@
-// The card screens (issue 13) through their own buttons: a deck slot swapped, a ten-draw revealed, a fusion, a limit
+// The card screens through their own buttons: a deck slot swapped, a ten-draw revealed, a fusion, a limit
 // break and a sale; then the material rules (locked and deck cards left out, ten at most, limit break's one material
 // of the same card), the list filters and the sort buttons.
 using System;

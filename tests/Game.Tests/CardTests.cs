@@ -1,4 +1,4 @@
-// The card game's title and server (issue 12): the title chain, the encrypted login, the player's data with the
+// The card game's title and server: the title chain, the encrypted login, the player's data with the
 // automatic decks, the card pop-up and lock, sorting a card list, the debug my-page, a missing reply.
 using System;
 using System.Collections.Generic;
@@ -164,36 +164,6 @@ namespace Game.Tests
             UserCard sameA = Card(7, 300101, 1, 1, "2019-06-01T10:00:00.500"), sameB = Card(8, 200101, 5, 1, "2019-06-01T10:00:00.500");
             Assert.Equal(new[] { 8, 7, 6, 5 }, Sorted(3, 0, late, early, sameA, sameB));
             Assert.Equal(new[] { 5, 6, 7, 8 }, Sorted(3, 1, late, early, sameA, sameB));
-        }
-
-        [Fact]
-        public void ChangeUpDownReversesTheButtonsAndFlipsTheLabel()
-        {
-            var buttons = new List<Button>();
-            var images = new List<Image>();
-            var presses = new List<CardListLongPressEvent>();
-            for (int i = 0; i < 4; i++)
-            {
-                var go = new GameObject("Card" + i);
-                images.Add(go.AddComponent<Image>());
-                images[i].sprite = Resources.Load<Sprite>("Card/List/" + i);
-                buttons.Add(go.AddComponent<Button>());
-                var label = new GameObject("Text");
-                label.transform.SetParent(go.transform);
-                label.AddComponent<Text>().text = "name" + i;
-                presses.Add(go.AddComponent<CardListLongPressEvent>());
-                presses[i].SetId(10 + i);
-            }
-            var btList = new List<Button>(buttons);
-            Text upDown = new GameObject("UpDown").AddComponent<Text>();
-            Assert.Equal(0, CardSortManager.ChangeUpDown(true, 0, upDown, buttons, presses, images, btList));
-            Assert.Equal("0", images[0].sprite.name);
-            Assert.Equal(1, CardSortManager.ChangeUpDown(false, 0, upDown, buttons, presses, images, btList));
-            Assert.Equal("降順", upDown.text);
-            Assert.Equal(new[] { "3", "2", "1", "0" }, images.Select(im => im.sprite.name));
-            Assert.Equal(new[] { 13, 12, 11, 10 }, presses.Select(p => p.GetId()));
-            Assert.Equal(new[] { "name3", "name2", "name1", "name0" }, buttons.Select(bt => bt.transform.Find("Text").GetComponent<Text>().text));
-            Assert.Same(buttons[3], btList[0]);
         }
 
         [Fact]

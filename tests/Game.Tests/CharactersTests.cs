@@ -1,4 +1,4 @@
-// Characters on screen (issue 11): face parts following the expression, lip sync, the bust-up viewer, dress-up and
+// Characters on screen: face parts following the expression, lip sync, the bust-up viewer, dress-up and
 // the preview mode setting read at start.
 using System.IO;
 using System.Linq;

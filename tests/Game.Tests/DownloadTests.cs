@@ -1,4 +1,4 @@
-// The asset download (issue 5): the "DownloadAssets" scene (Loading) with MyAssetBundleManager and SpriteAtlasManager
+// The asset download: the "DownloadAssets" scene (Loading) with MyAssetBundleManager and SpriteAtlasManager
 // against the asset bundle server: the gauge, the bundles kept in the cache between runs, the next scene, the store wait.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Lives and training (issue 14): a live played with boost after a deck card swap, its rewards and NextCall; the
+// Lives and training: a live played with boost after a deck card swap, its rewards and NextCall; the
 // offline live; training rounds; the stages unlocked by rank, the expected points and the training's last round.
 using System.Linq;
 using System.Text.Json.Nodes;

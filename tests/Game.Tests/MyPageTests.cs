@@ -1,4 +1,4 @@
-// MyPage (issue 7): the notices (InfoManager), the present box (MailManager), the login bonus with its video reward
+// MyPage: the notices (InfoManager), the present box (MailManager), the login bonus with its video reward
 // (LoginBonusManager, ShowRewardedVideoScript), the free coin fragment (FragmentManager) and the end-of-story pop-up
 // (MyPageManager), reached from Top after the asset download as a player would.
 using System.IO;

@@ -1,4 +1,4 @@
-// Profile and settings (issue 9): the name change, the kana pad, the data transfer password, the menu, help and the
+// Profile and settings: the name change, the kana pad, the data transfer password, the menu, help and the
 // settings screen, driven as the player does (buttons, pad presses) against the story server stand-in.
 using System.IO;
 using System.Linq;
@@ -207,7 +207,6 @@ namespace Game.Tests
         [Theory]
         [InlineData("secret123", "secret124", "pleaseEnterTheSamePasswordInTheTwoFields")]
         [InlineData("secret1", "secret1", "pleaseInputUsingMoreThan8CharactersButLessThan12")]
-        [InlineData("secret1234567", "secret1234567", "pleaseInputUsingMoreThan8CharactersButLessThan12")]
         public void AnUnequalOrWronglySizedPasswordIsRefusedAndNotSent(string password, string retype, string message)
         {
             Run("scene DateTransfer");

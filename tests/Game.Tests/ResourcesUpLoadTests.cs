@@ -1,4 +1,4 @@
-// The resource sync tool (issue 15) against the GameServer's resource folder: downloads of what changed, uploads.
+// The resource sync tool against the GameServer's resource folder: downloads of what changed, uploads.
 using System;
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// The rooms (issue 10): the music room's tracks, pages and play modes, the movie room, the opening movie and buying
+// The rooms: the music room's tracks, pages and play modes, the movie room, the opening movie and buying
 // gems through the billing stand-in (unpaid unless a test's own call makes it pay).
 using System.Linq;
 using UnityEngine;

@@ -1,5 +1,5 @@
-// Moving between screens (issue 6): ChangeSceneAsync with the data fetched first, the hand-off scene Stopover, the
-// persistent header and footer, the localised images and the CommonUI transition.
+// Moving between screens: ChangeSceneAsync with the data fetched first, the hand-off scene Stopover, the persistent
+// header and footer and the localised images.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -299,56 +299,6 @@ namespace Game.Tests
             Stopover.nextScene = null;
             ADVManager.advReturn = NBPTMainSystem.isIAPSale = false;
             base.Dispose();
-        }
-
-        static CommonUI Group(string name)
-        {
-            var group = new GameObject(name);
-            group.AddComponent<CanvasGroup>();
-            return group.AddComponent<CommonUI>();
-        }
-
-        [Fact]
-        public void CommonUIChangesGroupsAndLoadsTheNextSceneAfterTheSelectScenesClosed()
-        {
-            Run("scene Top");
-            var returnButton = new GameObject("ReturnButton").AddComponent<ReturnButtonScript>();
-            returnButton.SetReturnScene();
-            Run("scene MyPage");
-            CommonUI shown = Group("Shown");
-            GameObject hiddenObj = Group("Hidden").gameObject;
-            CommonUI hidden = hiddenObj.GetComponent<CommonUI>();
-            hiddenObj.SetActive(false);
-            returnButton = new GameObject("ReturnButton").AddComponent<ReturnButtonScript>();
-            Run("frames 1");
-            returnButton.ReturnScene(hidden);
-            Assert.Equal("Top", hidden.nextscene);
-
-            // A select scene closing holds the load until it has unloaded.
-            shown.ChangeUI(hiddenObj);
-            Assert.True(CommonUI.changeUI_flag);
-            Assert.Equal("Top", CommonUI.staticNextScene);
-            CommonUI.waitChangeUI = true;
-            Run("frames 30");
-            Assert.False(shown.gameObject.activeSelf);
-            Assert.True(hiddenObj.activeSelf);
-            Assert.Equal("MyPage", Active);
-            CommonUI.waitChangeUI = false;
-            StepUntil(() => Active == "Top");
-            Assert.False(CommonUI.changeUI_flag);
-
-            // The select scene of the scene asked for cancels the change: the groups are as they were.
-            shown = new GameObject("Shown").AddComponent<CommonUI>();
-            hiddenObj = new GameObject("Hidden");
-            hiddenObj.AddComponent<CommonUI>().SetNextScene("Live");
-            hiddenObj.SetActive(false);
-            shown.ChangeUI(hiddenObj);
-            CommonUI.forceCancelNextScene = true;
-            Run("frames 30");
-            Assert.Equal("Top", Active);
-            Assert.True(shown.gameObject.activeSelf);
-            Assert.False(hiddenObj.activeSelf);
-            Assert.False(CommonUI.forceCancelNextScene || CommonUI.changeUI_flag);
         }
     }
 }

@@ -1,4 +1,4 @@
-// The story API (issue 4): language choice and registration, MyWebRequest.Post's dialog rules, and the replies that
+// The story API: language choice and registration, MyWebRequest.Post's dialog rules, and the replies that
 // change the game's state, against the story server stand-in.
 using UnityEngine;
 using Xunit;

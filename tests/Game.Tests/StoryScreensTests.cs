@@ -1,4 +1,4 @@
-// Story screens (issue 8): the next chapter with its gauge and routes, gems for gauge and affection, the scenario
+// Story screens: the next chapter with its gauge and routes, gems for gauge and affection, the scenario
 // album, my data and the interstitial ads between chapters, against the story server stand-in.
 using System.Linq;
 using UnityEngine;
