@@ -30,6 +30,10 @@ public static class MyAssetBundleManager
     public static Dictionary<string, Hash128> assetBundleManifestDic_UI;
     public static Dictionary<string, Hash128> assetBundleManifestDic_ADVBT;
 
+    // The categories that have a manifest, and those manifests by category once fetched.
+    private static readonly string[] manifestCategories = { "bg", "bgm", "cg", "banner", "ui", "adv_bt" };
+    private static Dictionary<string, Dictionary<string, Hash128>> manifests = new Dictionary<string, Dictionary<string, Hash128>>();
+
     // Loads started by Load and not finished yet.
     public static int count;
     public static bool isDone { get { return count == 0; } }
@@ -57,11 +61,16 @@ public static class MyAssetBundleManager
         }
     }
 
-    // Downloads the bundle into the cache unless it is there already (retrying until it arrives), then loads it.
+    // Downloads the bundle into the cache unless it is there already with the hash its category's manifest gives
+    // (waiting for that manifest first; retrying until the bundle arrives), then loads it.
     public static IEnumerator Load(string fileName, string category)
     {
         count++;
-        while (!File.Exists(CachePath(fileName, category)))
+        while (System.Array.IndexOf(manifestCategories, category) >= 0 && !manifests.ContainsKey(category))
+        {
+            yield return null;
+        }
+        while (!Cached(fileName, category))
         {
             UnityWebRequest request = BundleRequest(fileName, category);
             yield return request.SendWebRequest();
@@ -97,6 +106,7 @@ public static class MyAssetBundleManager
             dic[name] = manifest.GetAssetBundleHash(name);
         }
         bundle.Unload(false);
+        manifests[category] = dic;
         set(dic);
     }
 
@@ -114,6 +124,7 @@ public static class MyAssetBundleManager
         }
         assetBundleManifestDic_BG = assetBundleManifestDic_BGM = assetBundleManifestDic_CG = null;
         assetBundleManifestDic_BANNER = assetBundleManifestDic_UI = assetBundleManifestDic_ADVBT = null;
+        manifests.Clear();
     }
 
     public static void LoadedDataCacheClear()
@@ -132,7 +143,7 @@ public static class MyAssetBundleManager
         }
         foreach (string fileName in bundleName_BANNER)
         {
-            if (!File.Exists(CachePath(fileName, "banner")))
+            if (!Cached(fileName, "banner"))
             {
                 UnityWebRequest request = BundleRequest(fileName, "banner");
                 request.SendWebRequest();
@@ -158,6 +169,20 @@ public static class MyAssetBundleManager
         return Path.Combine(Application.persistentDataPath, "Cache", category, fileName);
     }
 
+    // Whether the bundle is in the cache, downloaded with the hash its category's manifest gives (kept beside it).
+    private static bool Cached(string fileName, string category)
+    {
+        string path = CachePath(fileName, category);
+        return File.Exists(path) && File.Exists(path + ".hash") && File.ReadAllText(path + ".hash") == ManifestHash(fileName, category);
+    }
+
+    // The hash the category's manifest gives the bundle; "" for a category without a manifest.
+    private static string ManifestHash(string fileName, string category)
+    {
+        Dictionary<string, Hash128> manifest;
+        return manifests.TryGetValue(category, out manifest) ? manifest.GetValueOrDefault(fileName).ToString() : "";
+    }
+
     private static UnityWebRequest BundleRequest(string fileName, string category)
     {
         WWWForm form = new WWWForm();
@@ -176,6 +201,7 @@ public static class MyAssetBundleManager
         Debug.Log("assetbundle downloaded : " + category + "/" + fileName);
         Directory.CreateDirectory(Path.GetDirectoryName(CachePath(fileName, category)));
         File.WriteAllBytes(CachePath(fileName, category), request.downloadHandler.data);
+        File.WriteAllText(CachePath(fileName, category) + ".hash", ManifestHash(fileName, category));
     }
 
     // The loaded bundle of that file, kept by its cache path.

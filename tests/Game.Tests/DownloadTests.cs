@@ -78,6 +78,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABundleWhoseManifestHashChangedIsDownloadedAgain()
+        {
+            RunToNextScene();
+            downloads.Clear();
+            var get = Server.Story["assetbundle/get"];
+            Server.Story["assetbundle/get"] = (form, t) =>
+            {
+                var reply = get(form, t);
+                if (form["fileName"] is "ui" or "bgm") reply["bundles"][form["fileName"] == "ui" ? "ui_item" : "bgm_title"] = "changed";
+                return reply;
+            };
+            RunToNextScene();
+            Assert.Equal(new[] { "bgm/bgm_title", "ui/ui_item" }, downloads.OrderBy(d => d));
+        }
+
+        [Fact]
         public void AnUnfinishedPrologueIsStartedAndGoesToMainElseTop()
         {
             Assert.Equal("PrivacyPolicy", RunToNextScene());
