@@ -61,10 +61,11 @@ public class CommonUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Showing this group then goes to the "Movie" scene, which plays the game's movie file itself.
+    /// Showing this group then goes to the "Movie" scene, which plays that movie file.
     /// </summary>
     public void PlayMovie(string filename)
     {
+        Movie.moviefile = filename;
         SetNextScene("Movie");
     }
 

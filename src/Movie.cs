@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Opening movie scene. It stops all audio, plays the movie full screen, then loads nextscene.
+/// Opening movie scene, or the movie room's chosen one. It stops all audio, plays the movie full screen, then loads nextscene.
 /// </summary>
 public class Movie : MonoBehaviour
 {
@@ -12,6 +12,7 @@ public class Movie : MonoBehaviour
 
     // ゲーム側で設定
     public static string nextscene = "Title";
+    public static string moviefile;
     /// <summary>
     /// Static and set by the calling scene. Reset to true whenever the timed exit fires.
     /// </summary>
@@ -42,7 +43,7 @@ public class Movie : MonoBehaviour
         // Set again in OnDestroy, so the value also holds after this scene.
         QualitySettings.vSyncCount = 1;
 
-        string filename = "_kbo_op.mp4";
+        string filename = moviePlayerMode ? moviefile : "_kbo_op.mp4";
 
 
         // The cancel mode lets any input end the movie early.

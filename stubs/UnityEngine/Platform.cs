@@ -80,7 +80,7 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { return true; }
+        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { Console.Out.WriteLine("PlayFullScreenMovie " + path); return true; }
     }
 
     // Answers the JNI calls the game makes (UnityPlayer.currentActivity, getContentResolver,

@@ -132,6 +132,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheChosenMovieIsTheOnePlayed()
+        {
+            ADVManager.AlreadyRead_Movie["movie_03"] = 1;
+            Run("scene MovieRoom");
+            var output = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try { Run("click Canvas/MovieRoom/Movie3"); StepUntil(() => Active == "Movie", 120); Run("frames 1"); }
+            finally { System.Console.SetOut(console); }
+            Assert.Contains("PlayFullScreenMovie movie_03.mp4", output.ToString());
+        }
+
+        [Fact]
         public void TheOpeningStopsTheAudioPlaysTheMovieThenGoesOnAndCrossSkipsWhenAllowed()
         {
             AudioManager.Instance.PlayBGMStart("bgm_01", false, true, true);
