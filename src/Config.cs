@@ -53,7 +53,7 @@ public class Config : MonoBehaviour
 
     /// <summary>
     /// Shared pause flag. The child controls stop reacting to input while it is true, and cancel
-    /// with no pending changes sets it and leaves it set.
+    /// with no pending changes sets it until the screen is shown again.
     /// </summary>
     public static bool upDateStop;
     /// <summary>
@@ -94,6 +94,7 @@ public class Config : MonoBehaviour
     void OnEnable()
     {
         time = 0;
+        upDateStop = false;
     }
 
     void OnDestroy()

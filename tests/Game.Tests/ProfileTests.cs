@@ -354,6 +354,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSettingsTakeInputAgainWhenOpenedAfterACrossWithNoChange()
+        {
+            Settings();
+            Pad("Cross");
+            StepUntil(() => Active == "Menu", 600);
+            Run("scene Config");
+            Pad("Dleft");
+            Assert.True(Config.changeParam);
+        }
+
+        [Fact]
         public void ASettingsStepIsClampedAtBothEndsAndOnlyARealChangeCounts()
         {
             Settings();
