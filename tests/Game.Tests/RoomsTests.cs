@@ -107,7 +107,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASeenMoviePlaysAndReturnsToTheRoomWithItsButtonFocused()
+        public void ASeenMovieIsTheOnePlayedAndReturnsToTheRoomWithItsButtonFocused()
         {
             Run("set ADVManager.AlreadyRead_Movie[movie_02] 1");
             Run("scene MovieRoom");
@@ -121,27 +121,19 @@ namespace Game.Tests
             Assert.True(SysSE("sysse_error"));
             Assert.Equal("MovieRoom", Active);
 
-            Run("click Canvas/MovieRoom/Movie2");
-            StepUntil(() => Active == "Movie", 120);
+            // The chosen movie is the one played.
+            var output = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try { Run("click Canvas/MovieRoom/Movie2"); StepUntil(() => Active == "Movie", 120); Run("frames 1"); }
+            finally { System.Console.SetOut(console); }
+            Assert.Contains("PlayFullScreenMovie movie_02.mp4", output.ToString());
             Assert.True(Movie.moviePlayerMode);
             StepUntil(() => Active == "MovieRoom", 120);
             Run("frames 2");
             Assert.Equal("Movie2", EventSystem.current.currentSelectedGameObject.name);
             Assert.Equal(-1, MovieRoom.returnfocus);
             Assert.False(Movie.moviePlayerMode);
-        }
-
-        [Fact]
-        public void TheChosenMovieIsTheOnePlayed()
-        {
-            ADVManager.AlreadyRead_Movie["movie_03"] = 1;
-            Run("scene MovieRoom");
-            var output = new System.IO.StringWriter();
-            var console = System.Console.Out;
-            System.Console.SetOut(output);
-            try { Run("click Canvas/MovieRoom/Movie3"); StepUntil(() => Active == "Movie", 120); Run("frames 1"); }
-            finally { System.Console.SetOut(console); }
-            Assert.Contains("PlayFullScreenMovie movie_03.mp4", output.ToString());
         }
 
         [Fact]
