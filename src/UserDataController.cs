@@ -291,6 +291,7 @@ public class UserDataController : MonoBehaviour
                             }
                             isProcessing = false;
                         }
+                        SendUserDataFunc();
                     }
 
                     break;

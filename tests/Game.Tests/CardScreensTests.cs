@@ -33,14 +33,13 @@ namespace Game.Tests
                     type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
         }
 
-        // Logs in through the title (the new user's six cards, nine decks of cards 1-4), lets the test change the
-        // server's user, then fetches Home so the client sees it.
+        // Logs in through the title (the new user's six cards, nine decks of cards 1-4); a change to the server's user
+        // is then fetched with Home so the client sees it.
         private JsonObject LogIn(Action<JsonObject> change = null)
         {
             TitleChain();
             JsonObject user = ServerUser();
-            change?.Invoke(user);
-            FetchHome();
+            if (change != null) { change(user); FetchHome(); }
             return user;
         }
 

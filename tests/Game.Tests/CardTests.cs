@@ -94,6 +94,7 @@ namespace Game.Tests
             Assert.Equal(Enumerable.Range(1, 9), decks.Select(d => (int)d["deck_id"]));
             int[] firstFour = UserDataController.userPlayData.user_card.Take(4).Select(c => c.id).ToArray();
             Assert.All(decks, d => Assert.Equal(firstFour, Enumerable.Range(1, 4).Select(i => (int)d["card_id" + i])));
+            Assert.Equal(9, UserDataController.userPlayData.user_deck.Count(d => d.card_id4 == firstFour[3]));
             // With decks stored, Home makes none; a user with three cards gets none either.
             decks[0]["card_id1"] = firstFour[3];
             FetchHome();

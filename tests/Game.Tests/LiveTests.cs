@@ -23,12 +23,11 @@ namespace Game.Tests
             _LiveManager.deckNo = 0;
         }
 
-        // Logs in through the card title, loads the player's data with its nine decks, then opens the scene ("Live",
+        // Logs in through the card title (the player's data with its nine decks), then opens the scene ("Live",
         // "Training") up to its stage list, after prepare has changed the server's user.
         private void Open(string scene, System.Action prepare = null)
         {
             TitleChain();
-            FetchHome();
             user = ServerUser();
             prepare?.Invoke();
             Run("scene " + scene);
