@@ -308,6 +308,7 @@ public class UserDataController : MonoBehaviour
             switch (type)
             {
                 case "Home":
+                    isProcessing = false;
                     break;
                 case "Card_Lock":
                     GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;

@@ -216,6 +216,10 @@ namespace Game.Tests
             UserDataController.Instance.SendUserDataFunc();
             StepUntil(() => Active == "Error");
             Assert.Null(UserDataController.userPlayData);
+            // The title chain then reaches Mypage again.
+            Run("scene Title2");
+            Click("Canvas/StartButton");
+            ReachMypage();
         }
     }
 }
