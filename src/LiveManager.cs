@@ -421,7 +421,7 @@ public class LiveManager : MonoBehaviour
         // stops as soon as four matches have been counted.
         for(int i = 0; i < UserDataController.userPlayData.user_card.Count; i++)
         {
-            if (UserDataController.userPlayData.user_card[i].id == getLiveHome.user_deck[DeckManager.deckNo].card_id1)
+            if (UserDataController.userPlayData.user_card[i].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id1)
             {
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].gt;
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].vo;
@@ -429,7 +429,7 @@ public class LiveManager : MonoBehaviour
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].dr;
                 getCardCount++;
             }
-            if (UserDataController.userPlayData.user_card[i].id == getLiveHome.user_deck[DeckManager.deckNo].card_id2)
+            if (UserDataController.userPlayData.user_card[i].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id2)
             {
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].gt;
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].vo;
@@ -437,7 +437,7 @@ public class LiveManager : MonoBehaviour
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].dr;
                 getCardCount++;
             }
-            if (UserDataController.userPlayData.user_card[i].id == getLiveHome.user_deck[DeckManager.deckNo].card_id3)
+            if (UserDataController.userPlayData.user_card[i].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id3)
             {
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].gt;
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].vo;
@@ -445,7 +445,7 @@ public class LiveManager : MonoBehaviour
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].dr;
                 getCardCount++;
             }
-            if (UserDataController.userPlayData.user_card[i].id == getLiveHome.user_deck[DeckManager.deckNo].card_id4)
+            if (UserDataController.userPlayData.user_card[i].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id4)
             {
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].gt;
                 userGetMaxPoint += UserDataController.userPlayData.user_card[i].vo;

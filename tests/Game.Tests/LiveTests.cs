@@ -55,10 +55,11 @@ namespace Game.Tests
             Run("click Live_CardSelect/Show/ThisContent/charaLine0/Card1");
             StepUntil(() => ShownText(deck1) == "400\n101");
             Assert.Equal(5, (int)Deck(user, 1)["card_id1"]);
+            const int score = (52 + 40 + 40 + 52) * 3; // 400101 in the place of 100101, with 100101, 200101, 300101
+            Assert.Equal("想定獲得pt : " + score, ShownText("Live_GettingReady/ResultText"));
 
             Run("click " + ready + "DecideButton");
             StepUntil(() => ShownText("Live_Main/ResultText") == "達成");
-            const int score = (52 + 40 + 40 + 52) * 3; // 400101 in the place of 100101, with 100101, 200101, 300101
             Assert.Equal(score, (int)user["live_data"]["1"]["score_total"]);
             Assert.Equal("合計獲得ポイント：" + score, ShownText("Live_Main/SumResultText"));
             Assert.Equal("クリアライン：300", ShownText("Live_Main/ClearLineText"));
@@ -141,6 +142,7 @@ namespace Game.Tests
             Open("Live", () =>
             {
                 for (int i = 1; i <= 4; i++) Deck(user, 2)["card_id" + i] = new[] { 5, 5, 6, 0 }[i - 1];
+                FetchHome();
             });
             Click("Live_Select/Show/TargetContent/LiveStageSelectObj0/Button", "Live_GettingReady/Show/Deck0/Card1/Text");
             Assert.Equal("想定獲得pt : 172", ShownText("Live_GettingReady/ResultText"));
