@@ -54,11 +54,11 @@ namespace GameServer
                 decks.Add(deck);
                 return Cards(DeckCards(user, (int)deck["deck_id"]));
             };
-            // Each sold card brings 100 money per rarity.
+            // Each sold card brings 100 money per rarity; locked cards are kept.
             Card["Card_Dispose"] = req =>
             {
                 JsonObject user = CardUser(req);
-                foreach (JsonObject card in Materials(user, req))
+                foreach (JsonObject card in Materials(user, req).Where(c => (int)c["lock_flg"] == 0))
                 {
                     user["user_data"]["money"] = (int)user["user_data"]["money"] + 100 * (int)card["rarity"];
                     user["user_card"].AsArray().Remove(card);

@@ -175,6 +175,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACardLockedFromTheSalePopUpAndThenChosenIsNotSold()
+        {
+            JsonObject user = LogIn();
+            Open("Sold", "Sold_CardSelect");
+            Run("hold " + Player.Host.PathOf(Cell("Sold_CardSelect", 6)) + " 61");
+            Click("Sold_CardSelect/PopUp/Lock");
+            StepUntil(() => (int)Card(user, 6)["lock_flg"] == 1 && UserDataController.userPlayData != null && !UserDataController.isProcessing);
+            Tap("Sold_CardSelect", 6, 5);
+            Run("click Sold_CardSelect/Panel/Decide");
+            // Only card 5 (rarity 2) is sold.
+            StepUntil(() => ShownText("Sold_CardSelect/Panel/Money") == "Money : 1200");
+            Assert.NotNull(Card(user, 6));
+        }
+
+        [Fact]
         public void SaleAndFusionListsLeaveOutLockedAndDeckCardsAndTakeTenAtMost()
         {
             // Eleven more copies of card 6; card 5 locked and levelled up, so the sorted list no longer lines up with
