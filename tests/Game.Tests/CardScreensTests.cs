@@ -33,14 +33,13 @@ namespace Game.Tests
                     type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
         }
 
-        // Logs in through the title (the new user's six cards, nine decks of cards 1-4), lets the test change the
-        // server's user, then fetches Home so the client sees it.
+        // Logs in through the title (the new user's six cards, nine decks of cards 1-4); a change to the server's user
+        // is then fetched with Home so the client sees it.
         private JsonObject LogIn(Action<JsonObject> change = null)
         {
             TitleChain();
             JsonObject user = ServerUser();
-            change?.Invoke(user);
-            FetchHome();
+            if (change != null) { change(user); FetchHome(); }
             return user;
         }
 
@@ -173,6 +172,21 @@ namespace Game.Tests
             Assert.Equal(1500, (int)user["user_data"]["money"]);
             Assert.Equal(new[] { 1, 2, 3, 4 }, user["user_card"].AsArray().Select(c => (int)c["id"]));
             Assert.Empty(Listed("Sold_CardSelect"));
+        }
+
+        [Fact]
+        public void ACardLockedFromTheSalePopUpAndThenChosenIsNotSold()
+        {
+            JsonObject user = LogIn();
+            Open("Sold", "Sold_CardSelect");
+            Run("hold " + Player.Host.PathOf(Cell("Sold_CardSelect", 6)) + " 61");
+            Click("Sold_CardSelect/PopUp/Lock");
+            StepUntil(() => (int)Card(user, 6)["lock_flg"] == 1 && UserDataController.userPlayData != null && !UserDataController.isProcessing);
+            Tap("Sold_CardSelect", 6, 5);
+            Run("click Sold_CardSelect/Panel/Decide");
+            // Only card 5 (rarity 2) is sold.
+            StepUntil(() => ShownText("Sold_CardSelect/Panel/Money") == "Money : 1200");
+            Assert.NotNull(Card(user, 6));
         }
 
         [Fact]
