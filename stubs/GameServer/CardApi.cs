@@ -104,13 +104,7 @@ namespace GameServer
             Card["Live_Home"] = req =>
             {
                 JsonObject user = CardUser(req);
-                var decks = user["user_deck"].AsArray().OrderBy(d => (int)d["deck_id"]).Select(d =>
-                {
-                    var deck = (JsonObject)d.DeepClone();
-                    deck["id"] = (int)d["deck_id"];
-                    deck["user_id"] = int.Parse((string)user["user_id"]);
-                    return (JsonNode)deck;
-                });
+                var decks = user["user_deck"].AsArray().OrderBy(d => (int)d["deck_id"]).Select(d => d.DeepClone());
                 return new JsonObject { ["live"] = Lives(user), ["user_deck"] = new JsonArray(decks.ToArray()) };
             };
             // Clears the user's score on the live (the event lives' reset when a day has passed).
@@ -137,7 +131,7 @@ namespace GameServer
                 mine["score_total"] = (int)mine["score_total"] + score;
                 mine["date"] = DateTime.Now.ToString("yyyy-MM-dd");
                 bool clear = (int)mine["score_total"] >= (int)live["score_goal"];
-                var result = new JsonObject { ["lv"] = (int)mine["lv"], ["score"] = score, ["result"] = clear ? "clear" : "fail", ["encore"] = 0,
+                var result = new JsonObject { ["lv"] = (int)mine["lv"], ["score"] = score, ["result"] = clear ? "clear" : "fail",
                     ["get_music_pt"] = clear ? (int)live["goal_music_pt"] : 0, ["get_money"] = clear ? (int)live["money"] : 0, ["drop"] = new JsonArray() };
                 if (clear)
                 {
@@ -145,7 +139,7 @@ namespace GameServer
                     user["user_data"]["music_pt"] = (int)user["user_data"]["music_pt"] + (int)result["get_music_pt"];
                     user["user_data"]["money"] = (int)user["user_data"]["money"] + (int)result["get_money"];
                     AddCard(user, (int)live["drop_card_id"]);
-                    result["drop"].AsArray().Add(new JsonObject { ["type"] = "card", ["item_id"] = 0, ["card_id"] = (int)live["drop_card_id"], ["num"] = 1 });
+                    result["drop"].AsArray().Add(new JsonObject { ["type"] = "card", ["card_id"] = (int)live["drop_card_id"], ["num"] = 1 });
                 }
                 return new JsonObject { ["live"] = LiveWithData(user, live), ["result"] = result, ["user_card"] = CardArray(cards), ["user_data"] = user["user_data"].DeepClone() };
             };
@@ -192,7 +186,7 @@ namespace GameServer
                 JsonNode dataSent = data.DeepClone();
                 dataSent["modified_param"] = param;
                 return new JsonObject { ["user_training"] = new JsonArray(run.DeepClone()), ["user_data"] = dataSent, ["user_card"] = cardsSent,
-                    ["result"] = new JsonObject { ["chara_id"] = (int)cards[0]["chara_id"], ["event_live"] = eventLive, ["group_boost"] = 0, ["group_id"] = 1 } };
+                    ["result"] = new JsonObject { ["event_live"] = eventLive } };
             };
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's device and platform side: Application, RuntimePlatform, SystemLanguage, Screen, SystemInfo,
+// Stand-in for UnityEngine's device and platform side: Application, SystemLanguage, Screen, SystemInfo,
 // QualitySettings, Camera, RenderTexture, Handheld, AndroidJavaClass/AndroidJavaObject, SpriteRenderer, GUIStyle.
 using System;
 using System.IO;
@@ -7,8 +7,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
@@ -36,7 +34,6 @@ namespace UnityEngine
             }
         }
         public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage
         {
             get
@@ -73,7 +70,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         RenderTexture() { }
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
 
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -90,9 +86,7 @@ namespace UnityEngine
         readonly string m_class;
         public AndroidJavaObject(string className, params object[] args) { m_class = className; }
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
-        public void Call(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
-        public void CallStatic(string methodName, params object[] args) { }
         public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName, new object[0]); }
         public void Dispose() { }
 
@@ -118,8 +112,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Component
     {
-        public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class GUIStyleState
