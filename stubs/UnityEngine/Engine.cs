@@ -21,7 +21,7 @@ namespace UnityEngine
         internal static List<Coroutine> s_coroutines = new List<Coroutine>();
         internal static List<GameObject> s_pending = new List<GameObject>();
         internal static int s_frame, s_defer, s_prefabBuilding;
-        internal static double s_time, s_unscaledTime;
+        internal static double s_time;
         internal static SceneData s_buildingScene;
         static Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
         const double FrameTime = 1.0 / 60.0;
@@ -30,7 +30,6 @@ namespace UnityEngine
         public static void Step()
         {
             s_frame++;
-            s_unscaledTime += FrameTime;
             s_time += FrameTime * Time.timeScale;
             Input.NextFrame();
             SceneManager.Process();
@@ -63,7 +62,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
             s_objects.Clear(); s_destroyQueue.Clear(); s_coroutines.Clear(); s_pending.Clear();
-            s_frame = 0; s_defer = 0; s_prefabBuilding = 0; s_time = 0; s_unscaledTime = 0; s_buildingScene = null;
+            s_frame = 0; s_defer = 0; s_prefabBuilding = 0; s_time = 0; s_buildingScene = null;
             Time.timeScale = 1f;
             UnityEngine.Random.InitState(0); // a fresh engine repeats the same random sequence, so a test runs the same each time
             Input.Clear();
@@ -339,7 +338,7 @@ namespace UnityEngine
         static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (owner.m_destroyed || owner.m_go == null || owner.m_go.m_asset || !owner.m_go.activeInHierarchy)
@@ -347,7 +346,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { m_owner = owner, m_root = routine, m_method = method };
+            Coroutine co = new Coroutine { m_owner = owner, m_root = routine };
             co.m_stack.Push(routine);
             s_coroutines.Add(co);
             Advance(co);
@@ -390,7 +389,6 @@ namespace UnityEngine
                 AsyncOperation op = y as AsyncOperation;
                 if (op != null) { if (op.isDone) continue; co.m_kind = Coroutine.Wait.Operation; co.m_op = op; return; }
                 if (y is WaitForSeconds) { co.m_kind = Coroutine.Wait.Time; co.m_until = s_time + ((WaitForSeconds)y).m_seconds; }
-                else if (y is WaitForSecondsRealtime) { co.m_kind = Coroutine.Wait.Realtime; co.m_until = s_unscaledTime + ((WaitForSecondsRealtime)y).m_seconds; }
                 else if (y is WaitForEndOfFrame) co.m_kind = Coroutine.Wait.EndOfFrame;
                 return;
             }
@@ -409,7 +407,6 @@ namespace UnityEngine
                     case Coroutine.Wait.EndOfFrame: ready = endOfFrame; break;
                     case Coroutine.Wait.Frame: ready = !endOfFrame && co.m_frame < s_frame; break;
                     case Coroutine.Wait.Time: ready = !endOfFrame && s_time + 1e-6 >= co.m_until; break;
-                    case Coroutine.Wait.Realtime: ready = !endOfFrame && s_unscaledTime + 1e-6 >= co.m_until; break;
                     case Coroutine.Wait.Operation: ready = !endOfFrame && co.m_op.isDone; break;
                     default: ready = false; break;
                 }
@@ -422,10 +419,9 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { Frame, Time, Realtime, EndOfFrame, Operation, Coroutine }
+        internal enum Wait { Frame, Time, EndOfFrame, Operation, Coroutine }
         internal MonoBehaviour m_owner;
         internal IEnumerator m_root;
-        internal string m_method;
         internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal List<Coroutine> m_waiters = new List<Coroutine>();
         internal bool m_done;
@@ -442,12 +438,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float m_seconds;
-        public WaitForSecondsRealtime(float time) { m_seconds = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -458,55 +448,26 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting { get { return !m_predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting { get { return m_predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_done;
         internal float m_progress;
-        Action<AsyncOperation> m_completed;
         public virtual bool isDone { get { return m_done; } }
         public virtual float progress { get { return m_progress; } }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else m_completed += value; }
-            remove { m_completed -= value; }
-        }
-        // Subclasses call this once when their work is done.
-        protected void InvokeCompletionEvent() { Action<AsyncOperation> a = m_completed; m_completed = null; if (a != null) a(this); }
-        internal void Complete() { m_done = true; m_progress = 1f; InvokeCompletionEvent(); }
+        internal void Complete() { m_done = true; m_progress = 1f; }
     }
 
     public static class Time
     {
         public static float timeScale = 1f;
         public static float deltaTime { get { return (float)(1.0 / 60.0) * timeScale; } }
-        public static float unscaledDeltaTime { get { return 1f / 60f; } }
-        public static float time { get { return (float)EngineHost.s_time; } }
-        public static float unscaledTime { get { return (float)EngineHost.s_unscaledTime; } }
-        public static float realtimeSinceStartup { get { return (float)EngineHost.s_unscaledTime; } }
-        public static int frameCount { get { return EngineHost.s_frame; } }
     }
 
     public static class Debug
     {
         static void Write(string prefix, object message) { TextWriter w = EngineHost.Log; if (w != null) w.WriteLine(prefix + (message == null ? "Null" : message.ToString())); }
         public static void Log(object message) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }

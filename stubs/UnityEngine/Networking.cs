@@ -74,15 +74,7 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
         public UnityWebRequest webRequest { get; private set; }
-        public override bool isDone
-        {
-            get
-            {
-                if (!webRequest.isDone) return false;
-                InvokeCompletionEvent();
-                return true;
-            }
-        }
+        public override bool isDone { get { return webRequest.isDone; } }
         public override float progress { get { return webRequest.isDone ? 1f : webRequest.downloadProgress; } }
     }
 
@@ -326,23 +318,8 @@ namespace UnityEngine
         readonly UnityWebRequest request;
 
         public WWW(string url) { request = UnityWebRequest.Get(url); request.Send(); }
-        public WWW(string url, WWWForm form) { request = UnityWebRequest.Post(url, form); request.Send(); }
 
         public override bool keepWaiting { get { return !request.isDone; } }
-        public string url { get { return request.url; } }
-        public bool isDone { get { return request.isDone; } }
-        public float progress { get { return request.downloadProgress; } }
-        public string error { get { return request.error; } }
         public string text { get { return request.isDone ? request.downloadHandler.text ?? "" : ""; } }
-        public byte[] bytes { get { return request.isDone ? request.downloadHandler.data ?? new byte[0] : new byte[0]; } }
-        public Texture2D texture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(2, 2);
-                if (request.isDone && request.downloadHandler.data != null) t.LoadImage(request.downloadHandler.data);
-                return t;
-            }
-        }
     }
 }

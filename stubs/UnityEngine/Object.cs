@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -16,7 +15,6 @@ namespace UnityEngine
         string m_name = "";
 
         public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
-        public int GetInstanceID() { return m_id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
@@ -45,7 +43,6 @@ namespace UnityEngine
             go.m_scene = SceneManager.DontDestroyScene();
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null, false, Vector3.zero, Quaternion.identity, true); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
@@ -54,10 +51,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)EngineHost.Clone(original, null, true, position, rotation, true);
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)EngineHost.Clone(original, parent, true, position, rotation, true);
         }
 
         public static T FindObjectOfType<T>() where T : Object { T[] all = FindObjectsOfType<T>(); return all.Length > 0 ? all[0] : null; }
@@ -96,7 +89,6 @@ namespace UnityEngine
             get { for (Transform t = m_transform; t != null; t = t.m_parent) if (!t.m_go.m_activeSelf) return false; return true; }
         }
         public string tag { get { return m_tag; } set { m_tag = value; } }
-        public Scene scene { get { return new Scene(Root().m_scene); } }
         internal GameObject Root() { Transform t = m_transform; while (t.m_parent != null) t = t.m_parent; return t.m_go; }
 
         public void SetActive(bool value)
@@ -108,7 +100,6 @@ namespace UnityEngine
             if (was && !now) EngineHost.Deactivate(this);
             else if (!was && now) EngineHost.Activate(this);
         }
-        public bool CompareTag(string t) { return m_tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type t)
@@ -135,12 +126,6 @@ namespace UnityEngine
             List<T> r = new List<T>(); Collect(r, includeInactive, true); return r.Count > 0 ? r[0] : default(T);
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { List<T> r = new List<T>(); Collect(r, includeInactive, true); return r.ToArray(); }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-                if (t.m_go.activeInHierarchy) { T c = t.m_go.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
         void Collect<T>(List<T> r, bool includeInactive, bool deep)
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -170,15 +155,9 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_go; } }
         public Transform transform { get { return m_go == null ? null : m_go.m_transform; } }
         public override string name { get { return m_go == null ? base.name : m_go.name; } set { if (m_go != null) m_go.name = value; else base.name = value; } }
-        public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
-        public bool CompareTag(string t) { return m_go.CompareTag(t); }
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return m_go.GetComponent(t); }
         public Component GetComponent(string t) { return m_go.GetComponent(t); }
         public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_go.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
         internal virtual bool IsEnabled { get { return true; } }
     }
 
@@ -222,9 +201,6 @@ namespace UnityEngine
             if (was && !now) EngineHost.Deactivate(m_go);
             else if (!was && now) EngineHost.Activate(m_go);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
         public void SetSiblingIndex(int i)
         {
             if (m_parent == null) return;
@@ -252,7 +228,6 @@ namespace UnityEngine
             set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
         public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public void LookAt(Transform target) { if (target != null) rotation = Quaternion.LookRotation(target.position - position); }
     }
 
@@ -260,16 +235,6 @@ namespace UnityEngine
     {
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100f, 100f);
         public Vector2 anchoredPosition { get { return m_localPosition; } set { m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); } }
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-            set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-        }
         public Rect rect
         {
             get
@@ -296,17 +261,8 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = EngineHost.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return EngineHost.StartCoroutine(this, (IEnumerator)m.Invoke(this, value == null ? null : new object[] { value }), methodName);
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) EngineHost.StopCoroutines(this, c => c == routine); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.m_root == routine); }
-        public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.m_method == methodName); }
         public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
     }
 }
