@@ -78,7 +78,7 @@ namespace UnityEngine
             AssetBundleManifest manifest = asset as AssetBundleManifest;
             if (manifest != null)
                 foreach (KeyValuePair<string, JsonNode> b in m_content["bundles"] as JsonObject ?? new JsonObject())
-                    manifest.m_bundles[b.Key] = Hash128.Parse((string)b.Value);
+                    manifest.m_bundles[b.Key] = new Hash128();
             return m_assets[name] = asset;
         }
 
@@ -107,10 +107,5 @@ namespace UnityEngine
         }
     }
 
-    public struct Hash128
-    {
-        string m_hex;
-        public static Hash128 Parse(string hashString) { return new Hash128 { m_hex = hashString.ToLowerInvariant() }; }
-        public override string ToString() { return m_hex ?? "00000000000000000000000000000000"; }
-    }
+    public struct Hash128 { }
 }

@@ -19,14 +19,12 @@ namespace UnityEngine.EventSystems
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 
-    public enum MoveDirection { Left, Up, Right, Down, None }
+    public enum MoveDirection { Left, Up, Right, Down }
 
     public class BaseEventData
     {
         protected readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
         public GameObject selectedObject
         {
             get { var es = m_EventSystem ?? EventSystem.current; return es != null ? es.currentSelectedGameObject : null; }
@@ -37,15 +35,11 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public int clickCount { get; set; }
     }
 
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
     }
 
@@ -133,11 +127,10 @@ namespace UnityEngine.EventSystems
             if (selected == null) return;
             if (firstFrame)
             {
-                var data = new AxisEventData(es) { moveVector = new Vector2(x, y) };
+                var data = new AxisEventData(es);
                 data.moveDir = Math.Abs(x) > Math.Abs(y) ? (x > 0 ? MoveDirection.Right : MoveDirection.Left)
                                                          : (y > 0 ? MoveDirection.Up : MoveDirection.Down);
                 ExecuteEvents.Execute(selected, data, ExecuteEvents.moveHandler);
-                if (data.used) return;
             }
             if (Input.GetButtonDown(submitButton))
                 ExecuteEvents.Execute(es.currentSelectedGameObject, new BaseEventData(es), ExecuteEvents.submitHandler);
@@ -160,8 +153,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
         public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));

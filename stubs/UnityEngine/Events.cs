@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0>: runtime listeners, and the
+// Stand-in for UnityEngine.Events: UnityAction and UnityEvent / UnityEvent<T0>: runtime listeners (UnityEvent's), and the
 // inspector's persistent calls (a target object, a method name and its arguments), which the host's scene table sets
 // and Instantiate copies with the target remapped into the clone.
 using System;
@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class PersistentCall
@@ -40,7 +39,6 @@ namespace UnityEngine.Events
 
         private List<Delegate> Calls { get { return s_Calls.GetValue(this, e => new List<Delegate>()); } }
         protected void AddCall(Delegate call) { if (call != null) Calls.Add(call); }
-        protected void RemoveCall(Delegate call) { Calls.RemoveAll(c => c.Equals(call)); }
         // Listeners added or removed while invoking take effect from the next Invoke, as in Unity.
         protected Delegate[] CallsSnapshot() { return Calls.ToArray(); }
         public void RemoveAllListeners() { Calls.Clear(); }
@@ -50,15 +48,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke() { InvokePersistent(new object[0]); foreach (UnityAction call in CallsSnapshot()) call(); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (UnityAction<T0> call in CallsSnapshot()) call(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); }
     }
 }

@@ -1,31 +1,18 @@
 // Stand-in for the IronSource ad SDK (IronSource.Agent, IronSourceEvents, IronSourceError, IronSourcePlacement).
 // No ad network: everything answers at once, inside the call. loadInterstitial makes an interstitial ready
 // (onInterstitialAdReadyEvent); showInterstitial fires opened, show succeeded, then closed, and the ad is used up
-// until the next load; showing with none ready fires onInterstitialAdShowFailedEvent (509). Rewarded videos are
-// always available; showRewardedVideo fires opened, rewarded (placement "DefaultRewardedVideo", reward
-// "Virtual Item" x 1 unless named), then closed.
+// until the next load; showing with none ready fires onInterstitialAdShowFailedEvent. Rewarded videos are
+// always available; showRewardedVideo fires opened, rewarded (with the placement named), then closed.
 using System;
 using UnityEngine;
 
-public class IronSourceError
-{
-    private readonly int code;
-    private readonly string description;
-    public IronSourceError(int errorCode, string errorDescription) { code = errorCode; description = errorDescription; }
-    public int getCode() { return code; }
-    public string getDescription() { return description; }
-    public override string ToString() { return code + " : " + description; }
-}
+public class IronSourceError { }
 
 public class IronSourcePlacement
 {
-    private readonly string placementName, rewardName;
-    private readonly int rewardAmount;
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    { this.placementName = placementName; this.rewardName = rewardName; this.rewardAmount = rewardAmount; }
+    private readonly string placementName;
+    public IronSourcePlacement(string placementName) { this.placementName = placementName; }
     public string getPlacementName() { return placementName; }
-    public string getRewardName() { return rewardName; }
-    public int getRewardAmount() { return rewardAmount; }
 }
 
 public class IronSourceEvents : MonoBehaviour
@@ -40,7 +27,6 @@ public class IronSourceEvents : MonoBehaviour
     public static event Action onRewardedVideoAdOpenedEvent;
     public static event Action onRewardedVideoAdClosedEvent;
     public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
-    public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
 
     internal static void InterstitialReady() { if (onInterstitialAdReadyEvent != null) onInterstitialAdReadyEvent(); }
     internal static void InterstitialShown()
@@ -77,7 +63,7 @@ public class IronSource
     {
         if (!interstitialReady)
         {
-            IronSourceEvents.InterstitialShowFailed(new IronSourceError(509, "Show Fail - No ads to show"));
+            IronSourceEvents.InterstitialShowFailed(new IronSourceError());
             return;
         }
         interstitialReady = false;
@@ -85,9 +71,8 @@ public class IronSource
     }
 
     public bool isRewardedVideoAvailable() { return true; }
-    public void showRewardedVideo() { showRewardedVideo("DefaultRewardedVideo"); }
     public void showRewardedVideo(string placementName)
     {
-        IronSourceEvents.RewardedVideoShown(new IronSourcePlacement(placementName, "Virtual Item", 1));
+        IronSourceEvents.RewardedVideoShown(new IronSourcePlacement(placementName));
     }
 }

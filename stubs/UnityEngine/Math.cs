@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine math types: Mathf, Vector2/3/4, Quaternion, Color, Color32, Rect, Random.
+// Stand-in for UnityEngine math types: Mathf, Vector2/3, Quaternion, Color, Rect, Random.
 using System;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-        public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
@@ -21,18 +20,9 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-        public static Vector2 one { get { return new Vector2(1f, 1f); } }
-        public float sqrMagnitude { get { return x * x + y * y; } }
         public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
-        public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public bool Equals(Vector2 o) { return x == o.x && y == o.y; }
         public override bool Equals(object o) { return o is Vector2 && Equals((Vector2)o); }
@@ -44,12 +34,10 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-        public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public Vector3 normalized { get { float m = magnitude; return m > 1E-05f ? this / m : zero; } }
@@ -57,23 +45,11 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
-        public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-        public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
-        public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
         public bool Equals(Vector3 o) { return x == o.x && y == o.y && z == o.z; }
         public override bool Equals(object o) { return o is Vector3 && Equals((Vector3)o); }
         public override int GetHashCode() { return HashCode.Combine(x, y, z); }
         public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
-    }
-
-    public struct Vector4
-    {
-        public float x, y, z, w;
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ", " + w.ToString("F1") + ")"; }
     }
 
     public struct Quaternion
@@ -138,14 +114,12 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
         public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
         public static bool operator !=(Color x, Color y) { return !(x == y); }
         public bool Equals(Color o) { return this == o; }
@@ -154,22 +128,10 @@ namespace UnityEngine
         public override string ToString() { return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")"; }
     }
 
-    public struct Color32
-    {
-        public byte r, g, b, a;
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-        public static implicit operator Color32(Color c)
-        {
-            return new Color32((byte)Math.Round(Mathf.Clamp01(c.r) * 255f), (byte)Math.Round(Mathf.Clamp01(c.g) * 255f), (byte)Math.Round(Mathf.Clamp01(c.b) * 255f), (byte)Math.Round(Mathf.Clamp01(c.a) * 255f));
-        }
-    }
-
     public struct Rect
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
         public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
         public override string ToString() { return "(x:" + x.ToString("F2") + ", y:" + y.ToString("F2") + ", width:" + width.ToString("F2") + ", height:" + height.ToString("F2") + ")"; }
     }

@@ -9,15 +9,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+    public enum ProductType { Consumable }
+    public enum FakeStoreUIMode { StandardUser }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason
-    {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
-    }
+    public enum InitializationFailureReason { NoProductsAvailable }
+    public enum PurchaseFailureReason { ExistingPurchasePending, ProductUnavailable, PaymentDeclined }
 
     public interface IExtensionProvider { }
 

@@ -63,7 +63,6 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             ResourceRequest r = new ResourceRequest { m_asset = Load(path, type) };
@@ -93,11 +92,10 @@ namespace UnityEngine
             int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
             return Encoding.UTF8.GetString(b, skip, b.Length - skip);
         }
-        public byte[] bytes { get { return (byte[])m_bytes.Clone(); } }
         public override string ToString() { return text; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 }
 
     public class Texture : Object
     {
@@ -154,7 +152,6 @@ namespace UnityEngine
     public class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     public class Material : Object
@@ -167,7 +164,6 @@ namespace UnityEngine
         internal sealed class Store
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
         internal static Store s_data;
@@ -185,19 +181,16 @@ namespace UnityEngine
 
         static void Set<T>(Dictionary<string, T> d, string key, T value)
         {
-            Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key);
+            Data.ints.Remove(key); Data.strings.Remove(key);
             d[key] = value;
             Save();
         }
         public static void SetInt(string key, int value) { Set(Data.ints, key, value); }
-        public static void SetFloat(string key, float value) { Set(Data.floats, key, value); }
         public static void SetString(string key, string value) { Set(Data.strings, key, value ?? ""); }
         public static int GetInt(string key, int defaultValue = 0) { int v; return Data.ints.TryGetValue(key, out v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { float v; return Data.floats.TryGetValue(key, out v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { string v; return Data.strings.TryGetValue(key, out v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Data.ints.Remove(key) | Data.floats.Remove(key) | Data.strings.Remove(key)) Save(); }
-        public static void DeleteAll() { s_data = new Store(); Save(); }
+        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key); }
+        public static void DeleteKey(string key) { if (Data.ints.Remove(key) | Data.strings.Remove(key)) Save(); }
         public static void Save()
         {
             string tmp = FilePath + ".tmp";

@@ -11,9 +11,9 @@ namespace UnityEngine.SceneManagement
     {
         static int s_nextHandle;
         public readonly string name;
-        public readonly int handle = ++s_nextHandle, buildIndex;
+        public readonly int handle = ++s_nextHandle;
         public bool loaded, valid = true;
-        public SceneData(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+        public SceneData(string name) { this.name = name; }
     }
 
     public struct Scene
@@ -21,11 +21,9 @@ namespace UnityEngine.SceneManagement
         internal SceneData m_data;
         internal Scene(SceneData data) { m_data = data; }
         public string name { get { return m_data == null ? null : m_data.name; } }
-        public int buildIndex { get { return m_data == null ? -1 : m_data.buildIndex; } }
         public int handle { get { return m_data == null ? 0 : m_data.handle; } }
         public bool isLoaded { get { return m_data != null && m_data.loaded; } }
         public bool IsValid() { return m_data != null && m_data.valid; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
         public GameObject[] GetRootGameObjects()
         {
             SceneData d = m_data;
@@ -42,7 +40,6 @@ namespace UnityEngine.SceneManagement
         sealed class Request { public string name; public LoadSceneMode mode; public AsyncOperation op; public SceneData unload; }
         static List<SceneData> s_loaded = new List<SceneData>();
         static List<Request> s_queue = new List<Request>();
-        static Dictionary<string, int> s_buildIndex = new Dictionary<string, int>();
         static SceneData s_active, s_ddol;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
@@ -52,15 +49,15 @@ namespace UnityEngine.SceneManagement
         {
             get
             {
-                if (s_active == null) { s_active = new SceneData("Untitled", -1) { loaded = true }; s_loaded.Add(s_active); }
+                if (s_active == null) { s_active = new SceneData("Untitled") { loaded = true }; s_loaded.Add(s_active); }
                 return s_active;
             }
         }
-        internal static SceneData DontDestroyScene() { return s_ddol ?? (s_ddol = new SceneData("DontDestroyOnLoad", -1) { loaded = true }); }
+        internal static SceneData DontDestroyScene() { return s_ddol ?? (s_ddol = new SceneData("DontDestroyOnLoad") { loaded = true }); }
 
         internal static void Clear()
         {
-            s_loaded.Clear(); s_queue.Clear(); s_buildIndex.Clear();
+            s_loaded.Clear(); s_queue.Clear();
             s_active = null; s_ddol = null; sceneLoaded = null; sceneUnloaded = null;
         }
 
@@ -120,9 +117,7 @@ namespace UnityEngine.SceneManagement
 
         static void Load(string name, LoadSceneMode mode, AsyncOperation op)
         {
-            int index;
-            if (!s_buildIndex.TryGetValue(name, out index)) s_buildIndex[name] = index = s_buildIndex.Count;
-            SceneData scene = new SceneData(name, index);
+            SceneData scene = new SceneData(name);
             if (mode == LoadSceneMode.Single)
             {
                 SceneData[] old = s_loaded.ToArray();

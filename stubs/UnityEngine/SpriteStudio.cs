@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Script_SpriteStudio_Root : MonoBehaviour
 {
-    public enum PlayStyle { NO_CHANGE = -1, NORMAL = 0, PINGPONG = 1 }
+    public enum PlayStyle { NO_CHANGE = -1 }
 
     public bool FlagHideForce;
     private bool playing;

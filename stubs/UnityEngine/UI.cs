@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleCenter }
 
     public sealed class Canvas : Behaviour { }
 
@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -25,7 +24,6 @@ namespace UnityEngine.UI
     {
         private Color m_Color = new Color(1f, 1f, 1f, 1f);
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
@@ -91,32 +89,14 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
-
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = new Color(1f, 1f, 1f, 1f),
-                    highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-                    pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-                    selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-                    disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
-                };
-            }
-        }
+        public float fadeDuration;
     }
 
     public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler
     {
         private bool m_Interactable = true;
         private Graphic m_TargetGraphic;
-        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public ColorBlock colors;
 
         public bool interactable
         {
@@ -282,7 +262,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Elastic, Clamped }
 
         public RectTransform content { get; set; }
         public bool horizontal = true;
@@ -327,35 +307,19 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained }
 
         public FitMode horizontalFit = FitMode.Unconstrained;
         public FitMode verticalFit = FitMode.Unconstrained;
 
-        // Height from the layout: a Text's preferred height, else the heights of the active children stacked (what a
-        // VerticalLayoutGroup without spacing gives). MinSize is treated as PreferredSize.
-        public virtual void SetLayoutVertical()
-        {
-            var rt = transform as RectTransform;
-            if (verticalFit == FitMode.Unconstrained || rt == null) return;
-            float h = 0f;
-            var text = GetComponent<Text>();
-            if (text != null) h = text.preferredHeight;
-            else
-                for (int i = 0; i < rt.childCount; i++)
-                {
-                    var child = rt.GetChild(i) as RectTransform;
-                    if (child != null && child.gameObject.activeSelf) h += child.sizeDelta.y;
-                }
-            rt.sizeDelta = new Vector2(rt.sizeDelta.x, h);
-        }
+        // Nothing sets a fit, so there is no size to change.
+        public virtual void SetLayoutVertical() { }
     }
 
     public class Shadow : UIBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance = new Vector2(1f, -1f);
-        public bool useGraphicAlpha = true;
     }
 
     public class Outline : Shadow { }
