@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.AssetBundle, AssetBundleManifest and Hash128 (no real bundle format). A bundle here is a
 // JSON placeholder: {"assets": {"<asset name>": "<type name>"}}, and a manifest bundle also has
-// "bundles": {"<bundle name>": "<hash>"}. LoadAsset gives a blank asset of the listed type named after it (the same
-// object on every call); the asset "AssetBundleManifest" gives the manifest. As in Unity, a file already loaded
-// cannot be loaded again until it is unloaded (null, with an error logged).
+// "bundles": {"<bundle name>": "<hash>"} (only the names are kept). LoadAsset gives a blank asset of the listed type
+// named after it (the same object on every call); the asset "AssetBundleManifest" gives the manifest. As in Unity, a
+// file already loaded cannot be loaded again until it is unloaded (null, with an error logged).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,11 +23,11 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            if (!File.Exists(path)) { Debug.LogError("No asset bundle file at " + path); return null; }
             string full = Path.GetFullPath(path);
             if (s_loaded.Any(b => b.m_path == full))
             {
-                Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
+                Debug.LogError("Asset bundle " + path + " is already loaded");
                 return null;
             }
             AssetBundle bundle = Open(File.ReadAllBytes(path), Path.GetFileName(path));

@@ -212,7 +212,7 @@ namespace UnityEngine
                 if (p != null) p.m_children.Remove(go.m_transform);
                 return;
             }
-            if (obj is Transform) { Debug.LogError("Can't destroy Transform component of '" + obj.name + "'."); return; }
+            if (obj is Transform) { Debug.LogError("Destroy ignored: the Transform of " + obj.name + " goes only with its GameObject"); return; }
             Component c = obj as Component;
             if (c != null)
             {
@@ -242,7 +242,7 @@ namespace UnityEngine
         // ---- Instantiate ----
         internal static Object Clone(Object original, Transform parent, bool setPos, Vector3 pos, Quaternion rot, bool worldStays)
         {
-            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (Object.IsNull(original)) throw new ArgumentException("Instantiate: the original is null");
             GameObject src = original as GameObject ?? (original is Component ? ((Component)original).m_go : null);
             if (src == null) { Object o = original.CloneAsset(); o.name = original.name + "(Clone)"; return o; }
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -343,7 +343,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (owner.m_destroyed || owner.m_go == null || owner.m_go.m_asset || !owner.m_go.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine ignored: " + owner.name + " is inactive");
                 return null;
             }
             Coroutine co = new Coroutine { m_owner = owner, m_root = routine };

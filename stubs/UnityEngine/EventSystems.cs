@@ -77,7 +77,7 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
-            if (alreadySelecting) { Debug.LogError("Attempting to select " + selected + " while already selecting an object."); return; }
+            if (alreadySelecting) { Debug.LogError("SetSelectedGameObject(" + selected + ") ignored: already selecting"); return; }
             alreadySelecting = true;
             try
             {
@@ -144,7 +144,7 @@ namespace UnityEngine.EventSystems
         public static T ValidateEventData<T>(BaseEventData data) where T : class
         {
             var result = data as T;
-            if (result == null) throw new ArgumentException("Invalid type: " + (data == null ? "null" : data.GetType().Name) + " passed to event expecting " + typeof(T).Name);
+            if (result == null) throw new ArgumentException("event data " + (data == null ? "null" : data.GetType().Name) + " is not a " + typeof(T).Name);
             return result;
         }
 

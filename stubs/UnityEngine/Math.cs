@@ -119,7 +119,7 @@ namespace UnityEngine
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 1f, 0f, 1f); } }
         public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
         public static bool operator !=(Color x, Color y) { return !(x == y); }
         public bool Equals(Color o) { return this == o; }

@@ -128,14 +128,14 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value)
         {
-            if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its request headers cannot be altered");
+            if (operation != null) throw new InvalidOperationException("request already sent: its headers can no longer change");
             headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             headers.Add(new KeyValuePair<string, string>(name, value));
         }
 
         public UnityWebRequestAsyncOperation Send()
         {
-            if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; it cannot be sent twice");
+            if (operation != null) throw new InvalidOperationException("request already sent");
             operation = new UnityWebRequestAsyncOperation(this);
             Task.Run(Run);
             return operation;
@@ -166,7 +166,7 @@ namespace UnityEngine.Networking
                 err = Describe(e);
             }
             if (body != null && downloadHandler != null) downloadHandler.Receive(body);
-            if (!networkError && code >= 400) err = "HTTP/1.1 " + code + " " + ReasonOf(code);
+            if (!networkError && code >= 400) err = "HTTP status " + code;
             done = true;
         }
 
@@ -218,17 +218,11 @@ namespace UnityEngine.Networking
             {
                 SocketException se = e.InnerException as SocketException;
                 if (se != null && (se.SocketErrorCode == SocketError.HostNotFound || se.SocketErrorCode == SocketError.NoData || se.SocketErrorCode == SocketError.TryAgain))
-                    return "Cannot resolve destination host";
-                return "Cannot connect to destination host";
+                    return "host not found";
+                return "no connection to the host";
             }
             if (e is IOException || e is UnauthorizedAccessException) return "Cannot read file: " + e.Message;
             return e.Message;
-        }
-
-        static string ReasonOf(long status)
-        {
-            string r = new HttpResponseMessage((HttpStatusCode)status).ReasonPhrase;
-            return r ?? "";
         }
     }
 

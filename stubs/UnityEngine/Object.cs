@@ -39,7 +39,7 @@ namespace UnityEngine
         {
             GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
             if (IsNull(go) || go.m_asset) return;
-            if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects."); return; }
+            if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad ignored: " + go.name + " is not a root object"); return; }
             go.m_scene = SceneManager.DontDestroyScene();
         }
 
@@ -78,7 +78,7 @@ namespace UnityEngine
         internal SceneData m_scene;
         string m_tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
+        public GameObject() : this("GameObject") { }
         public GameObject(string name) { this.name = name; EngineHost.Register(this); }
 
         public Transform transform { get { return m_transform; } }

@@ -93,7 +93,7 @@ namespace UnityEngine.SceneManagement
                 Debug.LogWarning("UnloadSceneAsync: scene '" + scene.name + "' is not loaded.");
                 return null;
             }
-            if (s_loaded.Count == 1) { Debug.LogWarning("Unloading the last loaded scene " + scene.name + " is not supported."); return null; }
+            if (s_loaded.Count == 1) { Debug.LogWarning("UnloadSceneAsync: " + scene.name + " is the only loaded scene"); return null; }
             AsyncOperation op = new AsyncOperation();
             s_queue.Add(new Request { unload = scene.m_data, op = op });
             return op;
