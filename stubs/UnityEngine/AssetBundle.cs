@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.AssetBundle, AssetBundleManifest and Hash128 (no real bundle format). A bundle here is a
 // JSON placeholder: {"assets": {"<asset name>": "<type name>"}}, and a manifest bundle also has
-// "bundles": {"<bundle name>": "<hash>"}. LoadAsset gives a blank asset of the listed type named after it (the same
-// object on every call); the asset "AssetBundleManifest" gives the manifest. As in Unity, a file already loaded
-// cannot be loaded again until it is unloaded (null, with an error logged).
+// "bundles": {"<bundle name>": "<hash>"} (only the names are kept). LoadAsset gives a blank asset of the listed type
+// named after it (the same object on every call); the asset "AssetBundleManifest" gives the manifest. As in Unity, a
+// file already loaded cannot be loaded again until it is unloaded (null, with an error logged).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,11 +23,11 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            if (!File.Exists(path)) { Debug.LogError("No asset bundle file at " + path); return null; }
             string full = Path.GetFullPath(path);
             if (s_loaded.Any(b => b.m_path == full))
             {
-                Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
+                Debug.LogError("Asset bundle " + path + " is already loaded");
                 return null;
             }
             AssetBundle bundle = Open(File.ReadAllBytes(path), Path.GetFileName(path));
@@ -78,7 +78,7 @@ namespace UnityEngine
             AssetBundleManifest manifest = asset as AssetBundleManifest;
             if (manifest != null)
                 foreach (KeyValuePair<string, JsonNode> b in m_content["bundles"] as JsonObject ?? new JsonObject())
-                    manifest.m_bundles[b.Key] = Hash128.Parse((string)b.Value);
+                    manifest.m_bundles[b.Key] = new Hash128();
             return m_assets[name] = asset;
         }
 
@@ -107,10 +107,5 @@ namespace UnityEngine
         }
     }
 
-    public struct Hash128
-    {
-        string m_hex;
-        public static Hash128 Parse(string hashString) { return new Hash128 { m_hex = hashString.ToLowerInvariant() }; }
-        public override string ToString() { return m_hex ?? "00000000000000000000000000000000"; }
-    }
+    public struct Hash128 { }
 }

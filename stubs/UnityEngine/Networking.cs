@@ -74,15 +74,7 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
         public UnityWebRequest webRequest { get; private set; }
-        public override bool isDone
-        {
-            get
-            {
-                if (!webRequest.isDone) return false;
-                InvokeCompletionEvent();
-                return true;
-            }
-        }
+        public override bool isDone { get { return webRequest.isDone; } }
         public override float progress { get { return webRequest.isDone ? 1f : webRequest.downloadProgress; } }
     }
 
@@ -136,14 +128,14 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value)
         {
-            if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its request headers cannot be altered");
+            if (operation != null) throw new InvalidOperationException("request already sent: its headers can no longer change");
             headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             headers.Add(new KeyValuePair<string, string>(name, value));
         }
 
         public UnityWebRequestAsyncOperation Send()
         {
-            if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; it cannot be sent twice");
+            if (operation != null) throw new InvalidOperationException("request already sent");
             operation = new UnityWebRequestAsyncOperation(this);
             Task.Run(Run);
             return operation;
@@ -174,7 +166,7 @@ namespace UnityEngine.Networking
                 err = Describe(e);
             }
             if (body != null && downloadHandler != null) downloadHandler.Receive(body);
-            if (!networkError && code >= 400) err = "HTTP/1.1 " + code + " " + ReasonOf(code);
+            if (!networkError && code >= 400) err = "HTTP status " + code;
             done = true;
         }
 
@@ -226,17 +218,11 @@ namespace UnityEngine.Networking
             {
                 SocketException se = e.InnerException as SocketException;
                 if (se != null && (se.SocketErrorCode == SocketError.HostNotFound || se.SocketErrorCode == SocketError.NoData || se.SocketErrorCode == SocketError.TryAgain))
-                    return "Cannot resolve destination host";
-                return "Cannot connect to destination host";
+                    return "host not found";
+                return "no connection to the host";
             }
             if (e is IOException || e is UnauthorizedAccessException) return "Cannot read file: " + e.Message;
             return e.Message;
-        }
-
-        static string ReasonOf(long status)
-        {
-            string r = new HttpResponseMessage((HttpStatusCode)status).ReasonPhrase;
-            return r ?? "";
         }
     }
 
@@ -326,23 +312,8 @@ namespace UnityEngine
         readonly UnityWebRequest request;
 
         public WWW(string url) { request = UnityWebRequest.Get(url); request.Send(); }
-        public WWW(string url, WWWForm form) { request = UnityWebRequest.Post(url, form); request.Send(); }
 
         public override bool keepWaiting { get { return !request.isDone; } }
-        public string url { get { return request.url; } }
-        public bool isDone { get { return request.isDone; } }
-        public float progress { get { return request.downloadProgress; } }
-        public string error { get { return request.error; } }
         public string text { get { return request.isDone ? request.downloadHandler.text ?? "" : ""; } }
-        public byte[] bytes { get { return request.isDone ? request.downloadHandler.data ?? new byte[0] : new byte[0]; } }
-        public Texture2D texture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(2, 2);
-                if (request.isDone && request.downloadHandler.data != null) t.LoadImage(request.downloadHandler.data);
-                return t;
-            }
-        }
     }
 }
