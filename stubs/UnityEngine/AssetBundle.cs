@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.AssetBundle, AssetBundleManifest and Hash128 (no real bundle format). A bundle here is a
 // JSON placeholder: {"assets": {"<asset name>": "<type name>"}}, and a manifest bundle also has
-// "bundles": {"<bundle name>": "<hash>"} (only the names are kept). LoadAsset gives a blank asset of the listed type
-// named after it (the same object on every call); the asset "AssetBundleManifest" gives the manifest. As in Unity, a
-// file already loaded cannot be loaded again until it is unloaded (null, with an error logged).
+// "bundles": {"<bundle name>": "<hash>"}. LoadAsset gives a blank asset of the listed type named after it (the same
+// object on every call); the asset "AssetBundleManifest" gives the manifest. As in Unity, a file already loaded
+// cannot be loaded again until it is unloaded (null, with an error logged).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,7 +78,7 @@ namespace UnityEngine
             AssetBundleManifest manifest = asset as AssetBundleManifest;
             if (manifest != null)
                 foreach (KeyValuePair<string, JsonNode> b in m_content["bundles"] as JsonObject ?? new JsonObject())
-                    manifest.m_bundles[b.Key] = new Hash128();
+                    manifest.m_bundles[b.Key] = Hash128.Parse((string)b.Value);
             return m_assets[name] = asset;
         }
 
@@ -107,5 +107,10 @@ namespace UnityEngine
         }
     }
 
-    public struct Hash128 { }
+    public struct Hash128
+    {
+        string m_hex;
+        public static Hash128 Parse(string hashString) { return new Hash128 { m_hex = hashString.ToLowerInvariant() }; }
+        public override string ToString() { return m_hex ?? ""; }
+    }
 }
