@@ -67,7 +67,7 @@ namespace Game.Tests
 
             // Accepting the policy goes on to Top, which starts the new player's prologue instead.
             Click("Canvas/Accept");
-            StepUntil(() => Active == "Main");
+            StepUntil(() => Active == "Main" && !ChangeSceneAsync.isProcessing);
             Assert.True(NBPTMainSystem.isPrologue);
         }
 
