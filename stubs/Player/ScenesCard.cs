@@ -19,9 +19,7 @@ namespace Player
                 GameObject canvas = Obj("Canvas", null, typeof(Canvas));
                 Bind(Add<Button>("GachaButton", canvas), Add<MypageController>("MypageController", canvas), "OnClickGachaSceneButton");
                 // The card screens' buttons record this screen for their return button, then change to them.
-                GameObject panel = Obj("Panel", canvas, typeof(CanvasGroup), typeof(CommonUI));
-                CommonUI hide = Add<CommonUI>("Hide", canvas);
-                hide.gameObject.SetActive(false);
+                GameObject panel = Groups(canvas, out CommonUI hide);
                 ReturnButtonScript back = CardReturn(panel, hide);
                 foreach (string screen in new[] { "DeckOrganization", "CardMix", "LimitBreak", "Sold" })
                     Bind(Bind(Bind(Add<Button>(screen, panel), back, "SetReturnScene"), hide, "SetNextScene", screen), panel.GetComponent<CommonUI>(), "ChangeUI", hide.gameObject);

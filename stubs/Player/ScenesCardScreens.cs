@@ -11,14 +11,21 @@ namespace Player
 {
     public static partial class SceneTable
     {
-        // The managers' group shown (Panel) and the inactive one they change to (Hide).
-        static GameObject CardGroups(Component manager, GameObject canvas, string showField, string hideField)
+        // The group shown (Panel) and the inactive one it changes to (Hide).
+        static GameObject Groups(GameObject canvas, out CommonUI hide)
         {
             GameObject panel = Obj("Panel", canvas, typeof(CanvasGroup), typeof(CommonUI));
-            GameObject hide = Obj("Hide", canvas, typeof(CommonUI));
-            hide.SetActive(false);
+            hide = Add<CommonUI>("Hide", canvas);
+            hide.gameObject.SetActive(false);
+            return panel;
+        }
+
+        // The managers' groups.
+        static GameObject CardGroups(Component manager, GameObject canvas, string showField, string hideField)
+        {
+            GameObject panel = Groups(canvas, out CommonUI hide);
             Set(manager, showField, panel.GetComponent<CommonUI>());
-            Set(manager, hideField, hide.GetComponent<CommonUI>());
+            Set(manager, hideField, hide);
             return panel;
         }
 
