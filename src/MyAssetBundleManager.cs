@@ -25,12 +25,12 @@ public static class MyAssetBundleManager
     public static List<string> bundleName_UI = new List<string>();
 
     // Each category's manifest as bundle name → hash; null until its manifest has been fetched.
-    public static Dictionary<string, Hash128> assetBundleManifestDic_BG;
-    public static Dictionary<string, Hash128> assetBundleManifestDic_BGM;
-    public static Dictionary<string, Hash128> assetBundleManifestDic_CG;
-    public static Dictionary<string, Hash128> assetBundleManifestDic_BANNER;
-    public static Dictionary<string, Hash128> assetBundleManifestDic_UI;
-    public static Dictionary<string, Hash128> assetBundleManifestDic_ADVBT;
+    public static Dictionary<string, Hash128> assetBundleManifestDic_BG { get { return Manifest("bg"); } }
+    public static Dictionary<string, Hash128> assetBundleManifestDic_BGM { get { return Manifest("bgm"); } }
+    public static Dictionary<string, Hash128> assetBundleManifestDic_CG { get { return Manifest("cg"); } }
+    public static Dictionary<string, Hash128> assetBundleManifestDic_BANNER { get { return Manifest("banner"); } }
+    public static Dictionary<string, Hash128> assetBundleManifestDic_UI { get { return Manifest("ui"); } }
+    public static Dictionary<string, Hash128> assetBundleManifestDic_ADVBT { get { return Manifest("adv_bt"); } }
 
     // The categories that have a manifest, and those manifests by category once fetched.
     private static readonly string[] manifestCategories = { "bg", "bgm", "cg", "banner", "ui", "adv_bt" };
@@ -68,7 +68,7 @@ public static class MyAssetBundleManager
     public static IEnumerator Load(string fileName, string category)
     {
         count++;
-        while (System.Array.IndexOf(manifestCategories, category) >= 0 && !manifests.ContainsKey(category))
+        while (System.Array.IndexOf(manifestCategories, category) >= 0 && Manifest(category) == null)
         {
             yield return null;
         }
@@ -82,16 +82,16 @@ public static class MyAssetBundleManager
         count--;
     }
 
-    public static IEnumerator BG_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("bg", dic => assetBundleManifestDic_BG = dic); }
-    public static IEnumerator BGM_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("bgm", dic => assetBundleManifestDic_BGM = dic); }
-    public static IEnumerator CG_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("cg", dic => assetBundleManifestDic_CG = dic); }
-    public static IEnumerator BANNER_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("banner", dic => assetBundleManifestDic_BANNER = dic); }
-    public static IEnumerator UI_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("ui", dic => assetBundleManifestDic_UI = dic); }
-    public static IEnumerator ADVBT_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("adv_bt", dic => assetBundleManifestDic_ADVBT = dic); }
+    public static IEnumerator BG_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("bg"); }
+    public static IEnumerator BGM_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("bgm"); }
+    public static IEnumerator CG_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("cg"); }
+    public static IEnumerator BANNER_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("banner"); }
+    public static IEnumerator UI_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("ui"); }
+    public static IEnumerator ADVBT_AssetBundleManifestLoadAsync() { yield return ManifestLoadAsync("adv_bt"); }
 
     // A category's manifest bundle is named after the category and fetched fresh each time; on failure the
-    // dictionary is left as it was (Loading retries while it is null).
-    private static IEnumerator ManifestLoadAsync(string category, System.Action<Dictionary<string, Hash128>> set)
+    // manifest is left as it was (Loading retries while it is null).
+    private static IEnumerator ManifestLoadAsync(string category)
     {
         UnityWebRequest request = BundleRequest(category, category);
         yield return request.SendWebRequest();
@@ -109,7 +109,6 @@ public static class MyAssetBundleManager
         }
         bundle.Unload(false);
         manifests[category] = dic;
-        set(dic);
     }
 
     // Unloads the loaded bundles and forgets the names and manifests, which Loading fetches again.
@@ -124,8 +123,6 @@ public static class MyAssetBundleManager
         {
             names.Clear();
         }
-        assetBundleManifestDic_BG = assetBundleManifestDic_BGM = assetBundleManifestDic_CG = null;
-        assetBundleManifestDic_BANNER = assetBundleManifestDic_UI = assetBundleManifestDic_ADVBT = null;
         manifests.Clear();
     }
 
@@ -181,8 +178,15 @@ public static class MyAssetBundleManager
     // The hash the category's manifest gives the bundle; "" for a category without a manifest.
     private static string ManifestHash(string fileName, string category)
     {
+        return Manifest(category)?.GetValueOrDefault(fileName).ToString() ?? "";
+    }
+
+    // The category's manifest; null until fetched.
+    private static Dictionary<string, Hash128> Manifest(string category)
+    {
         Dictionary<string, Hash128> manifest;
-        return manifests.TryGetValue(category, out manifest) ? manifest.GetValueOrDefault(fileName).ToString() : "";
+        manifests.TryGetValue(category, out manifest);
+        return manifest;
     }
 
     private static UnityWebRequest BundleRequest(string fileName, string category)
