@@ -33,7 +33,7 @@ public class AutoChangePanel : MonoBehaviour
 
     public void AutoChange()
     {
-        if (Chara == ChangeChara2)
+        if (Chara.sprite == ChangeChara2.sprite)
         {
             Panel.gameObject.SetActive(true);
         }

@@ -61,9 +61,9 @@ public class ByPassScrollView : MonoBehaviour
         {
             targetVerticalScrollbar = targetScrollViewObj.transform.Find("Scrollbar").GetComponent<Scrollbar>();
         }
-        if (targetScrollViewObj.transform.Find("Scrollbar") != null)
+        if (targetScrollRect.horizontalScrollbar != null)
         {
-            targetHorizontalScrollbar = targetScrollViewObj.transform.Find("Scrollbar").GetComponent<Scrollbar>();
+            targetHorizontalScrollbar = targetScrollRect.horizontalScrollbar;
         }
 
         targetContentSizeFitter = targetScrollRect.content.GetComponent<ContentSizeFitter>();

@@ -44,8 +44,8 @@ public class ChangeCur : MonoBehaviour
             focus = inheritanceChangeCur.focus;
         }
 
-        // Focus starts at 0, so firstfocus is used only when the inherited focus is negative.
-        if (focus < 0)
+        // Without inheritance, or with a negative inherited focus, the cursor starts at firstfocus.
+        if (!inheritance || focus < 0)
         {
             focus = firstfocus;
         }

@@ -44,7 +44,7 @@ public class IPhoneXPositionScript : MonoBehaviour {
     void PositionFunc()
     {
         switch (changeType) {
-            case ChangeType.AddPos:  this.transform.AddPosition(this.transform.position.x + posX, this.transform.position.y + posY, this.transform.position.z); break;
+            case ChangeType.AddPos:  this.transform.AddPosition(posX, posY, 0); break;
             case ChangeType.SetPos:  this.transform.SetPosition(posX, posY,this.transform.position.z);break;
         }
     }
@@ -53,7 +53,7 @@ public class IPhoneXPositionScript : MonoBehaviour {
     {
         switch (changeType)
         {
-            case ChangeType.AddPos: this.transform.AddLocalPosition(this.transform.localPosition.x + posX, this.transform.localPosition.y + posY, this.transform.localPosition.z); break;
+            case ChangeType.AddPos: this.transform.AddLocalPosition(posX, posY, 0); break;
             case ChangeType.SetPos: this.transform.SetLocalPosition(posX, posY, this.transform.localPosition.z); break;
         }
     }
@@ -62,7 +62,7 @@ public class IPhoneXPositionScript : MonoBehaviour {
     {
         switch (changeType)
         {
-            case ChangeType.AddPos: RT.AddAnchoredPosition(RT.anchoredPosition.x + posX, RT.anchoredPosition.y + posY); break;
+            case ChangeType.AddPos: RT.AddAnchoredPosition(posX, posY); break;
             case ChangeType.SetPos: RT.SetAnchoredPosition(posX, posY); break;
         }
     }

@@ -157,7 +157,7 @@ public class MoveMouse : MonoBehaviour
 
             yield return www;
 
-            if (www != null)
+            if (string.IsNullOrEmpty(www.error))
             {
                 System.IO.StringReader sr = new System.IO.StringReader(www.text);
 
@@ -209,7 +209,7 @@ public class MoveMouse : MonoBehaviour
 
         // The data holds comma-separated values, one for every 1/60 s of voice. At 1.5 s into
         // playback the index is 90. ChangeMouse only acts on 0 to 3, so other values leave the
-        // image as it was.
+        // image as it was; past the end of the data the last value stays, and an empty one reads 0.
         string[] sarray = str.Split(',');
 
         // The loop ends as soon as the voice stops or ADVManager.lipSync is false.
@@ -217,13 +217,14 @@ public class MoveMouse : MonoBehaviour
         {
 
                 //再生位置取得
-                mouse_range = int.Parse(sarray[(int)(audiomanager.GetVoiceTime(0) * 60)]);
+                int index = (int)(audiomanager.GetVoiceTime(0) * 60);
+                if (index < sarray.Length) int.TryParse(sarray[index], out mouse_range);
 
             yield return null;
         }
 
         //表情を元に戻す
-        mouse_range = 0;
+        mouse_range = 3;
         islipsync = false;
         yield return null;
     }

@@ -69,6 +69,7 @@ public class WebPreViewScript : MonoBehaviour
                 {
                     continue;
                 }
+                line = line.TrimStart();
                 if (line.Substring(0, 1) == ";")
                 {
                     continue;

@@ -2,7 +2,7 @@
 // the gacha ("Gacha", "Gacha_Show"), fusion ("CardMix"), limit break ("LimitBreak") and selling ("Sold"). A base scene
 // holds its manager and the group it leaves by; each select scene loaded on top holds its manager (outside the faded
 // group, so its coroutines outlive the fade) with its role flag, the input list over the visible one (ByPassScrollView;
-// both filled from the row of six cells), the sort buttons, return, decide and the card pop-up.
+// both filled from the row of six cells, each with its vertical Scrollbar), the sort buttons, return, decide and the card pop-up.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -59,6 +59,7 @@ namespace Player
         {
             ScrollRect scroll = view.AddComponent<ScrollRect>();
             scroll.content = (RectTransform)Obj("Content", view, typeof(ContentSizeFitter)).transform;
+            scroll.verticalScrollbar = Add<Scrollbar>("Scrollbar", view);
             return scroll;
         }
 

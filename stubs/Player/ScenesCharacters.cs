@@ -118,7 +118,7 @@ namespace Player
             panelClose.CharaPanel = charaPanel;
             Bind(panelClose.gameObject.AddComponent<Button>(), panelClose, "CharapanelClose");
             ClothPanelClose clothClose = canvas.AddComponent<ClothPanelClose>();
-            // Auto's images are unset in the scene (equal, so Auto opens its panel).
+            // Auto compares the first slot's picture with the third character's.
             AutoChangePanel auto = PlainObject("Auto", title, typeof(AutoChangePanel)).GetComponent<AutoChangePanel>();
             for (int i = 0; i < 4; i++)
             {
@@ -128,7 +128,9 @@ namespace Player
                 Bind(button, cloth, "SetNo", i);
                 Bind(button, open, "ClothShowPanel", i);
                 Bind(Picture("ChangeChara" + suffix[i], pictures).GetComponent<Button>(), change, "Dicide", i);
+                if (i == 0) auto.Chara = slot;
             }
+            auto.ChangeChara2 = pictures.transform.Find("ChangeChara2").GetComponent<Image>();
             charaPanel.SetActive(false);
             PanenlOpen charaChange = Add<PanenlOpen>("CharaChange", title);
             charaChange.CharaPanel = charaPanel;

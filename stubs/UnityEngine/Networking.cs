@@ -315,5 +315,6 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return !request.isDone; } }
         public string text { get { return request.isDone ? request.downloadHandler.text ?? "" : ""; } }
+        public string error { get { return request.error; } }
     }
 }

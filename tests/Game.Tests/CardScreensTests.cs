@@ -79,6 +79,14 @@ namespace Game.Tests
             Run("scene DeckOrganization");
             StepUntil(() => Shown(slot + "/Text"));
             Assert.Equal("100101", GameObject.Find(slot).GetComponent<Image>().sprite.name);
+            // The input list's scrollbar moves the visible list's, with no fault in the frames that follow.
+            var log = new System.IO.StringWriter();
+            EngineHost.Log = log;
+            Scrollbar Bar(string layer) => GameObject.Find("DeckOrganization_DeckSelect/Panel/" + layer + "/Decks/Scrollbar").GetComponent<Scrollbar>();
+            Bar("InputLayer").value = 0.5f;
+            EngineHost.Step(2);
+            Assert.Equal(0.5f, Bar("Layer").value);
+            Assert.DoesNotContain("ByPassScrollView", log.ToString());
             Run("click " + slot.Replace("/Layer/", "/InputLayer/"));
             StepUntil(() => Cells("DeckOrganization_CardSelect").Any());
             Assert.Equal(new[] { 6, 5 }, Listed("DeckOrganization_CardSelect"));

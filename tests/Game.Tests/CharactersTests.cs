@@ -158,9 +158,9 @@ namespace Game.Tests
 
             StepUntil(() => !AudioManager.Instance.GetVoiceisPlay(0), 400);
             EngineHost.Step();
-            Assert.Equal(0, mouse.GetMouseRange());
-            Assert.Same(mouse.RetMouse(0), mouse.GetComponent<Image>().sprite);
-            Assert.Same(Live<ChangeChin>().RetAgo(0), Live<ChangeChin>().GetComponent<Image>().sprite);
+            Assert.Equal(3, mouse.GetMouseRange());
+            Assert.Same(mouse.RetMouse(3), mouse.GetComponent<Image>().sprite);
+            Assert.Same(Live<ChangeChin>().RetAgo(3), Live<ChangeChin>().GetComponent<Image>().sprite);
         }
 
         [Fact]
@@ -177,30 +177,33 @@ namespace Game.Tests
             audio.StopVoice(0);
             EngineHost.Step();
 
-            // The store's <voice>.vol.csv comes before Resources; when the voice stops the mouth rests at 0.
-            File.WriteAllText(Path.Combine(DataPath, "chara01_0001.vol.csv"), string.Join(",", Enumerable.Repeat(2, 300)));
+            // The store's <voice>.vol.csv comes before Resources; a file that ends (with an empty value) before the
+            // voice does leaves the mouth as it was, and when the voice stops the mouth rests at 3.
+            File.WriteAllText(Path.Combine(DataPath, "chara01_0001.vol.csv"), string.Join(",", Enumerable.Repeat(2, 120)) + ",");
             audio.PlayVoiceStart("chara01_0001", "chara01", 0);
             WaitForMouth(mouse, 2);
             EngineHost.Step(6);
             Assert.Equal(2, mouse.GetMouseRange());
-            audio.StopVoice(0);
-            EngineHost.Step(2);
-            Assert.Equal(0, mouse.GetMouseRange());
-
-            // A voice with no volume file keeps the mouth as it is while it plays, then rests at 3.
-            audio.PlayVoiceStart("chara01_nofile", "chara01", 0);
-            EngineHost.Step(30);
-            Assert.Equal(0, mouse.GetMouseRange());
+            EngineHost.Step(150);
             audio.StopVoice(0);
             EngineHost.Step(2);
             Assert.Equal(3, mouse.GetMouseRange());
 
-            // Lip sync switched off mid-voice: the mouth goes to 0.
+            // A voice with no volume file keeps the mouth as it is while it plays, then rests at 3.
+            mouse.mouse_range = 1;
+            audio.PlayVoiceStart("chara01_nofile", "chara01", 0);
+            EngineHost.Step(30);
+            Assert.Equal(1, mouse.GetMouseRange());
+            audio.StopVoice(0);
+            EngineHost.Step(2);
+            Assert.Equal(3, mouse.GetMouseRange());
+
+            // Lip sync switched off mid-voice: the mouth rests at 3.
             audio.PlayVoiceStart("chara01_0001", "chara01", 0);
             WaitForMouth(mouse, 2);
             ADVManager.lipSync = false;
             EngineHost.Step(10);
-            Assert.Equal(0, mouse.GetMouseRange());
+            Assert.Equal(3, mouse.GetMouseRange());
         }
 
         [Fact]
@@ -241,6 +244,14 @@ namespace Game.Tests
             Assert.Equal("四之宮稜平_U_Edit_S", GameObject.Find(slots + "Chara1").GetComponent<Image>().sprite.name);
             Run("click RenderCanvas/Panel1/Close");
             Assert.Null(GameObject.Find("RenderCanvas/Panel1"));
+            // Auto opens the panel once the first slot shows the third character.
+            Run("click RenderCanvas/Title1/Auto");
+            Assert.Null(GameObject.Find("RenderCanvas/Panel"));
+            Run("click " + slots + "Chara");
+            Run("click RenderCanvas/Panel/Close");
+            Run("click RenderCanvas/Title1/CharaChange");
+            Run("click RenderCanvas/CharaPanel/ScrollView/Content/ChangeChara2");
+            Run("click RenderCanvas/CharaPanel/Close");
             Run("click RenderCanvas/Title1/Auto");
             Assert.True(Shown("RenderCanvas/Panel"));
         }
