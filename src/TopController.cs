@@ -180,7 +180,10 @@ public class TopController : MonoBehaviour
                         isProcessing = false;
                         GetConstantList getconstantlist = JsonUtility.FromJson<GetConstantList>(text);
                         CardDataManager.mstCard.mst_card = getconstantlist.mst_card;
-                        Debug.Log(getconstantlist.mst_event[0].end_time);
+                        if (getconstantlist.mst_event.Length > 0)
+                        {
+                            Debug.Log(getconstantlist.mst_event[0].end_time);
+                        }
 
                         Login();
                         break;
@@ -209,7 +212,14 @@ public class TopController : MonoBehaviour
                         break;
                     case 5:
                         noticelist = JsonUtility.FromJson<GetNoticeList>(text);
-                        NoticeGet(noticelist.notice[0].notice_id, 6);
+                        if (noticelist.notice.Length > 0)
+                        {
+                            NoticeGet(noticelist.notice[0].notice_id, 6);
+                        }
+                        else
+                        {
+                            titlepushstart2.PushStart();
+                        }
                         break;
                     case 6:
                         titlepushstart2.PushStart();
@@ -220,6 +230,10 @@ public class TopController : MonoBehaviour
                  }
                
                 
+            }
+            else if (WebTest.jrc.isConnecting() == false)
+            {
+                isProcessing = false;
             }
         }
 	}

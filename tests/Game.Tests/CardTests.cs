@@ -1,5 +1,6 @@
-// The card game's title and server: the title chain, the encrypted login, the player's data with the
-// automatic decks, the card pop-up and lock, sorting a card list, the debug my-page, a missing reply.
+// The card game's title and server: the title chain (also with no events or issue notices, and after a refused
+// request), the encrypted login, the player's data with the automatic decks, the card pop-up and lock, sorting a card
+// list, the debug my-page, a missing reply.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +48,19 @@ namespace Game.Tests
             Assert.Matches("^[0-9a-f]{16}$", (string)user["device_id"]);
             Assert.Contains("NoticeGet", LogLines());
             Assert.Equal(user["user_card"].AsArray().Count, UserDataController.userPlayData.user_card.Count);
+        }
+
+        [Fact]
+        public void TheTitleGoesOnWithNoEventsOrIssueNoticesAndAfterARefusedRequest()
+        {
+            Server.State["card_events"].AsArray().Clear();
+            JsonArray notices = Server.State["card_notices"].AsArray();
+            foreach (JsonNode notice in notices.Where(n => (string)n["type"] == "issue").ToArray()) notices.Remove(notice);
+            Boot();
+            Run("scene Title2");
+            RefuseOnce("ConstantList", () => Click("Canvas/StartButton"));
+            Click("Canvas/StartButton");
+            ReachMypage();
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -53,6 +54,18 @@ namespace Game.Tests
         protected JsonObject ServerUser()
         {
             return Server.State["card_users"].AsArray().Single(u => (string)u["user_id"] == UserDataController.getUserData.user_id).AsObject();
+        }
+
+        // The server refuses the next request for command with a reply that carries no data, then answers as before;
+        // request is the step that sends it, and that reply is awaited.
+        protected void RefuseOnce(string command, Action request)
+        {
+            Func<JsonObject, JsonNode> answer = Server.Card[command];
+            bool refused = false;
+            Server.Card[command] = req => { Server.Card[command] = answer; refused = true; throw new GameServer.ApiError(200, "refused"); };
+            request();
+            StepUntil(() => refused && !WebTest.jrc.isConnecting());
+            EngineHost.Step(2);
         }
 
         protected static JsonNode Deck(JsonObject user, int deckId) => user["user_deck"].AsArray().Single(d => (int)d["deck_id"] == deckId);
