@@ -452,7 +452,6 @@ public class CardSoldManager : MonoBehaviour
         if (WebTest.jrc.isConnecting() == false && WebTest.jrc.getRecievedJson() != null) {
             string retStr = WebTest.jrc.getRecievedJson();
             Debug.Log("text : " + retStr);
-            isProcessing = false;
             UserDataController.Instance.SendUserDataFunc();
             while (UserDataController.isProcessing) {
                 yield return null;
@@ -467,7 +466,7 @@ public class CardSoldManager : MonoBehaviour
                 SceneManager.LoadScene("Sold_CardSelect",LoadSceneMode.Additive);
             }
         }
-
+        isProcessing = false;
     }
 
     /// <summary>

@@ -534,6 +534,7 @@ public class DeckManager : MonoBehaviour
     {
         // The four slots are appended in deck order, so index 0..3 of this list lines up with
         // card_id1..card_id4 in the request built by DecideButton.
+        selectedMaterialCardID.Clear();
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[deckNo].card_id1);
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[deckNo].card_id2);
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[deckNo].card_id3);
@@ -604,8 +605,8 @@ public class DeckManager : MonoBehaviour
     public void DecideButton()
     {
         Debug.Log("Deck_Set");
-        // Blocks a second Deck_Set request while one is still in flight; the flag is cleared only
-        // once a response body has arrived.
+        // Blocks a second Deck_Set request while one is still in flight; the flag is cleared once
+        // the request has been handled, or has failed.
         if (isProcessing)
         {
             return;
@@ -657,8 +658,6 @@ public class DeckManager : MonoBehaviour
                 string messageText = WebTest.jrc.getRecievedJson();
                 Debug.Log("text : " + messageText);
 
-                isProcessing = false;
-
                 // Player data is refetched before leaving, so the deck screen that reloads shows
                 // the deck as the server now stores it.
                 UserDataController.Instance.SendUserDataFunc();
@@ -689,6 +688,7 @@ public class DeckManager : MonoBehaviour
                 }
             }
         }
+        isProcessing = false;
         yield break;
     }
 

@@ -677,6 +677,11 @@ public class GachaManager : MonoBehaviour
                 hide_CommonUI.SetNextScene("Gacha_Show");
                 show_CommonUI.ChangeUI(hide_CommonUI.gameObject);
             }
+            else
+            {
+                isProcessing = false;
+                GameObject.Find("EventSystem").GetComponent<EventSystem>().enabled = true;
+            }
         }
     }
 }

@@ -835,9 +835,6 @@ public class LimitBreakManager : MonoBehaviour
                 Debug.Log("EXP = " + ret.card[i].exp);
             }
 
-            // Cleared only after a parsed reply.
-            isProcessing = false;
-
             // Refreshes the player's data so the rebuilt lists show the new limit break and the
             // used material is gone.
             UserDataController.Instance.SendUserDataFunc();
@@ -867,6 +864,7 @@ public class LimitBreakManager : MonoBehaviour
 
             }
         }
+        isProcessing = false;
     }
 
     /// <summary>

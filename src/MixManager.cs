@@ -602,8 +602,8 @@ public class MixManager : MonoBehaviour {
 
     public void DecideButton() {
         Debug.Log("Card_Mix");
-        // isProcessing blocks a second send while a request is in flight. It is cleared only after
-        // a reply is parsed.
+        // isProcessing blocks a second send while a request is in flight. It is cleared once the
+        // request has been handled, or has failed.
         if (isProcessing) {
             return;
         }
@@ -673,11 +673,10 @@ public class MixManager : MonoBehaviour {
                 SceneManager.LoadScene("Error");
                 yield break;
             }
-            for (int i = 0; i < ret.card.Length; i++) {
+            for (int i = 0; ret.card != null && i < ret.card.Length; i++) {
                 Debug.Log("Lv = " + ret.card[i].lv);
                 Debug.Log("EXP = " + ret.card[i].exp);
             }
-            isProcessing = false;
 
             // The player's data is reloaded and awaited before leaving, so the next list reflects
             // the merged and consumed cards.
@@ -702,6 +701,7 @@ public class MixManager : MonoBehaviour {
                 SceneManager.LoadScene("CardMix_MaterialSelect", LoadSceneMode.Additive);
             }
         }
+        isProcessing = false;
     }
     public void Sort()
     {

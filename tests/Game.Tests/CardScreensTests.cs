@@ -90,6 +90,8 @@ namespace Game.Tests
             Run("click " + slot.Replace("/Layer/", "/InputLayer/"));
             StepUntil(() => Cells("DeckOrganization_CardSelect").Any());
             Assert.Equal(new[] { 6, 5 }, Listed("DeckOrganization_CardSelect"));
+            // A refused swap leaves the list to choose again.
+            RefuseOnce("Deck_Set", () => Tap("DeckOrganization_CardSelect", 5));
             Tap("DeckOrganization_CardSelect", 6);
             StepUntil(() => Shown(slot + "/Text"));
             Assert.Equal(new[] { 6, 2, 3, 4 }, Enumerable.Range(1, 4).Select(i => (int)Deck(user, 1)["card_id" + i]));
@@ -103,6 +105,7 @@ namespace Game.Tests
         {
             JsonObject user = LogIn();
             Run("scene Gacha");
+            RefuseOnce("Gacha_Draw", () => Run("click Gacha/Panel/Draw10"));
             Run("click Gacha/Panel/Draw10");
             StepUntil(() => Active == "Gacha_Show", 1200);
             int[] drawn = user["user_card"].AsArray().Skip(6).Select(c => (int)c["card_id"]).ToArray();
@@ -143,6 +146,10 @@ namespace Game.Tests
             StepUntil(() => Cells("CardMix_MaterialSelect").Any());
             Assert.Equal("Lv : 1", ShownText("CardMix_MaterialSelect/Panel/Lv"));
             Tap("CardMix_MaterialSelect", 5, 6);
+            // A refused fusion leaves the button working; a reply without the card array goes on.
+            RefuseOnce("Card_Mix", () => Run("click CardMix_MaterialSelect/Panel/Decide"));
+            var mix = Server.Card["Card_Mix"];
+            Server.Card["Card_Mix"] = req => { mix(req); return new JsonObject(); };
             Run("click CardMix_MaterialSelect/Panel/Decide");
             // 50 exp per material rarity (2 + 3), a level per 100.
             StepUntil(() => ShownText("CardMix_MaterialSelect/Panel/EXP") == "EXP : 250");
@@ -161,6 +168,7 @@ namespace Game.Tests
             StepUntil(() => Cells("LimitBreak_MaterialSelect").Any());
             Assert.Equal("限界突破 : 0", ShownText("LimitBreak_MaterialSelect/Panel/LimitBreak"));
             Tap("LimitBreak_MaterialSelect", 2);
+            RefuseOnce("Card_LimitBreak", () => Run("click LimitBreak_MaterialSelect/Panel/Decide"));
             Run("click LimitBreak_MaterialSelect/Panel/Decide");
             StepUntil(() => ShownText("LimitBreak_MaterialSelect/Panel/LimitBreak") == "限界突破 : 1");
             Assert.Equal(1, (int)Card(user, 1)["limitbreak"]);
