@@ -1033,6 +1033,7 @@ public class LiveManager : MonoBehaviour
     public void PushFuncIsLive_CardSelect(Button bt, int id)
     {
         //前の状態保持
+        selectedMaterialCardID.Clear();
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id1);
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id2);
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id3);
@@ -1361,11 +1362,13 @@ public class LiveManager : MonoBehaviour
                 }
             }
 
-            // A null Live_Home reply leaves isProcessing set and no scene loaded, so later calls
-            // on this object return early.
             isProcessing = false;
 
             SceneManager.LoadScene("Live_Select", LoadSceneMode.Additive);
+        }
+        else
+        {
+            isProcessing = false;
         }
     }
 

@@ -804,6 +804,7 @@ public class TrainingManager : MonoBehaviour {
     /// </summary>
     public void PushFuncIsTraining_CardSelect(Button bt,int id)
     {
+        selectedMaterialCardID.Clear();
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id1);
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id2);
         selectedMaterialCardID.Add(UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id3);
@@ -1029,6 +1030,10 @@ public class TrainingManager : MonoBehaviour {
             // Loaded additively, so the home scene and its instance stay alive to receive
             // forceChangeUIFlag later.
             SceneManager.LoadScene("Training_Select", LoadSceneMode.Additive);
+        }
+        else
+        {
+            isProcessing = false;
         }
     }
 

@@ -108,6 +108,8 @@ namespace Game.Tests
             Open("Training");
             Click("Training_Select/Show/Scroll/ThisContent/LiveStageSelectObj0/Button", deck + "Deck0/Card2/Text");
             Click(deck + "Deck0/Card2", "Training_CardSelect/Show/ThisContent/charaLine0/Card0");
+            // After a refused swap the next choice is the one sent.
+            RefuseOnce("Deck_Set", () => Run("click Training_CardSelect/Show/ThisContent/charaLine0/Card1"));
             Run("click Training_CardSelect/Show/ThisContent/charaLine0/Card0");
             StepUntil(() => ShownText(deck + "Deck0/Card2/Text") == "300\n102");
             Assert.Equal(6, (int)Deck(user, 1)["card_id2"]);
