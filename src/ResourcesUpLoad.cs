@@ -49,7 +49,7 @@ public class ResourcesUpLoad : MonoBehaviour
         // サーバーの方のファイル生成日付を取得
         UnityWebRequest request = UnityWebRequest.Get(baseURL + "GetResourcesCreateTime.php");
         yield return request.Send();
-        
+        byte[] createTimeBytes = request.downloadHandler.data;
 
         // 同じファイル名がクライアント側に存在するとき
         if (File.Exists(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat")))
@@ -67,7 +67,6 @@ public class ResourcesUpLoad : MonoBehaviour
 
             if (beforeText != nowText)
             {
-                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"), request.downloadHandler.data);
                 update = true;
             }
             else
@@ -78,7 +77,6 @@ public class ResourcesUpLoad : MonoBehaviour
         // 同じファイル名がクライアント側に存在しないとき
         else
         {
-            File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"), request.downloadHandler.data);
             update = true;
         }
         
@@ -132,13 +130,10 @@ public class ResourcesUpLoad : MonoBehaviour
                         filenames.Add(results[i]);
                     }
                 }
-                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), dateBytes);
             }
-            // なければ無条件でローカルに保存
+            // なければ無条件で全ファイルを取得
             else
             {
-                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), dateBytes);
-
                 for (int i = 0; i < results.Length; i++)
                 {
                     filenames.Add(results[i]);
@@ -190,6 +185,12 @@ public class ResourcesUpLoad : MonoBehaviour
                     yield return null;
                 }
 
+                // 取得に失敗したら保存せずに終える
+                if (request.isNetworkError || request.isHttpError)
+                {
+                    break;
+                }
+
                 File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName(filenames[i]), request.downloadHandler.data);
 
                 isProcessing = false;
@@ -199,6 +200,13 @@ public class ResourcesUpLoad : MonoBehaviour
             filenametext.gameObject.SetActive(false);
             progress.gameObject.SetActive(false);
             num.gameObject.SetActive(false);
+
+            // 日付ファイルは全ファイルを保存できたときだけ保存する（途中で終われば次回取り直す）
+            if (!request.isNetworkError && !request.isHttpError)
+            {
+                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesCreateTime.dat"), createTimeBytes);
+                File.WriteAllBytes(Application.persistentDataPath + "/" + Path.GetFileName("GetResourcesDate.dat"), dateBytes);
+            }
         }
 
         isProcessing = false;

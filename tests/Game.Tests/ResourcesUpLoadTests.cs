@@ -70,6 +70,14 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(files, "a.txt"), "a2");
             Assert.Equal("1 / 1", Tool().num.text);
             Assert.Equal("a2", File.ReadAllText(Local("a.txt")));
+            // A failed download is not saved, and the next run fetches it again.
+            File.WriteAllText(Path.Combine(files, "b.txt"), "b3");
+            var download = Server.Php["DownloadResources.php"];
+            Server.Php["DownloadResources.php"] = (body, type) => { Server.Php["DownloadResources.php"] = download; throw new FileNotFoundException(); };
+            Tool();
+            Assert.Equal("b2", File.ReadAllText(Local("b.txt")));
+            Tool();
+            Assert.Equal("b3", File.ReadAllText(Local("b.txt")));
         }
 
         [Fact]
