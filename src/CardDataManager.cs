@@ -79,10 +79,6 @@ public class CardDataManager : MonoBehaviour
         public int lv_max;                          //カードのレベルマックス
         public int exp;                             //取得しいる経験値
         public int exp_max;                         //次のレベルまでの取得必要経験値
-        /// <summary>
-        /// An existing comment gives a percentage for each table type, but EXPTable below builds
-        /// all three tables with the same formula.
-        /// </summary>
         public int expTableType;                    //経験値テーブル 1は100%　2は120%　3は130%
         public int trust;                           //カードの信頼度
         public int soul_min;                        //カードのソウルステータスパラメータ成長前
@@ -108,16 +104,18 @@ public class CardDataManager : MonoBehaviour
         }
 
         /// <summary>
-        /// Copies the card field by field. list_id, limitBreakCountMax, limitBreak_dress_id,
-        /// initialReward_dress and dress_id are not copied and stay at their default values.
+        /// Copies the card field by field.
         /// </summary>
         public CardData(CardData _carddata)
         {
             id = _carddata.id;
+            list_id = _carddata.list_id;
             charaNo = _carddata.charaNo;
             illustrationNo = _carddata.illustrationNo;
             limitBreak = _carddata.limitBreak;
             limitBreakCount = _carddata.limitBreakCount;
+            limitBreakCountMax = _carddata.limitBreakCountMax;
+            limitBreak_dress_id = _carddata.limitBreak_dress_id;
             name = _carddata.name;
             rarity = _carddata.rarity;
             type = _carddata.type;
@@ -138,6 +136,8 @@ public class CardDataManager : MonoBehaviour
             skill_type = _carddata.skill_type;
             skill_lv = _carddata.skill_lv;
             skill_lv_max = _carddata.skill_lv_max;
+            initialReward_dress = _carddata.initialReward_dress;
+            dress_id = _carddata.dress_id;
             releaseCharaShareData = _carddata.releaseCharaShareData;
             // The nullable arrays are cloned into new arrays, so changing the copy does not affect
             // the source. A null array stays null.
@@ -195,14 +195,14 @@ public class CardDataManager : MonoBehaviour
             int[] exp02 = new int[99];
             int[] exp03 = new int[99];
             // Each level needs 1.1 times the previous level, truncated to an int: 100, 110, 121,
-            // 133 and so on.
+            // 133 and so on; types 2 and 3 start at 120 and 130.
             for (int i = 0; i < 99; i++)
             {
                 if (i == 0)
                 {
                     exp01[i] = 100;
-                    exp02[i] = 100;
-                    exp03[i] = 100;
+                    exp02[i] = 120;
+                    exp03[i] = 130;
                 }
                 else
                 {
@@ -213,7 +213,7 @@ public class CardDataManager : MonoBehaviour
                     exp03[i] = (int)((exp03[i - 1]) * 1.1f);
                 }
             }
-            // This step adds up the running totals: 100, 210, 331 and so on.
+            // This step adds up the running totals: 100, 210, 331 and so on for type 1.
             for (int i = 0; i < 99; i++)
             {
                 if (i == 0)

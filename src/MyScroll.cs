@@ -461,7 +461,10 @@ public class MyScroll : MonoBehaviour, IEndDragHandler, IDragHandler
                 break;
             case "Live":
                 // Shows the index one-based.
-                text.text = "ライブ" + (num + 1).ToString().ToUpperInvariant();
+                if (text != null)
+                {
+                    text.text = "ライブ" + (num + 1).ToString().ToUpperInvariant();
+                }
                 break;
             case "Live_Start":
                 if (liveManager != null)
