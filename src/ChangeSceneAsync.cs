@@ -168,9 +168,13 @@ public class ChangeSceneAsync : MonoBehaviour
                 break;
             case "LoginBonus":
                 e = MyWebRequest.Post("user/loginbonus/get", MyWebRequest.ErrorDialogType.YESNO);
-                // Unlike the other screens, failures of loginbonus/get and loginbonus/add are not
-                // checked here; the flow goes on to CheckLoginBonusTime either way.
                 yield return StartCoroutine(e);
+                if (!(bool)e.Current)
+                {
+                    isProcessing = false;
+                    NBPTMainSystem.eventSystemObj.SetActive(true);
+                    yield break;
+                }
 
                 NBPTMainSystem.CheckLoginBonusTime();
 
@@ -185,6 +189,12 @@ public class ChangeSceneAsync : MonoBehaviour
                     Debug.Log("lang : " + Config.GetLanguage().Split('_')[1]);
                     e = MyWebRequest.Post("user/loginbonus/add", MyWebRequest.ErrorDialogType.YESNO, form);
                     yield return StartCoroutine(e);
+                    if (!(bool)e.Current)
+                    {
+                        isProcessing = false;
+                        NBPTMainSystem.eventSystemObj.SetActive(true);
+                        yield break;
+                    }
                     form = new WWWForm();
                     form.AddField("presentID", NBPTMainSystem.loginBonusAdd.presentID.Value.ToString());
                     form.AddField("lang", Config.GetLanguage().Split('_')[1]);
@@ -192,8 +202,7 @@ public class ChangeSceneAsync : MonoBehaviour
                     yield return StartCoroutine(e);
                     if (!(bool)e.Current)
                     {
-                        // This failure path re-enables input but leaves isProcessing set, so later
-                        // scene changes stay refused until OnDisable resets it.
+                        isProcessing = false;
                         NBPTMainSystem.eventSystemObj.SetActive(true);
                         yield break;
                     }
@@ -201,6 +210,7 @@ public class ChangeSceneAsync : MonoBehaviour
                     yield return StartCoroutine(e);
                     if (!(bool)e.Current)
                     {
+                        isProcessing = false;
                         NBPTMainSystem.eventSystemObj.SetActive(true);
                         yield break;
                     }

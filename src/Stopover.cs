@@ -74,6 +74,12 @@ public class Stopover : MonoBehaviour
                     coroutine = MyWebRequest.Post( "user/loginbonus/get", MyWebRequest.ErrorDialogType.OK_RETRY, null, true, null );
                     yield return StartCoroutine( coroutine );
 
+                    if( !( bool )coroutine.Current )
+                    {
+                        NBPTMainSystem.eventSystemObj.SetActive( true );
+                        yield break;
+                    }
+
                     form = new WWWForm();
                     // Sends the day after the current one; currentDay is nullable and its Value is
                     // read without a check.
@@ -83,6 +89,12 @@ public class Stopover : MonoBehaviour
                     Debug.Log( "lang : " + Config.GetLanguage().Split( '_' )[ 1 ] );
                     coroutine = MyWebRequest.Post( "user/loginbonus/add", MyWebRequest.ErrorDialogType.OK_RETRY, form, true, null );
                     yield return StartCoroutine( coroutine );
+
+                    if( !( bool )coroutine.Current )
+                    {
+                        NBPTMainSystem.eventSystemObj.SetActive( true );
+                        yield break;
+                    }
 
                     form = new WWWForm();
                     form.AddField( "presentID", NBPTMainSystem.loginBonusAdd.presentID.Value.ToString() );
@@ -154,6 +166,12 @@ public class Stopover : MonoBehaviour
                 Debug.Log( "lang : " + Config.GetLanguage().Split( '_' )[ 1 ] );
                 coroutine = MyWebRequest.Post( "user/scenario/finish", MyWebRequest.ErrorDialogType.OK_RETRY, form, true, null );
                 yield return StartCoroutine( coroutine );
+
+                if( !( bool )coroutine.Current )
+                {
+                    NBPTMainSystem.eventSystemObj.SetActive( true );
+                    yield break;
+                }
 
                 // Spends the tickets the started scenario required.
                 NBPTMainSystem.StoryGaugeDec( NBPTMainSystem.scenarioStart.requiredTicket.Value );

@@ -179,6 +179,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedLoginBonusRequestAnsweredNoStaysOnMyPageAndLetsTheNextChangeRun()
+        {
+            ToMyPage();
+            Click("Canvas/NewsViewCanvas/Close");
+            var get = Server.Story["user/loginbonus/get"];
+            Server.Story["user/loginbonus/get"] = (form, t) => throw new GameServer.ApiError(500, "busy");
+            StoryRequests.Clear();
+            Click("Canvas/LoginBonus");
+            Answer("YESNO", "NO");
+            Run("frames 10");
+            Assert.Equal("MyPage", Active);
+            Assert.Empty(StoryRequests);
+            Assert.Equal(0, (int)User["loginBonusDay"]);
+
+            Server.Story["user/loginbonus/get"] = get;
+            Click("Canvas/LoginBonus");
+            Reach("LoginBonus");
+            Assert.Equal(1, (int)User["loginBonusDay"]);
+        }
+
+        [Fact]
         public void TheLoginBonusLoopsPastTheFixedTable()
         {
             // Day 6 of a table of 3 fixed days and a loop of 2: loop entry 1, then 2 and 1 for the coming days.
