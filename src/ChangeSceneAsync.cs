@@ -127,6 +127,7 @@ public class ChangeSceneAsync : MonoBehaviour
                                 NBPTMainSystem.scenarioStart.routeChoice = 1;
                                 NBPTMainSystem.isPrologue = true;
                                 scene = "Main";
+                                break;
                             }
                         }
                     }

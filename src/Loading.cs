@@ -299,6 +299,7 @@ public class Loading : MonoBehaviour
                             NBPTMainSystem.scenarioStart.routeChoice = 1;
                             NBPTMainSystem.isPrologue = true;
                             loadsceneasync = SceneManager.LoadSceneAsync( "Main" );
+                            break;
                         }
                     }
                 }

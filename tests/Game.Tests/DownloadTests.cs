@@ -106,6 +106,21 @@ namespace Game.Tests
             Assert.True(NBPTMainSystem.isPrologue);
             Assert.Equal(1, NBPTMainSystem.scenarioStart.routeChoice);
             Assert.Equal("prologue_01", (string)Server.StoryUser(token)["stories"]["prologue_story_1"]["currentScenarioID"]);
+
+            // Two status entries of the prologue: it is started once.
+            var status = Server.Story["user/status"];
+            Server.Story["user/status"] = (form, t) =>
+            {
+                var reply = status(form, t);
+                var entries = reply["scenarioStatus"].AsArray();
+                entries.Add(entries.First(e => (string)e["storyID"] == "prologue_story_1").DeepClone());
+                return reply;
+            };
+            var start = Server.Story["user/scenario/start"];
+            int starts = 0;
+            Server.Story["user/scenario/start"] = (form, t) => { starts++; return start(form, t); };
+            Assert.Equal("Main", RunToNextScene());
+            Assert.Equal(1, starts);
             PlayerPrefs.SetInt("nbpt_prologue", 1);
             Assert.Equal("Top", RunToNextScene());
         }

@@ -79,7 +79,10 @@ namespace Game.Tests
             Reach("StorySelectEnd");
             Assert.Empty(Requests());
 
-            // Going to Top with the prologue not yet read starts it and plays it in Main instead.
+            // Going to Top with the prologue not yet read starts it (once, though two entries name it) and plays it in
+            // Main instead.
+            var status = NBPTMainSystem.userStatus;
+            status.scenarioStatus = status.scenarioStatus.Concat(status.scenarioStatus.Where(s => s.storyID == "prologue_story_1")).ToArray();
             Changer.LoadSceneAsync("Top");
             Reach("Main");
             Assert.Equal(new[] { "user/scenario/start" }, Requests());
