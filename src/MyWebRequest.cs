@@ -280,8 +280,15 @@ public class MyWebRequest : MonoBehaviour
             Debug.Log(url);
             Debug.Log(request.downloadHandler.text);
             // Fills apiError before returning, so the auth check in Post can read errors from it.
-            // A body that is not JSON throws here.
-            NBPTMainSystem.apiError = JsonMapper.ToObject<NBPTMainSystem.APIError>(request.downloadHandler.text);
+            // A body that is not JSON (or none) gives an error with no message.
+            try
+            {
+                NBPTMainSystem.apiError = JsonMapper.ToObject<NBPTMainSystem.APIError>(request.downloadHandler.text) ?? new NBPTMainSystem.APIError();
+            }
+            catch (JsonException)
+            {
+                NBPTMainSystem.apiError = new NBPTMainSystem.APIError();
+            }
             switch (url)
             {
                 case "user/still/get":

@@ -140,6 +140,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnHttpErrorWhoseBodyIsNotJsonShowsTheDialogAndGivesUp()
+        {
+            BootWithUser();
+            string apiURL = NBPTMainSystem.apiURL;
+            // A server that answers a missing field with a plain-text 404 (the resource server's script).
+            NBPTMainSystem.apiURL = Url + "php/";
+            Post("DownloadResources.php", Dialog.OK);
+            Assert.Equal(Etc(SystemTextManager.systemTextJson.etc.networkConnectionIsRequiredForGameProgress), Answer("OK", "OK"));
+            NBPTMainSystem.apiURL = apiURL;
+            Assert.False(PostResult());
+            Assert.True(NBPTMainSystem.eventSystemObj.activeSelf);
+        }
+
+        [Fact]
         public void ARefusedStoredTokenShowsTheHandOverDialog()
         {
             string token = BootWithUser();
