@@ -85,6 +85,7 @@ public class ChangeImageLanguageType : MonoBehaviour
         if (filemanager.FileExists(filename) == false)
         {
             //ファイルが存在しない
+            count--;
             yield break;
         }
 

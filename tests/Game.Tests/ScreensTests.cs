@@ -283,6 +283,9 @@ namespace Game.Tests
         {
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_en.png"), Png(320, 100));
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_de.png"), Png(640, 200));
+            // A second localised image, whose file is missing, holds nothing up.
+            SceneManager.sceneLoaded += (scene, mode) => Player.SceneTable.Set(UnityEngine.Object.Instantiate(GameObject.Find("Canvas/Title"),
+                GameObject.Find("Canvas").transform).GetComponent<ChangeImageLanguageType>(), "baseFileName", "logo.png");
             SceneManager.LoadScene("Top");
             Run("frames 1");
             CanvasGroup canvas = GameObject.Find("Canvas").GetComponent<CanvasGroup>();
