@@ -34,9 +34,11 @@ public class MenuScript : MonoBehaviour {
         // Wait for the dialog to close before reading its answer.
         yield return FileManager.myDialog.ShowDialogYESNO(SystemTextManager.GetSystemTextAutoLanguageSelect(SystemTextManager.systemTextJson.etc.deletingTheCachedData));
         if (FileManager.myDialog.GetReturnYESNO()) {
-            // Recursive delete of the whole Cache folder; Directory.Delete throws if the folder
-            // does not exist. The per-language timestamps are cleared with it.
-            Directory.Delete(Application.persistentDataPath + "/Cache", true);
+            // Recursive delete of the whole Cache folder, if there is one. The per-language
+            // timestamps are cleared with it.
+            if (Directory.Exists(Application.persistentDataPath + "/Cache")) {
+                Directory.Delete(Application.persistentDataPath + "/Cache", true);
+            }
             PlayerPrefs.DeleteKey("nbpt_timestamp_ja");
             PlayerPrefs.DeleteKey("nbpt_timestamp_en");
             PlayerPrefs.DeleteKey("nbpt_timestamp_de");

@@ -259,6 +259,15 @@ namespace Game.Tests
             StepUntil(() => Active == "DownloadAssets", 600);
             Assert.False(Directory.Exists(cache));
             Assert.False(new[] { "ja", "en", "de", "fr" }.Any(lang => PlayerPrefs.HasKey("nbpt_timestamp_" + lang)));
+
+            // Cleared again with no cache folder.
+            Run("scene Menu");
+            if (Directory.Exists(cache)) Directory.Delete(cache, true);
+            PlayerPrefs.SetInt("nbpt_timestamp_en", 1);
+            Run("click Canvas/Menu/ClearCache");
+            Answer("YESNO", "YES");
+            StepUntil(() => Active == "DownloadAssets", 600);
+            Assert.False(PlayerPrefs.HasKey("nbpt_timestamp_en"));
         }
 
         [Fact]
