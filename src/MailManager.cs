@@ -128,7 +128,7 @@ public class MailManager : MonoBehaviour {
                                                               int.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[0].Split('-')[2]),
                                                               int.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[0]),
                                                               int.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[1]),
-                                                              (int)(float.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[2])));
+                                                              (int)(float.Parse(NBPTMainSystem.presentGet.presents[i].receivedDate.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture)));
                 // The server string "yyyy-MM-dd HH:mm:ss" is taken as UTC and shown in device
                 // local time. Seconds are parsed as float and truncated, so "07.9" gives 7. A
                 // string not in this shape throws.
@@ -142,7 +142,7 @@ public class MailManager : MonoBehaviour {
                                                               int.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[0].Split('-')[2]),
                                                               int.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[0]),
                                                               int.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[1]),
-                                                              (int)(float.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[2])));
+                                                              (int)(float.Parse(NBPTMainSystem.presentGet.presents[i].presentDate.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture)));
                 dateTime = System.DateTime.SpecifyKind(dateTime, System.DateTimeKind.Utc);
                 System.DateTimeOffset dateTimeOffset = dateTime;
                 Debug.Log(dateTimeOffset.ToLocalTime().LocalDateTime);

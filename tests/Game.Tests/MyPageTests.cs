@@ -102,15 +102,20 @@ namespace Game.Tests
         public void ThePresentBoxReceivesOneThenAllAndTheGemsRise()
         {
             Call("user/present/add", token, "presentID", "login_day_coin_2");
+            User["presents"][0]["presentDate"] = "2024-05-06 07:08:09.5";
             ToMyPage();
             Click("Canvas/NewsViewCanvas/Close");
             Assert.True(Shown("Canvas/MailButton/Mark"));
             Assert.Equal("5", Text("Header/GemCount"));
 
-            Click("Canvas/MailButton");
-            StepUntil(() => Shown("Canvas/MailCanvas"));
+            // On a device whose locale writes a decimal comma.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Click("Canvas/MailButton"); StepUntil(() => Shown("Canvas/MailCanvas")); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             Transform[] rows = Rows("Canvas/MailCanvas/ScrollView/Content");
             Assert.Equal(new[] { "2 coins", "Welcome gift" }, rows.Select(r => r.Find("DescriptionText").GetComponent<Text>().text));
+            Assert.Equal(new System.DateTime(2024, 5, 6, 7, 8, 9, System.DateTimeKind.Utc).ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"), rows[1].Find("TitleText").GetComponent<Text>().text);
             Assert.Equal("coin", rows[0].Find("Item_Icon").GetComponent<Image>().sprite.name);
             Click(Player.Host.PathOf(rows[0]) + "/button_sub_SS");
             StepUntil(() => Rows("Canvas/MailCanvas/ScrollView/Content").Length == 1 && NBPTMainSystem.eventSystemObj.activeSelf);
