@@ -155,6 +155,7 @@ public class LoginBonusManager : MonoBehaviour {
 
             }
 
+            sprite = null;
             if (SpriteAtlasManager.spriteAtlas != null)
             {
                 sprite = SpriteAtlasManager.spriteAtlas.GetSprite(imageName);

@@ -162,11 +162,17 @@ namespace Game.Tests
         {
             ToMyPage();
             Click("Canvas/NewsViewCanvas/Close");
+            // With only the initial-data atlas loaded, each coming day still shows its own image.
+            var atlas = SpriteAtlasManager.spriteAtlas;
+            SpriteAtlasManager.spriteAtlas = null;
             Click("Canvas/LoginBonus");
             Reach("LoginBonus");
+            SpriteAtlasManager.spriteAtlas = atlas;
             Assert.Equal(1, (int)User["loginBonusDay"]);
             Assert.Equal("1 coin", Text("Canvas/LoginBonusManager/loginBonusText"));
             Assert.Equal("×2", Text("Canvas/LoginBonusManager/sinceTomorrowLoginBonusNumText0"));
+            Assert.Equal(new[] { "coin_fragment", "coin", "coin", "coin_fragment", "coin", "coin_fragment" },
+                Object.FindObjectOfType<LoginBonusManager>().sinceTomorrowLoginBonusImage.Select(i => i.sprite.name));
             int coins = (int)User["coin"];
 
             Click("Canvas/WatchPOP/GetMore");
