@@ -9,6 +9,8 @@ public class CommonLogo : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
+		Movie.moviefile = movie;
+		Movie.moviePlayerMode = true;
 		Movie.nextscene = nextscene;
 		Movie.canskip = canskip;
 		SceneManager.LoadScene ("Movie");

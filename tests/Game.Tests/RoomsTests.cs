@@ -140,7 +140,14 @@ namespace Game.Tests
         public void TheOpeningStopsTheAudioPlaysTheMovieThenGoesOnAndCrossSkipsWhenAllowed()
         {
             AudioManager.Instance.PlayBGMStart("bgm_01", false, true, true);
-            Run("scene Logo");
+            // The movie the logo is set up with is the one played.
+            SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Logo") Object.FindObjectOfType<CommonLogo>().movie = "logo_02.mp4"; };
+            var output = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            try { Run("scene Logo"); Run("frames 1"); }
+            finally { System.Console.SetOut(console); }
+            Assert.Contains("PlayFullScreenMovie logo_02.mp4", output.ToString());
             Assert.Equal("Movie", Active);
             Assert.False(Bgm.isPlaying);
             StepUntil(() => Active == "Top", 120);
