@@ -18,7 +18,7 @@ public class FooterManager : MonoBehaviour
 	public Text moviereward_ballon_nextTimeText;
 
 	/// <summary>
-	/// Runs on every scene load, since this object subscribes in Awake and never unsubscribes.
+	/// Runs on every scene load while this object lives: it subscribes in Awake and unsubscribes in OnDestroy.
 	/// </summary>
 	void OnSceneLoaded(Scene scene, LoadSceneMode sceneMode)
     {
@@ -29,6 +29,11 @@ public class FooterManager : MonoBehaviour
     void Awake()
     {
         SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
     // Start is called before the first frame update

@@ -234,6 +234,14 @@ namespace Game.Tests
             ADVManager.advReturn = true;
             Run("scene MyPage");
             Assert.False(header.activeSelf || footer.activeSelf);
+
+            // A destroyed footer no longer follows the scene loads.
+            Text balloon = footer.GetComponent<FooterManager>().moviereward_ballon_nextTimeText;
+            UnityEngine.Object.Destroy(footer);
+            Run("frames 1");
+            balloon.text = "";
+            Run("scene ImageAlbum");
+            Assert.Equal("", balloon.text);
         }
 
         [Fact]
