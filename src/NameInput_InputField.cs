@@ -48,6 +48,10 @@ public class NameInput_InputField : MonoBehaviour
                 {
                     enterButton.interactable = true;
                 }
+                else
+                {
+                    enterButton.interactable = false;
+                }
             }
 
             //　名前が未入力だったとき
