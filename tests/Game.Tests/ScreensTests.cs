@@ -79,7 +79,10 @@ namespace Game.Tests
             Reach("StorySelectEnd");
             Assert.Empty(Requests());
 
-            // Going to Top with the prologue not yet read starts it and plays it in Main instead.
+            // Going to Top with the prologue not yet read starts it (once, though two entries name it) and plays it in
+            // Main instead.
+            var status = NBPTMainSystem.userStatus;
+            status.scenarioStatus = status.scenarioStatus.Concat(status.scenarioStatus.Where(s => s.storyID == "prologue_story_1")).ToArray();
             Changer.LoadSceneAsync("Top");
             Reach("Main");
             Assert.Equal(new[] { "user/scenario/start" }, Requests());
@@ -231,6 +234,14 @@ namespace Game.Tests
             ADVManager.advReturn = true;
             Run("scene MyPage");
             Assert.False(header.activeSelf || footer.activeSelf);
+
+            // A destroyed footer no longer follows the scene loads.
+            Text balloon = footer.GetComponent<FooterManager>().moviereward_ballon_nextTimeText;
+            UnityEngine.Object.Destroy(footer);
+            Run("frames 1");
+            balloon.text = "";
+            Run("scene ImageAlbum");
+            Assert.Equal("", balloon.text);
         }
 
         [Fact]
@@ -280,6 +291,9 @@ namespace Game.Tests
         {
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_en.png"), Png(320, 100));
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "title_de.png"), Png(640, 200));
+            // A second localised image, whose file is missing, holds nothing up.
+            SceneManager.sceneLoaded += (scene, mode) => Player.SceneTable.Set(UnityEngine.Object.Instantiate(GameObject.Find("Canvas/Title"),
+                GameObject.Find("Canvas").transform).GetComponent<ChangeImageLanguageType>(), "baseFileName", "logo.png");
             SceneManager.LoadScene("Top");
             Run("frames 1");
             CanvasGroup canvas = GameObject.Find("Canvas").GetComponent<CanvasGroup>();
