@@ -1075,8 +1075,8 @@ public class TrainingManager : MonoBehaviour {
             isProcessing = false;
             textWait = true;
             trainingMainText.text = "";
-            // Counts the lines on the current page; at 4 the text waits for a tap and the count
-            // resets. Only the EXP line increments it.
+            // Counts the result lines on the current page; at 4 the text waits for a tap and the
+            // count resets.
             int textcount = 0;
             trainingMainText.text += "練習 " + getTraining.user_training[0].progress.ToString() + " 回目、開始\n";
 
@@ -1094,6 +1094,7 @@ public class TrainingManager : MonoBehaviour {
 
             if (getTraining.user_data.modified_param.rank != 0) {
                 trainingMainText.text += "ランクが " + getTraining.user_data.rank.ToString() + " に上がった\n";
+                textcount++;
             }
             if (textcount == 4)
             {
@@ -1107,6 +1108,7 @@ public class TrainingManager : MonoBehaviour {
                 if (getTraining.user_card[i].modified_params.trust != 0)
                 {
                     trainingMainText.text += getTraining.user_card[i].chara_id.ToString() + " の信頼度が " + getTraining.user_card[i].modified_params.trust.ToString() + " 上がった\n";
+                    textcount++;
                 }
                 if (textcount == 4)
                 {
@@ -1119,6 +1121,7 @@ public class TrainingManager : MonoBehaviour {
             if (getTraining.user_data.modified_param.tension != 0 && getTraining.user_data.modified_param.tension != -100)
             {
                 trainingMainText.text += "テンションが " + getTraining.user_data.modified_param.tension.ToString() + " 上がった\n";
+                textcount++;
             }
             if (textcount == 4)
             {
@@ -1129,6 +1132,7 @@ public class TrainingManager : MonoBehaviour {
             if (getTraining.user_data.modified_param.tension_bonus != 0)
             {
                 trainingMainText.text += "テンションボーナスが発生\n";
+                textcount++;
             }
             if (textcount == 4)
             {

@@ -116,6 +116,10 @@ namespace Game.Tests
 
             Run("click " + deck + "DecideButton");
             StepUntil(() => ShownText("Training_Main/trainingMainText")?.StartsWith("練習 1 回目、開始\nEXPを 30 獲得\n") == true);
+            // Four result lines fill a page: Next shows the rest, then sends the next round.
+            Assert.Equal(5, ShownText("Training_Main/trainingMainText").Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length);
+            Run("click Training_Main/Show/NextButton");
+            Assert.Matches("^\\d+ の信頼度が 1 上がった\nテンションが", ShownText("Training_Main/trainingMainText"));
             Run("click Training_Main/Show/NextButton");
             StepUntil(() => ShownText("Training_Main/trainingMainText")?.StartsWith("練習 2 回目") == true);
             Assert.Equal(60, (int)user["user_data"]["exp"]);
@@ -167,7 +171,9 @@ namespace Game.Tests
             StartRun();
             user["user_training"]["progress"] = 9;
             Run("click Training_Main/Show/NextButton");
+            Run("click Training_Main/Show/NextButton");
             StepUntil(() => ShownText("Training_Main/trainingMainText")?.StartsWith("練習 10 回目") == true);
+            Run("click Training_Main/Show/NextButton");
             Run("click Training_Main/Show/NextButton");
             Assert.Equal("練習終了\n", ShownText("Training_Main/trainingMainText"));
             Run("click Training_Main/Show/NextButton");
@@ -176,6 +182,7 @@ namespace Game.Tests
 
             user["user_data"]["tension"] = 95;
             StartRun();
+            Run("click Training_Main/Show/NextButton");
             Assert.Contains("テンションボーナスが発生\n", ShownText("Training_Main/trainingMainText"));
             Run("click Training_Main/Show/NextButton");
             Assert.Equal("イベントライブが発生！\n", ShownText("Training_Main/trainingMainText"));
