@@ -55,15 +55,15 @@ public class LiveResult : MonoBehaviour
         // This show's share of the total: the deck value for the current deck times the boost.
         int livePoint = _LiveManager.deckList[_LiveManager.deckNo] * _LiveManager.boost;
         // Points held before this show, used as the start of the count-up.
-        int tmp = sumPoint - livePoint;
+        int startPoint = sumPoint - livePoint;
 
         // Floors the start at zero when the show's share exceeds the stored total.
-        if (tmp < 0)
-        { tmp = 0; }
+        if (startPoint < 0)
+        { startPoint = 0; }
         //ポイントカウントアップ
         for (int i = 0; i < 60; i++)
         {
-            SumResultText.text = "合計獲得ポイント：" + (tmp + (livePoint / 60) * i).ToString();
+            SumResultText.text = "合計獲得ポイント：" + (startPoint + (livePoint / 60) * i).ToString();
             yield return null;
         }
 
