@@ -25,7 +25,7 @@ public class ResourcesUpLoad : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        StartCoroutine(Test());
+        StartCoroutine(DownloadResources());
     }
 
     // Update is called once per frame
@@ -40,7 +40,7 @@ public class ResourcesUpLoad : MonoBehaviour
 
 
 
-    IEnumerator Test()
+    IEnumerator DownloadResources()
     {
         isProcessing = true;
 
@@ -345,19 +345,19 @@ public class ResourcesUpLoad : MonoBehaviour
 
     public IEnumerator UnityWebRequestDownloadProgressShow(string filename, UnityWebRequest request)
     {
-        float tmp_progress = 0;
+        float shownProgress = 0;
         while (isProcessing)
         {
-            if (tmp_progress < request.downloadProgress)
+            if (shownProgress < request.downloadProgress)
             {
-                tmp_progress = request.downloadProgress;
+                shownProgress = request.downloadProgress;
             }
 
-            Debug.Log(filename + " : " + tmp_progress);
+            Debug.Log(filename + " : " + shownProgress);
             filenametext.text = filename;
-            progress.text = ((int)(tmp_progress * 100)).ToString() + "%";
+            progress.text = ((int)(shownProgress * 100)).ToString() + "%";
 
-            if (tmp_progress >= 1)
+            if (shownProgress >= 1)
             {
                 yield break;
             }
@@ -368,30 +368,30 @@ public class ResourcesUpLoad : MonoBehaviour
 
     public Sprite SpriteFromTexture2D(Texture2D texture)
     {
-        Sprite s = null;
+        Sprite sprite = null;
 
         if (texture)
         {
-            s = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+            sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         }
 
-        return s;
+        return sprite;
     }
 
     public Sprite SpriteFromFile(string path)
     {
-        Sprite s = null;
+        Sprite sprite = null;
 
         Texture2D tex2D = Texture2DFromFile(path);
 
         if (tex2D)
         {
-            s = SpriteFromTexture2D(tex2D);
+            sprite = SpriteFromTexture2D(tex2D);
         }
 
         tex2D = null;
 
-        return s;
+        return sprite;
     }
 
     public Texture2D Texture2DFromFile(string path)
