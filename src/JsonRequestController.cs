@@ -98,8 +98,8 @@ public class JsonRequestController : MonoBehaviour {
 		var request = new UnityWebRequest(url);
 		request.method = UnityWebRequest.kHttpVerbPOST;
 		request.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(jsonString));
-		DownloadHandlerBuffer dH = new DownloadHandlerBuffer();
-		request.downloadHandler = dH;
+		DownloadHandlerBuffer downloadHandler = new DownloadHandlerBuffer();
+		request.downloadHandler = downloadHandler;
 		request.SetRequestHeader("Content-Type", "application/json");
 
 		// リクエスト送信
@@ -111,7 +111,7 @@ public class JsonRequestController : MonoBehaviour {
 
 			// 通信エラー
 		} else if (request.responseCode == 200) {
-			recievedJsonString = dH.text;
+			recievedJsonString = downloadHandler.text;
 		} else {
 			
 			recievedJsonString = null;

@@ -269,14 +269,14 @@ public class TopController : MonoBehaviour
         isProcessing = true;
     }
 
-    public void NoticeList(string type, int count)
+    public void NoticeList(string type, int accesscount)
     {
         if (isProcessing == true)
         {
             return;
         }
         Debug.Log("NoticeList");
-        accessCount = count;
+        accessCount = accesscount;
         SendNoticeList sendnoticelist = new SendNoticeList();
         sendnoticelist.version = client_version;
         sendnoticelist.user_id = UserDataController.getUserData.user_id;
@@ -287,14 +287,14 @@ public class TopController : MonoBehaviour
         isProcessing = true;
     }
 
-    public void NoticeGet(int notice_id, int count)
+    public void NoticeGet(int notice_id, int accesscount)
     {
         if (isProcessing == true)
         {
             return;
         }
         Debug.Log("NoticeGet");
-        accessCount = count;
+        accessCount = accesscount;
         SendNoticeGet sendnoticeget = new SendNoticeGet();
         sendnoticeget.version = client_version;
         sendnoticeget.user_id = UserDataController.getUserData.user_id;
