@@ -120,7 +120,7 @@ public class LiveManager : MonoBehaviour
     public static int selectedBaseCardID;
 
     //// Sort関連
-    static int sort_updown = 0;
+    static int sort_updown = (int)CardSortManager.SORT_UPDOWN.SORT_UP;
 
     /// <summary>
     /// Static, so the chosen sort and filter carry over between visits to the card select screen.
@@ -129,7 +129,7 @@ public class LiveManager : MonoBehaviour
     int sort_type_tmp;
     [SerializeField]
     Button[] sort_type_interactable;
-    static int show_type = 0;
+    static int show_type = (int)CardSortManager.SHOW_TYPE.SHOW_ALL;
     int show_type_tmp;
     [SerializeField]
     Button[] show_type_interactable;
@@ -248,7 +248,7 @@ public class LiveManager : MonoBehaviour
     void Awake ()
     {
         audiomanager = AudioManager.Instance;
-        WebTest temp = WebTest.Instance;
+        WebTest webTest = WebTest.Instance;
 
         if (isLive)
         {
@@ -259,11 +259,11 @@ public class LiveManager : MonoBehaviour
             switch (sort_updown)
             {
                 //昇順(指定したものが上)
-                case 0:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_UP:
                     upDownText.text = "昇順";
                     break;
                 //降順(指定したものが下)
-                case 1:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_DOWN:
                     upDownText.text = "降順";
                     break;
             }
@@ -569,7 +569,7 @@ public class LiveManager : MonoBehaviour
     // LIVEが出来る場所一覧
     void CreateStageList()
     {
-        int firstTimeSet = 0;
+        int buttonCount = 0;
         // リストに入っている物削除
         myScroll.buttons.Clear();
 
@@ -583,7 +583,7 @@ public class LiveManager : MonoBehaviour
             }
 
             // 親オブジェクト
-            GameObject obj = (GameObject)Instantiate(
+            GameObject obj = Instantiate(
             stageSelectButtonPrefab,					// クローン元オブジェクト
             new Vector3(0.0f, 0.0f, 0.0f), 				// 位置 : 0
             transform.rotation);							// 回転率 : クローン元と同じ
@@ -593,7 +593,7 @@ public class LiveManager : MonoBehaviour
             obj.transform.SetSiblingIndex(i + 1);
 
             // 親オブジェクト
-            GameObject tObj = (GameObject)Instantiate(
+            GameObject tObj = Instantiate(
             stageSelectButtonPrefab,					// クローン元オブジェクト
             new Vector3(0.0f, 0.0f, 0.0f), 				// 位置 : 0
             transform.rotation);							// 回転率 : クローン元と同じ
@@ -605,13 +605,13 @@ public class LiveManager : MonoBehaviour
 
             tObj.transform.Find("Button/Text").GetComponent<Text>().text = getLiveHome.live.normal_live[i].name;
 
-            var tBT = obj.transform.Find("Button").GetComponent<Button>();
+            var thisBT = obj.transform.Find("Button").GetComponent<Button>();
             var targetBT = tObj.transform.Find("Button").GetComponent<Button>();
 
             // ボタンEventをつける
-            tBT.gameObject.AddComponent<BypassButtonEvent>().target = targetBT.gameObject.GetComponent<Button>();
+            thisBT.gameObject.AddComponent<BypassButtonEvent>().target = targetBT.gameObject.GetComponent<Button>();
             // phoneのみ
-            tBT.gameObject.GetComponent<BypassButtonEvent>().onPointerEnter = true;
+            thisBT.gameObject.GetComponent<BypassButtonEvent>().onPointerEnter = true;
 
             // Copied into a local so each lambda keeps its own index instead of the loop
             // variable's final value.
@@ -627,13 +627,13 @@ public class LiveManager : MonoBehaviour
 
             myScroll.buttons.Add(targetBT);
 
-            firstTimeSet++;
+            buttonCount++;
         }
 
         //汎用化
         myScroll.ButtonInit();
         // The maximum is the last index; with no unlocked stage it becomes -1.
-        myScroll.SetMax(firstTimeSet - 1);
+        myScroll.SetMax(buttonCount - 1);
 
     }
 
@@ -796,7 +796,7 @@ public class LiveManager : MonoBehaviour
 
         int index = 0;//ユーザカードのためのinit
         int matIndex = 0;//マテリアルカードのためのinit
-        bool firstTimeSet = true;
+        bool isNewLine = true;
         List<GameObject> allChildlenObjects = new List<GameObject>();
         List<GameObject> tAllChildlenObjects2 = new List<GameObject>();
 
@@ -812,9 +812,9 @@ public class LiveManager : MonoBehaviour
         // reaches a multiple of six.
         while (index < userCard.Count)
         {
-            if (firstTimeSet)
+            if (isNewLine)
             {
-                GameObject obj = (GameObject)Instantiate(
+                GameObject obj = Instantiate(
                 charaListLinePrefab,					// クローン元オブジェクト
                 new Vector3(0.0f, 0.0f, 0.0f), 				// 位置 : 0
                 transform.rotation);							// 回転率 : クローン元と同じ
@@ -826,7 +826,7 @@ public class LiveManager : MonoBehaviour
 
                 allChildlenObjects = GetAllChildren.GetAll(obj);
 
-                GameObject tObj = (GameObject)Instantiate(
+                GameObject tObj = Instantiate(
                 charaListLinePrefab,					// クローン元オブジェクト
                 new Vector3(0.0f, 0.0f, 0.0f), 				// 位置 : 0
                 transform.rotation);							// 回転率 : クローン元と同じ
@@ -845,13 +845,13 @@ public class LiveManager : MonoBehaviour
                     tAllChildlenObjects2[t].gameObject.SetActive(false);
                 }
 
-                firstTimeSet = false;
+                isNewLine = false;
             }
 
             switch (show_type)
             {
                 //全てのキャラ
-                case 0:
+                case (int)CardSortManager.SHOW_TYPE.SHOW_ALL:
 
                     //引っかかる場合同じボタンみたい
                     if (tAllChildlenObjects2[matIndex % 6].GetComponent<Button>() != null)
@@ -890,22 +890,22 @@ public class LiveManager : MonoBehaviour
                         // ボタンにリスナー追加
                         tAllChildlenObjects2[matIndex % 6].GetComponent<Button>().onClick.AddListener(() => PushFunc(bt, userCard[tempIndex].id));
 
-                        GameObject needsLvText = new GameObject();
-                        needsLvText.name = "Text";
+                        GameObject card_idText = new GameObject();
+                        card_idText.name = "Text";
 
-                        needsLvText.AddComponent<Text>();
+                        card_idText.AddComponent<Text>();
 
-                        needsLvText.GetComponent<Text>().text = userCard[tempIndex].card_id.ToString().Substring(0, 3) + "\n" + userCard[tempIndex].card_id.ToString().Substring(3, 3);
-                        needsLvText.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
-                        needsLvText.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                        needsLvText.GetComponent<Text>().fontSize = 22;
-                        needsLvText.GetComponent<Text>().color = Color.white;
+                        card_idText.GetComponent<Text>().text = userCard[tempIndex].card_id.ToString().Substring(0, 3) + "\n" + userCard[tempIndex].card_id.ToString().Substring(3, 3);
+                        card_idText.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
+                        card_idText.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+                        card_idText.GetComponent<Text>().fontSize = 22;
+                        card_idText.GetComponent<Text>().color = Color.white;
 
-                        needsLvText.transform.SetParent(tAllChildlenObjects2[matIndex % 6].transform, false);
+                        card_idText.transform.SetParent(tAllChildlenObjects2[matIndex % 6].transform, false);
 
                         //影
-                        needsLvText.AddComponent<Outline>();
-                        needsLvText.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                        card_idText.AddComponent<Outline>();
+                        card_idText.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
 
                         buttonList.Add(tAllChildlenObjects2[matIndex % 6].GetComponent<Button>());
                         buttonImageList.Add(tAllChildlenObjects2[matIndex % 6].GetComponent<Image>());
@@ -917,7 +917,7 @@ public class LiveManager : MonoBehaviour
                         matIndex++;
                         if (matIndex % 6 == 0)
                         {
-                            firstTimeSet = true;
+                            isNewLine = true;
                         }
                     }
                     break;
@@ -1103,9 +1103,9 @@ public class LiveManager : MonoBehaviour
         sendLive.boost = boost;
 
         // Json型に変換
-        string jsonSetDeck = JsonUtility.ToJson(sendLive) ?? string.Empty;
+        string jsonLive = JsonUtility.ToJson(sendLive) ?? string.Empty;
 
-        WebTest.jrc.StartConnection("Live", jsonSetDeck);
+        WebTest.jrc.StartConnection("Live", jsonLive);
 
         StartCoroutine(DecideButtonCoroutine());
     }
@@ -1303,9 +1303,9 @@ public class LiveManager : MonoBehaviour
         sendLiveHome.verification_data = UserDataController.getUserData.verification_data;
 
         // Json型に変換
-        string jsonSetPlayState = JsonUtility.ToJson(sendLiveHome) ?? string.Empty;
+        string jsonLiveHome = JsonUtility.ToJson(sendLiveHome) ?? string.Empty;
 
-        WebTest.jrc.StartConnection("Live_Home", jsonSetPlayState);
+        WebTest.jrc.StartConnection("Live_Home", jsonLiveHome);
 
         StartCoroutine(ProcessingSendLiveHomeCoroutine());
     }
@@ -1387,9 +1387,9 @@ public class LiveManager : MonoBehaviour
         sendLive.verification_data = UserDataController.getUserData.verification_data;
 
         // Json型に変換
-        string jsonSetDeck = JsonUtility.ToJson(sendLive) ?? string.Empty;
+        string jsonLive = JsonUtility.ToJson(sendLive) ?? string.Empty;
         
-        WebTest.jrc.StartConnection("Live", jsonSetDeck);
+        WebTest.jrc.StartConnection("Live", jsonLive);
 
         StartCoroutine(ProcessingSendLiveCoroutine());
     }

@@ -217,7 +217,7 @@ public class TrainingManager : MonoBehaviour {
     void Awake () {
         audiomanager = AudioManager.Instance;
 
-        var wb = WebTest.Instance;
+        var webTest = WebTest.Instance;
 
         // ホーム画面
 
@@ -233,10 +233,10 @@ public class TrainingManager : MonoBehaviour {
         {
             switch (sort_updown)
             {
-                case 0:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_UP:
                     upDownText.text = "昇順";
                     break;
-                case 1:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_DOWN:
                     upDownText.text = "降順";
                     break;
                 default:
@@ -375,35 +375,35 @@ public class TrainingManager : MonoBehaviour {
             // Each stage gets two copies. The one under thisContentObj receives pointer input and
             // BypassButtonEvent forwards it to the visible copy under targetContentObj, which
             // holds the listeners.
-            GameObject tmp = Instantiate(stageSelectButtonPrefab, new Vector3(0, 0, 0), transform.rotation);
-            tmp.name = "LiveStageSelectObj" + i;
-            tmp.transform.SetParent(thisContentObj.transform, false);
+            GameObject thisObj = Instantiate(stageSelectButtonPrefab, new Vector3(0, 0, 0), transform.rotation);
+            thisObj.name = "LiveStageSelectObj" + i;
+            thisObj.transform.SetParent(thisContentObj.transform, false);
             // The sibling index comes from the stage index, not from idCounter, so skipped stages
             // leave gaps in the numbering. Index 0 stays with the child that was already there.
-            tmp.transform.SetSiblingIndex(i + 1);
+            thisObj.transform.SetSiblingIndex(i + 1);
 
-            GameObject obj = Instantiate(stageSelectButtonPrefab, new Vector3(0, 0, 0), transform.rotation);
-            obj.name = "LiveStageSelectObj" + i;
-            obj.transform.SetParent(targetContentObj.transform, false);
-            obj.GetComponent<CanvasGroup>().alpha = 1.0f;
-            obj.transform.SetSiblingIndex(i + 1);
+            GameObject targetObj = Instantiate(stageSelectButtonPrefab, new Vector3(0, 0, 0), transform.rotation);
+            targetObj.name = "LiveStageSelectObj" + i;
+            targetObj.transform.SetParent(targetContentObj.transform, false);
+            targetObj.GetComponent<CanvasGroup>().alpha = 1.0f;
+            targetObj.transform.SetSiblingIndex(i + 1);
 
-            obj.transform.Find("Button/Text").GetComponent<Text>().text = getTrainingHome.live.normal_live[i].name;
+            targetObj.transform.Find("Button/Text").GetComponent<Text>().text = getTrainingHome.live.normal_live[i].name;
 
-            Button thisBT = tmp.transform.Find("Button").GetComponent<Button>();
-            thisBT.gameObject.AddComponent<BypassButtonEvent>().target = obj.transform.Find("Button").gameObject.GetComponent<Button>();
+            Button thisBT = thisObj.transform.Find("Button").GetComponent<Button>();
+            thisBT.gameObject.AddComponent<BypassButtonEvent>().target = targetObj.transform.Find("Button").gameObject.GetComponent<Button>();
             thisBT.gameObject.GetComponent<BypassButtonEvent>().onPointerEnter = true;
-            Button targetBT = obj.transform.Find("Button").GetComponent<Button>();
+            Button targetBT = targetObj.transform.Find("Button").GetComponent<Button>();
             targetBT.onClick.AddListener(() => {
                 audiomanager.PlaySysSEStart("sysse_ok");
             });
             // Copies so that each lambda captures this iteration's value rather than the loop
             // variable.
-            int tmp_id = i;
+            int stageIndex = i;
             int pos = buttonCounter;
             targetBT.onClick.AddListener(() => {
                 // 第何回トレーニングなのか指定
-                trainingIndex = tmp_id;
+                trainingIndex = stageIndex;
             return; });
             // trainingID becomes 1 for every stage; which stage was picked is kept in
             // trainingIndex.
@@ -435,7 +435,7 @@ public class TrainingManager : MonoBehaviour {
 
         // The illustration database is keyed by card_id as a string, and each entry gives the
         // "popThumnail" sprite path under Resources.
-        TextAsset json = (TextAsset)Resources.Load("Json/CardillustrationDataBase") as TextAsset;
+        TextAsset json = (TextAsset)Resources.Load("Json/CardillustrationDataBase");
         string JsonStr = json.text;
         JsonData data = JsonMapper.ToObject(JsonStr);
         Debug.Log(JsonStr);
@@ -465,21 +465,21 @@ public class TrainingManager : MonoBehaviour {
                     });
 
                     // 装飾
-                    GameObject tmp = new GameObject();
-                    tmp.name = "Text";
-                    tmp.AddComponent<Text>();
+                    GameObject cardIdText = new GameObject();
+                    cardIdText.name = "Text";
+                    cardIdText.AddComponent<Text>();
                     // Shows card_id as two lines of three digits, so 100123 becomes "100\n123".
                     // Substring needs at least six digits, otherwise it throws.
-                    tmp.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
-                    tmp.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
-                    tmp.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                    tmp.GetComponent<Text>().fontSize = 64;
-                    tmp.GetComponent<Text>().color = Color.white;
-                    tmp.transform.SetParent(deckbutton[i].card_id1.transform, false);
-                    tmp.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
-                    tmp.AddComponent<Outline>();
-                    tmp.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
-                    tmp.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
+                    cardIdText.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
+                    cardIdText.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
+                    cardIdText.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+                    cardIdText.GetComponent<Text>().fontSize = 64;
+                    cardIdText.GetComponent<Text>().color = Color.white;
+                    cardIdText.transform.SetParent(deckbutton[i].card_id1.transform, false);
+                    cardIdText.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
+                    cardIdText.AddComponent<Outline>();
+                    cardIdText.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                    cardIdText.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
                 }
                 if(!card_id2_flag && UserDataController.userPlayData.user_deck[i].card_id2 == UserDataController.userPlayData.user_card[j].id)
                 {
@@ -494,19 +494,19 @@ public class TrainingManager : MonoBehaviour {
                     });
 
                     // 装飾
-                    GameObject tmp = new GameObject();
-                    tmp.name = "Text";
-                    tmp.AddComponent<Text>();
-                    tmp.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
-                    tmp.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
-                    tmp.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                    tmp.GetComponent<Text>().fontSize = 64;
-                    tmp.GetComponent<Text>().color = Color.white;
-                    tmp.transform.SetParent(deckbutton[i].card_id2.transform, false);
-                    tmp.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
-                    tmp.AddComponent<Outline>();
-                    tmp.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
-                    tmp.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
+                    GameObject cardIdText = new GameObject();
+                    cardIdText.name = "Text";
+                    cardIdText.AddComponent<Text>();
+                    cardIdText.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
+                    cardIdText.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
+                    cardIdText.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+                    cardIdText.GetComponent<Text>().fontSize = 64;
+                    cardIdText.GetComponent<Text>().color = Color.white;
+                    cardIdText.transform.SetParent(deckbutton[i].card_id2.transform, false);
+                    cardIdText.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
+                    cardIdText.AddComponent<Outline>();
+                    cardIdText.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                    cardIdText.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
                 }
                 if(!card_id3_flag && UserDataController.userPlayData.user_deck[i].card_id3 == UserDataController.userPlayData.user_card[j].id)
                 {
@@ -521,19 +521,19 @@ public class TrainingManager : MonoBehaviour {
                     });
 
                     // 装飾
-                    GameObject tmp = new GameObject();
-                    tmp.name = "Text";
-                    tmp.AddComponent<Text>();
-                    tmp.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
-                    tmp.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
-                    tmp.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                    tmp.GetComponent<Text>().fontSize = 64;
-                    tmp.GetComponent<Text>().color = Color.white;
-                    tmp.transform.SetParent(deckbutton[i].card_id3.transform, false);
-                    tmp.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
-                    tmp.AddComponent<Outline>();
-                    tmp.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
-                    tmp.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
+                    GameObject cardIdText = new GameObject();
+                    cardIdText.name = "Text";
+                    cardIdText.AddComponent<Text>();
+                    cardIdText.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
+                    cardIdText.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
+                    cardIdText.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+                    cardIdText.GetComponent<Text>().fontSize = 64;
+                    cardIdText.GetComponent<Text>().color = Color.white;
+                    cardIdText.transform.SetParent(deckbutton[i].card_id3.transform, false);
+                    cardIdText.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
+                    cardIdText.AddComponent<Outline>();
+                    cardIdText.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                    cardIdText.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
                 }
                 if(!card_id4_flag && UserDataController.userPlayData.user_deck[i].card_id4 == UserDataController.userPlayData.user_card[j].id)
                 {
@@ -548,19 +548,19 @@ public class TrainingManager : MonoBehaviour {
                     });
 
                     // 装飾
-                    GameObject tmp = new GameObject();
-                    tmp.name = "Text";
-                    tmp.AddComponent<Text>();
-                    tmp.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
-                    tmp.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
-                    tmp.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                    tmp.GetComponent<Text>().fontSize = 64;
-                    tmp.GetComponent<Text>().color = Color.white;
-                    tmp.transform.SetParent(deckbutton[i].card_id4.transform, false);
-                    tmp.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
-                    tmp.AddComponent<Outline>();
-                    tmp.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
-                    tmp.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
+                    GameObject cardIdText = new GameObject();
+                    cardIdText.name = "Text";
+                    cardIdText.AddComponent<Text>();
+                    cardIdText.GetComponent<Text>().text = tmp_cardId.ToString().Substring(0, 3) + "\n" + tmp_cardId.ToString().Substring(3, 3);
+                    cardIdText.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
+                    cardIdText.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+                    cardIdText.GetComponent<Text>().fontSize = 64;
+                    cardIdText.GetComponent<Text>().color = Color.white;
+                    cardIdText.transform.SetParent(deckbutton[i].card_id4.transform, false);
+                    cardIdText.GetComponent<RectTransform>().sizeDelta = new Vector2(200.0f, 400.0f);
+                    cardIdText.AddComponent<Outline>();
+                    cardIdText.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                    cardIdText.GetComponent<Outline>().effectDistance = new Vector2(2, -2);
                 }
                 if(card_id1_flag && card_id2_flag && card_id3_flag && card_id4_flag)
                 {
@@ -578,13 +578,13 @@ public class TrainingManager : MonoBehaviour {
     {
         btList.Clear();
         int i = 0;
-        int j = 0;
-        bool flag = true;
+        int placedCount = 0;
+        bool isNewLine = true;
 
         List<GameObject> SrcObj = new List<GameObject>();
         List<GameObject> DstObj = new List<GameObject>();
         List<int> SkipId = new List<int>();
-        TextAsset json = (TextAsset)Resources.Load("Json/CardillustrationDataBase") as TextAsset;
+        TextAsset json = (TextAsset)Resources.Load("Json/CardillustrationDataBase");
         string JsonStr = json.text;
         JsonData data = JsonMapper.ToObject(JsonStr);
         Debug.Log(JsonStr);
@@ -593,20 +593,20 @@ public class TrainingManager : MonoBehaviour {
 
         while (i < userCard.Count)
         {
-            // flag starts a new pair of lines. It is set again after every sixth placed card, so j
-            // counts only the cards actually placed.
-            if (flag)
+            // isNewLine starts a new pair of lines. It is set again after every sixth placed card, so
+            // placedCount counts only the cards actually placed.
+            if (isNewLine)
             {
                 GameObject charaLine = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
-                // j / 6 is the line number; for example, the 7th placed card (j = 6) goes into
-                // "charaLine1".
-                charaLine.name = "charaLine" + j / 6;
+                // placedCount / 6 is the line number; for example, the 7th placed card (placedCount = 6)
+                // goes into "charaLine1".
+                charaLine.name = "charaLine" + placedCount / 6;
                 charaLine.transform.SetParent(thisContentObj.transform, false);
                 objList.Add(charaLine);
                 SrcObj = GetAllChildren.GetAll(charaLine);
 
                 charaLine = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
-                charaLine.name = "charaLine" + j / 6;
+                charaLine.name = "charaLine" + placedCount / 6;
                 charaLine.transform.SetParent(targetContentObj.transform, false);
                 charaLine.GetComponent<CanvasGroup>().alpha = 1.0f;
                 objList.Add(charaLine);
@@ -619,42 +619,42 @@ public class TrainingManager : MonoBehaviour {
                     SrcObj[k].SetActive(false);
                     DstObj[k].SetActive(false);
                 }
-                flag = false;
+                isNewLine = false;
             }
 
             switch (show_type)
             {
-                case 0:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.SHOW_TYPE.SHOW_ALL:
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
                         // Copy of i captured by the click lambda, so each button keeps its own
                         // card index.
-                        int tmp = i;
+                        int cardIndex = i;
 
-                        if (userCard[tmp].id == selectedBaseCardID)
+                        if (userCard[cardIndex].id == selectedBaseCardID)
                         {
                             i += 1;
                             continue;
                         }
                         // Cards already in the chosen deck cannot be swapped in.
-                        if (userCard[tmp].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id1 ||
-                            userCard[tmp].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id2 ||
-                            userCard[tmp].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id3 ||
-                            userCard[tmp].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id4)
+                        if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id1 ||
+                            userCard[cardIndex].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id2 ||
+                            userCard[cardIndex].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id3 ||
+                            userCard[cardIndex].id == UserDataController.userPlayData.user_deck[DeckManager.deckNo].card_id4)
                         {
                             i += 1;
                             continue;
                         }
-                        SrcObj[j % 6].AddComponent<BypassButtonEvent>().target = DstObj[j % 6].GetComponent<Button>();
-                        SrcObj[j % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
-                        SrcObj[j % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
-                        SrcObj[j % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[tmp].id);
-                        DstObj[j % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(data["CardillustrationDataBase"][userCard[tmp].card_id.ToString()]["listThumnail"].ToString());
-                        Button bt = DstObj[j % 6].GetComponent<Button>();
+                        SrcObj[placedCount % 6].AddComponent<BypassButtonEvent>().target = DstObj[placedCount % 6].GetComponent<Button>();
+                        SrcObj[placedCount % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
+                        SrcObj[placedCount % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
+                        SrcObj[placedCount % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[cardIndex].id);
+                        DstObj[placedCount % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(data["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
+                        Button bt = DstObj[placedCount % 6].GetComponent<Button>();
                         btList.Add(bt);
-                        SkipId.Add(userCard[tmp].id);
-                        DstObj[j % 6].GetComponent<Button>().onClick.AddListener(() => {
-                            PushFunc(bt, userCard[tmp].id);
+                        SkipId.Add(userCard[cardIndex].id);
+                        DstObj[placedCount % 6].GetComponent<Button>().onClick.AddListener(() => {
+                            PushFunc(bt, userCard[cardIndex].id);
                             return;
                         });
 
@@ -662,82 +662,82 @@ public class TrainingManager : MonoBehaviour {
                         GameObject obj = new GameObject();
                         obj.name = "Text";
                         obj.AddComponent<Text>();
-                        obj.GetComponent<Text>().text = userCard[tmp].card_id.ToString().Substring(0, 3) + "\n" + userCard[tmp].card_id.ToString().Substring(3, 3);
+                        obj.GetComponent<Text>().text = userCard[cardIndex].card_id.ToString().Substring(0, 3) + "\n" + userCard[cardIndex].card_id.ToString().Substring(3, 3);
                         obj.GetComponent<Text>().font = (Font)Resources.Load("font/FOT-RodinPro-DB", typeof(Font));
                         obj.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
                         obj.GetComponent<Text>().fontSize = 22;
                         obj.GetComponent<Text>().color = Color.white;
-                        obj.transform.SetParent(DstObj[j % 6].transform, false);
+                        obj.transform.SetParent(DstObj[placedCount % 6].transform, false);
                         obj.AddComponent<Outline>();
                         obj.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
 
 
                         // These lists are handed to CardSortManager for later sort and up/down
                         // changes, so their entries must stay index-aligned with each other.
-                        buttonList.Add(DstObj[j % 6].GetComponent<Button>());
-                        buttonImageList.Add(DstObj[j % 6].GetComponent<Image>());
-                        cllpeList.Add(SrcObj[j % 6].GetComponent<CardListLongPressEvent>());
-                        SrcObj[j % 6].SetActive(true);
-                        DstObj[j % 6].SetActive(true);
-                        j++;
-                        if (j % 6 == 0)
+                        buttonList.Add(DstObj[placedCount % 6].GetComponent<Button>());
+                        buttonImageList.Add(DstObj[placedCount % 6].GetComponent<Image>());
+                        cllpeList.Add(SrcObj[placedCount % 6].GetComponent<CardListLongPressEvent>());
+                        SrcObj[placedCount % 6].SetActive(true);
+                        DstObj[placedCount % 6].SetActive(true);
+                        placedCount++;
+                        if (placedCount % 6 == 0)
                         {
-                            flag = true;
+                            isNewLine = true;
                         }
                     }
                     break;
                 // キャラクター指定
                 case 1:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
                     break;
                 // 属性指定
                 case 2:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
                     break;
                 // お気に入りのみ
                 case 3:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
                     break;
                 // レベルMAX以下
                 case 4:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
                     break;
                 // 未強化
                 case 5:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
                     break;
                 // 編成中
                 case 6:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
                     break;
                 // セットしていないカードを「強化」のみ
                 case 7:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
                     break;
                 // セットしているカード×「強化」のみ
                 case 8:
-                    if (DstObj[j % 6].GetComponent<Button>() != null)
+                    if (DstObj[placedCount % 6].GetComponent<Button>() != null)
                     {
 
                     }
@@ -1245,6 +1245,6 @@ public class TrainingManager : MonoBehaviour {
     public void ChangeUpDown(bool init = false)
     {
         // CardSortManager returns the new direction and updates the label and the built buttons.
-        sort_updown = sort_updown = CardSortManager.ChangeUpDown(init, sort_updown, upDownText, buttonList, cllpeList, buttonImageList, btList);
+        sort_updown = CardSortManager.ChangeUpDown(init, sort_updown, upDownText, buttonList, cllpeList, buttonImageList, btList);
     }
 }
