@@ -7,8 +7,7 @@ public class CardSortManager : MonoBehaviour
 {
     public enum SORT_UPDOWN { SORT_UP, SORT_DOWN }
     public enum SHOW_TYPE { SHOW_ALL }
-    public enum sorS { sort_up, sort_down }
-    public enum shT { showType_character, showType_rarity, showType_expansion, showType_item, showType_jyogo, showType_cost, showType_color, showType_lP, showType_attackCount }
+    public enum CARD_SHOW_TYPE { showType_character, showType_rarity, showType_expansion, showType_item, showType_jyogo, showType_cost, showType_color, showType_lP, showType_attackCount }
     public static void SortInit(int sort_type, int show_type, int sort_updown, List<GameObject> objList, List<Button> buttonList, List<Image> buttonImageList, List<CardListLongPressEvent> cllpeList, List<UserDataController.UserCard> userCard)
     {
         for (int i = 0; i < objList.Count; i++)
@@ -44,7 +43,7 @@ public class CardSortManager : MonoBehaviour
             case 0:// レアリティ
                 switch (sort_updown)
                 {
-                    case 0:// 昇順
+                    case (int)SORT_UPDOWN.SORT_UP:// 昇順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -57,7 +56,7 @@ public class CardSortManager : MonoBehaviour
                         break;
                     // Descending reverses every key, including the tie-breakers. So it is the
                     // exact reverse of ascending.
-                    case 1:// 降順
+                    case (int)SORT_UPDOWN.SORT_DOWN:// 降順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -73,7 +72,7 @@ public class CardSortManager : MonoBehaviour
             case 1:// 信頼度
                 switch (sort_updown)
                 {
-                    case 0:// 昇順
+                    case (int)SORT_UPDOWN.SORT_UP:// 昇順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -84,7 +83,7 @@ public class CardSortManager : MonoBehaviour
                             }
                         );
                         break;
-                    case 1:// 降順
+                    case (int)SORT_UPDOWN.SORT_DOWN:// 降順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -100,7 +99,7 @@ public class CardSortManager : MonoBehaviour
             case 2:// レベル
                 switch (sort_updown)
                 {
-                    case 0:// 昇順
+                    case (int)SORT_UPDOWN.SORT_UP:// 昇順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -111,7 +110,7 @@ public class CardSortManager : MonoBehaviour
                             }
                         );
                         break;
-                    case 1:// 降順
+                    case (int)SORT_UPDOWN.SORT_DOWN:// 降順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -127,7 +126,7 @@ public class CardSortManager : MonoBehaviour
             case 3:// カード入手日時
                 switch (sort_updown)
                 {
-                    case 0:// 昇順
+                    case (int)SORT_UPDOWN.SORT_UP:// 昇順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -154,7 +153,7 @@ public class CardSortManager : MonoBehaviour
                             }
                         );
                         break;
-                    case 1:// 降順
+                    case (int)SORT_UPDOWN.SORT_DOWN:// 降順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -179,7 +178,7 @@ public class CardSortManager : MonoBehaviour
             case 9:// キャラ別
                 switch (sort_updown)
                 {
-                    case 0:// 昇順
+                    case (int)SORT_UPDOWN.SORT_UP:// 昇順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -189,7 +188,7 @@ public class CardSortManager : MonoBehaviour
                             }
                         );
                         break;
-                    case 1:// 降順
+                    case (int)SORT_UPDOWN.SORT_DOWN:// 降順
                         userCard.Sort(
                             (a, b) =>
                             {
@@ -212,7 +211,7 @@ public class CardSortManager : MonoBehaviour
     {
         if (init)
         {
-            if (sort_updown == 0)
+            if (sort_updown == (int)SORT_UPDOWN.SORT_UP)
             {
                 return sort_updown;
             }
@@ -221,12 +220,12 @@ public class CardSortManager : MonoBehaviour
         {
             switch (sort_updown)
             {
-                case 0:
-                    sort_updown = 1;
+                case (int)SORT_UPDOWN.SORT_UP:
+                    sort_updown = (int)SORT_UPDOWN.SORT_DOWN;
                     upDownText.text = "降順";
                     break;
-                case 1:
-                    sort_updown = 0;
+                case (int)SORT_UPDOWN.SORT_DOWN:
+                    sort_updown = (int)SORT_UPDOWN.SORT_UP;
                     upDownText.text = "昇順";
                     break;
             }

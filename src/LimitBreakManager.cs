@@ -80,8 +80,8 @@ public class LimitBreakManager : MonoBehaviour
     /// <summary>
     /// Used by Awake to label the order button, and updated by ChangeUpDown.
     /// </summary>
-    static int sort_updown = (int)CardSortManager.sorS.sort_up;
-    static int show_type = (int)CardSortManager.shT.showType_character;
+    static int sort_updown = (int)CardSortManager.SORT_UPDOWN.SORT_UP;
+    static int show_type = (int)CardSortManager.CARD_SHOW_TYPE.showType_character;
     int sort_type_tmp;
     /// <summary>
     /// Indexed directly by sort_type and show_type, so each array needs an element for every value
@@ -104,7 +104,7 @@ public class LimitBreakManager : MonoBehaviour
     //--------------------------
 	private void Awake () 
 	{
-        WebTest hoge = WebTest.Instance;
+        WebTest webTest = WebTest.Instance;
         if (isLimitBreak)
         {
             // The host scene only adds the card select scene on top of itself. The list is built
@@ -116,10 +116,10 @@ public class LimitBreakManager : MonoBehaviour
             // Any sort_updown value other than up or down leaves the label as authored.
             switch (sort_updown)
             {
-                case (int)CardSortManager.sorS.sort_up:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_UP:
                     upDownText.text = "昇順";
                     break;
-                case (int)CardSortManager.sorS.sort_down:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_DOWN:
                     upDownText.text = "降順";
                     break;
             }
@@ -249,8 +249,8 @@ public class LimitBreakManager : MonoBehaviour
         List<int> ids = new List<int>();
 
 
-        TextAsset t = Resources.Load("Json/CardillustrationDataBase") as TextAsset;
-        string jsonstr = t.text;
+        TextAsset textAsset = Resources.Load("Json/CardillustrationDataBase") as TextAsset;
+        string jsonstr = textAsset.text;
         JsonData cdb = JsonMapper.ToObject(jsonstr);
         Debug.Log(jsonstr);
 
@@ -259,21 +259,21 @@ public class LimitBreakManager : MonoBehaviour
             //オブジェクト生成
             if (isNext)
             {
-                GameObject tmp;
-                tmp = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation) as GameObject;
+                GameObject line;
+                line = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
                 // j counts placed cards only, so j / 6 is the row number. For example, j = 13
                 // gives "charaLine2".
-                tmp.name = "charaLine" + j / 6;
-                tmp.transform.SetParent(thisContentObj.transform, false);
-                objList.Add(tmp);
-                listObj = GetAllChildren.GetAll(tmp);
+                line.name = "charaLine" + j / 6;
+                line.transform.SetParent(thisContentObj.transform, false);
+                objList.Add(line);
+                listObj = GetAllChildren.GetAll(line);
 
-                tmp = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation) as GameObject;
-                tmp.name = "charaLine" + j / 6;
-                tmp.transform.SetParent(targetContentObj.transform, false);
-				tmp.GetComponent<CanvasGroup>().alpha = 1.0f;
-                objList.Add(tmp);
-                targetObj = GetAllChildren.GetAll(tmp);
+                line = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
+                line.name = "charaLine" + j / 6;
+                line.transform.SetParent(targetContentObj.transform, false);
+				line.GetComponent<CanvasGroup>().alpha = 1.0f;
+                objList.Add(line);
+                targetObj = GetAllChildren.GetAll(line);
 
                 // All 6 slots start hidden, so a part-filled last row shows only the slots that
                 // were used.
@@ -287,30 +287,30 @@ public class LimitBreakManager : MonoBehaviour
             //表示方式に従い内容を設定
             switch (show_type)
             {
-                case (int)CardSortManager.shT.showType_character:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_character:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
                             {
                                 // Copied into a local so the onClick delegate below keeps this
                                 // card's index and not the loop variable's later value.
-                                int id = i;
-                                bool cc = false;
+                                int cardIndex = i;
+                                bool hasDuplicate = false;
                                 // A card is listed only if another owned card has the same
                                 // card_id, because limit break needs a duplicate as material. With
                                 // 3 copies of one card_id, all 3 are listed. A single copy is
                                 // skipped.
                                 for (int k = 0; k < userCard.Count; k++)
                                 {
-                                    if (k == id) continue;
-                                    if (userCard[id].card_id == userCard[k].card_id)
+                                    if (k == cardIndex) continue;
+                                    if (userCard[cardIndex].card_id == userCard[k].card_id)
                                     {
-                                        cc = true;
+                                        hasDuplicate = true;
                                         break;
                                     }
 
                                 }
-                                if (!cc)
+                                if (!hasDuplicate)
                                 {
                                     i++;
                                     continue;
@@ -322,17 +322,17 @@ public class LimitBreakManager : MonoBehaviour
                                 listObj[j % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
                                 listObj[j % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
                                 // The long press popup is keyed by instance id.
-                                listObj[j % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[id].id);
+                                listObj[j % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[cardIndex].id);
 
                                 // Looks up the thumbnail path by card_id in the illustration JSON.
                                 // A card_id missing from that file stops the build at this point.
-                                targetObj[j % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(cdb["CardillustrationDataBase"][userCard[id].card_id.ToString()]["listThumnail"].ToString());
+                                targetObj[j % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(cdb["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
                                 Button bt = targetObj[j % 6].GetComponent<Button>();
                                 btList.Add(bt);
-                                ids.Add(userCard[id].id);
+                                ids.Add(userCard[cardIndex].id);
                                 // The base select passes card_id as well, because the material
                                 // list filters by it.
-                                targetObj[j % 6].GetComponent<Button>().onClick.AddListener(delegate { PushFunc(bt, userCard[id].id, userCard[id].card_id); });
+                                targetObj[j % 6].GetComponent<Button>().onClick.AddListener(delegate { PushFunc(bt, userCard[cardIndex].id, userCard[cardIndex].card_id); });
                                 // An empty outlined label is added under the button, and
                                 // CardSortManager may fill it in later.
                                 GameObject _txt = new GameObject();
@@ -367,7 +367,7 @@ public class LimitBreakManager : MonoBehaviour
                     // Only the character display type fills slots. The other types leave each slot
                     // untouched and go on to the next card.
                     break;
-                case (int)CardSortManager.shT.showType_rarity:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_rarity:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -376,7 +376,7 @@ public class LimitBreakManager : MonoBehaviour
                             }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_expansion:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_expansion:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -385,7 +385,7 @@ public class LimitBreakManager : MonoBehaviour
                             }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_item:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_item:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -394,7 +394,7 @@ public class LimitBreakManager : MonoBehaviour
                             }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_jyogo:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_jyogo:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -403,7 +403,7 @@ public class LimitBreakManager : MonoBehaviour
                             }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_cost:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_cost:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -412,7 +412,7 @@ public class LimitBreakManager : MonoBehaviour
                             }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_color:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_color:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -421,7 +421,7 @@ public class LimitBreakManager : MonoBehaviour
                             }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_lP:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_lP:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -430,7 +430,7 @@ public class LimitBreakManager : MonoBehaviour
                             }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_attackCount:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_attackCount:
                     {
                             //オブジェクト確認（画像を持ってるかどうか）
                             if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -459,8 +459,8 @@ public class LimitBreakManager : MonoBehaviour
         List<int> ids = new List<int>();
 
 
-        TextAsset t = Resources.Load("Json/CardillustrationDataBase") as TextAsset;
-        string jsonstr = t.text;
+        TextAsset textAsset = Resources.Load("Json/CardillustrationDataBase") as TextAsset;
+        string jsonstr = textAsset.text;
         JsonData cdb = JsonMapper.ToObject(jsonstr);
         Debug.Log(jsonstr);
 
@@ -469,19 +469,19 @@ public class LimitBreakManager : MonoBehaviour
             //オブジェクト生成
             if (isNext)
             {
-                GameObject tmp;
-                tmp = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation) as GameObject;
-                tmp.name = "charaLine" + j / 6;
-                tmp.transform.SetParent(thisContentObj.transform, false);
-                objList.Add(tmp);
-                listObj = GetAllChildren.GetAll(tmp);
+                GameObject line;
+                line = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
+                line.name = "charaLine" + j / 6;
+                line.transform.SetParent(thisContentObj.transform, false);
+                objList.Add(line);
+                listObj = GetAllChildren.GetAll(line);
 
-                tmp = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation) as GameObject;
-                tmp.name = "charaLine" + j / 6;
-                tmp.transform.SetParent(targetContentObj.transform, false);
-				tmp.GetComponent<CanvasGroup>().alpha = 1.0f;
-                objList.Add(tmp);
-                targetObj = GetAllChildren.GetAll(tmp);
+                line = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
+                line.name = "charaLine" + j / 6;
+                line.transform.SetParent(targetContentObj.transform, false);
+				line.GetComponent<CanvasGroup>().alpha = 1.0f;
+                objList.Add(line);
+                targetObj = GetAllChildren.GetAll(line);
                 for (int k = 0; k < listObj.Count; k++)
                 {
                     listObj[k].SetActive(false);
@@ -492,20 +492,20 @@ public class LimitBreakManager : MonoBehaviour
             //表示方式に従い内容を設定
             switch (show_type)
             {
-                case (int)CardSortManager.shT.showType_character:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_character:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
                         {
-                            int id = i;
+                            int cardIndex = i;
                             // The base card is not listed as material. Instead it fills the base
                             // card preview and its limit break count.
-                            if (userCard[id].id == selectedBaseCardID)
+                            if (userCard[cardIndex].id == selectedBaseCardID)
                             {
 
-                                baseCardImage.sprite = Resources.Load<Sprite>(cdb["CardillustrationDataBase"][userCard[id].card_id.ToString()]["listThumnail"].ToString());
+                                baseCardImage.sprite = Resources.Load<Sprite>(cdb["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
                                 baseCardImage.SetNativeSize();
-                                LimitBreakText.text = "限界突破 : " + userCard[id].limitbreak.ToString();
+                                LimitBreakText.text = "限界突破 : " + userCard[cardIndex].limitbreak.ToString();
                                 GameObject _txt = new GameObject();
                                 _txt.name = "Text";
                                 _txt.AddComponent<Text>();
@@ -523,13 +523,13 @@ public class LimitBreakManager : MonoBehaviour
                                 continue;
                             }
                             //ロックされてるものは弾く
-                            if (userCard[id].lock_flg == (int)CardLockFlg.lock_)
+                            if (userCard[cardIndex].lock_flg == (int)CardLockFlg.lock_)
                             {
                                 i++;
                                 continue;
                             }
                             //同キャラ以外弾く
-                            if (userCard[id].card_id != selectedCardID)
+                            if (userCard[cardIndex].card_id != selectedCardID)
                             {
                                 i++;
                                 continue;
@@ -541,22 +541,22 @@ public class LimitBreakManager : MonoBehaviour
                             // material.
                             for (int k = 0; k < UserDataController.userPlayData.user_deck.Length; k++)
                             {
-                                if (userCard[id].id == UserDataController.userPlayData.user_deck[k].card_id1)
+                                if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[k].card_id1)
                                 {
                                     isUseDeck = true;
                                     break;
                                 }
-                                else if (userCard[id].id == UserDataController.userPlayData.user_deck[k].card_id2)
+                                else if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[k].card_id2)
                                 {
                                     isUseDeck = true;
                                     break;
                                 }
-                                else if (userCard[id].id == UserDataController.userPlayData.user_deck[k].card_id3)
+                                else if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[k].card_id3)
                                 {
                                     isUseDeck = true;
                                     break;
                                 }
-                                else if (userCard[id].id == UserDataController.userPlayData.user_deck[k].card_id4)
+                                else if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[k].card_id4)
                                 {
                                     isUseDeck = true;
                                     break;
@@ -571,14 +571,14 @@ public class LimitBreakManager : MonoBehaviour
                             listObj[j % 6].AddComponent<BypassButtonEvent>().target = targetObj[j % 6].GetComponent<Button>();
                             listObj[j % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
                             listObj[j % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
-                            listObj[j % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[id].id);
-                            targetObj[j % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(cdb["CardillustrationDataBase"][userCard[id].card_id.ToString()]["listThumnail"].ToString());
+                            listObj[j % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[cardIndex].id);
+                            targetObj[j % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(cdb["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
                             Button bt = targetObj[j % 6].GetComponent<Button>();
                             btList.Add(bt);
-                            ids.Add(userCard[id].id);
+                            ids.Add(userCard[cardIndex].id);
                             // card_id is left at its default 0 here, which is harmless because
                             // PushFunc only stores card_id in base select mode.
-                            targetObj[j % 6].GetComponent<Button>().onClick.AddListener(delegate { PushFunc(bt, userCard[id].id); });
+                            targetObj[j % 6].GetComponent<Button>().onClick.AddListener(delegate { PushFunc(bt, userCard[cardIndex].id); });
 
                             {
                             GameObject _txt = new GameObject();
@@ -609,7 +609,7 @@ public class LimitBreakManager : MonoBehaviour
 
                     }
                     break;
-                case (int)CardSortManager.shT.showType_rarity:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_rarity:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -618,7 +618,7 @@ public class LimitBreakManager : MonoBehaviour
                         }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_expansion:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_expansion:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -627,7 +627,7 @@ public class LimitBreakManager : MonoBehaviour
                         }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_item:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_item:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -636,7 +636,7 @@ public class LimitBreakManager : MonoBehaviour
                         }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_jyogo:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_jyogo:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -645,7 +645,7 @@ public class LimitBreakManager : MonoBehaviour
                         }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_cost:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_cost:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -654,7 +654,7 @@ public class LimitBreakManager : MonoBehaviour
                         }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_color:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_color:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -663,7 +663,7 @@ public class LimitBreakManager : MonoBehaviour
                         }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_lP:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_lP:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -672,7 +672,7 @@ public class LimitBreakManager : MonoBehaviour
                         }
                     }
                     break;
-                case (int)CardSortManager.shT.showType_attackCount:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_attackCount:
                     {
                         //オブジェクト確認（画像を持ってるかどうか）
                         if (targetObj[j % 6].GetComponent<Button>() != null)
@@ -802,9 +802,9 @@ public class LimitBreakManager : MonoBehaviour
         // Needs one selected material. The decide button is only interactable in that state.
         sendJson.card_id = selectedMaterialCardID[0];
         // Falls back to an empty string so the connection never receives null.
-        string s = JsonUtility.ToJson(sendJson) ?? string.Empty;
+        string json = JsonUtility.ToJson(sendJson) ?? string.Empty;
 
-        WebTest.jrc.StartConnection("Card_LimitBreak", s);
+        WebTest.jrc.StartConnection("Card_LimitBreak", json);
         StartCoroutine(DecideButtonCoroutine());
     }
 
