@@ -37,8 +37,8 @@ public class MixManager : MonoBehaviour {
     /// selection scenes and later visits.
     /// </summary>
     private static int sort_type = 2;
-    private static int sort_updown = new int();
-	private static int show_type = new int();
+    private static int sort_updown = 0;
+	private static int show_type = 0;
 	private int sort_type_tmp;
 	[SerializeField]
 	private Button[] sort_type_interactable;
@@ -108,10 +108,10 @@ public class MixManager : MonoBehaviour {
 			// 0 shows ascending and 1 shows descending. Any other value leaves the label as set in
 			// the scene.
 			switch (sort_updown) {
-			case 0:
+			case (int)CardSortManager.SORT_UPDOWN.SORT_UP:
 				upDownText.text = "昇順";
 				break;
-			case 1:
+			case (int)CardSortManager.SORT_UPDOWN.SORT_DOWN:
 				upDownText.text = "降順";
 				break;
 			}
@@ -186,7 +186,7 @@ public class MixManager : MonoBehaviour {
 		btList.Clear ();
 		int cardAllNum = 0;
 		int createNum = 0;
-		bool flag = true;
+		bool isNewLine = true;
 		List<GameObject> thisGetChildrens = new List<GameObject> ();
 		List<GameObject> targetGetChildrens = new List<GameObject> ();
 
@@ -197,7 +197,7 @@ public class MixManager : MonoBehaviour {
         // jsonの内容を代入
         string data = jsonAsset.text;
         // jsonの解析
-        JsonData serif = JsonMapper.ToObject(data);
+        JsonData json = JsonMapper.ToObject(data);
         // デバッグログ
         Debug.Log(data);
         /*---------------------------------------------------------------------------------------------*/
@@ -205,14 +205,14 @@ public class MixManager : MonoBehaviour {
         for ( ; cardAllNum < userCard.Count; cardAllNum++) {
 			// A new pair of lines starts whenever the previous six slots are filled. For example,
 			// createNum 7 uses slot 1 of "charaLine1".
-			if (flag) {
-				GameObject line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation ) as GameObject;
+			if (isNewLine) {
+				GameObject line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation );
 				line.name = "charaLine" + (createNum / 6).ToString();
 				line.transform.SetParent (thisContentObj.transform, false);
 				objList.Add (line);
 				thisGetChildrens = GetAllChildren.GetAll (line);
 
-				line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation ) as GameObject;
+				line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation );
 				line.name = "charaLine" + (createNum / 6).ToString();
 				line.transform.SetParent(targetContentObj.transform, false);
 				line.GetComponent<CanvasGroup> ().alpha = 1.0f;
@@ -226,34 +226,34 @@ public class MixManager : MonoBehaviour {
 					targetGetChildrens [allchildrenI].SetActive (false);
 				}
 
-				flag = false;
+				isNewLine = false;
 			}
 
             //フィルターによる表示処理
             switch (show_type)
             {
-                case 0:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_character:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
                         // The card index is copied so each click listener captures its own value
                         // instead of the loop counter, which keeps changing.
-                        int tmp = cardAllNum;
+                        int cardIndex = cardAllNum;
                         // The slot under thisContentObj forwards pointer events to the real button
                         // in the target line.
                         thisGetChildrens[createNum % 6].AddComponent<BypassButtonEvent>().target = targetGetChildrens[createNum % 6].GetComponent<Button>();
                         thisGetChildrens[createNum % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
 
                         thisGetChildrens[createNum % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
-                        thisGetChildrens[createNum % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[tmp].id);
+                        thisGetChildrens[createNum % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[cardIndex].id);
 
                         // The thumbnail path is looked up in the illustration JSON by the card_id
                         // as a string.
-                        targetGetChildrens[createNum % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(serif["CardillustrationDataBase"][userCard[tmp].card_id.ToString()]["listThumnail"].ToString());
+                        targetGetChildrens[createNum % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
 						Button bt = targetGetChildrens [createNum % 6].GetComponent<Button> ();
 						btList.Add (bt);
 						targetGetChildrens [createNum % 6].GetComponent<Button> ().onClick.AddListener (() => {
-							PushFunc (bt, userCard[tmp].id);
+							PushFunc (bt, userCard[cardIndex].id);
 						});
 
 						GameObject T;
@@ -281,12 +281,12 @@ public class MixManager : MonoBehaviour {
 						// scanned. The two diverge whenever a card is skipped.
 						createNum++;
 						if (createNum % 6 == 0) {
-							flag = true;
+							isNewLine = true;
 						}
 					}
 
                     break;
-                case 1:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_rarity:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -294,7 +294,7 @@ public class MixManager : MonoBehaviour {
                     }
 
                     break;
-                case 2:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_expansion:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -302,7 +302,7 @@ public class MixManager : MonoBehaviour {
                     }
 
                     break;
-                case 3:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_item:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -310,7 +310,7 @@ public class MixManager : MonoBehaviour {
                     }
 
                     break;
-                case 4:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_jyogo:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -318,7 +318,7 @@ public class MixManager : MonoBehaviour {
                     }
 
                     break;
-                case 5:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_cost:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -326,7 +326,7 @@ public class MixManager : MonoBehaviour {
                     }
 
                     break;
-                case 6:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_color:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -334,7 +334,7 @@ public class MixManager : MonoBehaviour {
                     }
 
                     break;
-                case 7:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_lP:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -342,7 +342,7 @@ public class MixManager : MonoBehaviour {
                     }
 
                     break;
-                case 8:
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_attackCount:
 
                     if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null)
                     {
@@ -361,7 +361,7 @@ public class MixManager : MonoBehaviour {
 		btList.Clear ();
 		int cardAllNum = 0;
 		int createNum = 0;
-		bool flag = true;
+		bool isNewLine = true;
 		List<GameObject> thisGetChildrens = new List<GameObject> ();
 		List<GameObject> targetGetChildrens = new List<GameObject> ();
 
@@ -372,20 +372,20 @@ public class MixManager : MonoBehaviour {
         // jsonの内容を代入
         string data = jsonAsset.text;
         // jsonの解析
-        JsonData serif = JsonMapper.ToObject(data);
+        JsonData json = JsonMapper.ToObject(data);
         // デバッグログ
         Debug.Log(data);
         /*---------------------------------------------------------------------------------------------*/
 
         while (cardAllNum < userCard.Count) {
-			if (flag) {
-				GameObject line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation ) as GameObject;
+			if (isNewLine) {
+				GameObject line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation );
 				line.name = "charaLine" + (createNum / 6).ToString();
 				line.transform.SetParent (thisContentObj.transform, false);
 				objList.Add (line);
 				thisGetChildrens = GetAllChildren.GetAll (line);
 
-				line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation ) as GameObject;
+				line = GameObject.Instantiate( charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation );
 				line.name = "charaLine" + (createNum / 6).ToString();
 				line.transform.SetParent(targetContentObj.transform, false);
 				line.GetComponent<CanvasGroup> ().alpha = 1.0f;
@@ -397,21 +397,21 @@ public class MixManager : MonoBehaviour {
 					targetGetChildrens [allchildrenI].SetActive (false);
 				}
 
-				flag = false;
+				isNewLine = false;
 			}
 
 			//フィルターによる表示処理
 			switch (show_type) {
-			case 0:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_character:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
-                    int tmp = cardAllNum;
+                    int cardIndex = cardAllNum;
                     // The base card is shown in the header instead of the grid. continue bypasses
                     // the increment at the end of the loop, so the index is advanced here.
-                    if (userCard[tmp].id == selectedBaseCardID) {
-                        baseCardImage.sprite = Resources.Load<Sprite>(serif["CardillustrationDataBase"][userCard[tmp].card_id.ToString()]["listThumnail"].ToString());
+                    if (userCard[cardIndex].id == selectedBaseCardID) {
+                        baseCardImage.sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
                         baseCardImage.SetNativeSize();
-                        LvText.text = "Lv : " + userCard[tmp].lv;
-                        EXPText.text = "EXP : " + userCard[tmp].exp;
+                        LvText.text = "Lv : " + userCard[cardIndex].lv;
+                        EXPText.text = "EXP : " + userCard[cardIndex].exp;
 
                         GameObject T;
                         T = new GameObject("Text");
@@ -431,21 +431,21 @@ public class MixManager : MonoBehaviour {
                         continue;
                     }
                     // A lock_flg of 1 keeps a card from being offered as material.
-                    if (userCard[tmp].lock_flg == 1)
+                    if (userCard[cardIndex].lock_flg == (int)CardLockFlg.lock_)
                     {
                         cardAllNum += 1;
                         continue;
                     }
                     // A card in any of the player's decks, in any of the four slots, is excluded.
-                    bool flag25 = false;
+                    bool isInDeck = false;
                     for (int i = 0; i < UserDataController.userPlayData.user_deck.Length; i++)
                     {
-                        if (userCard[tmp].id == UserDataController.userPlayData.user_deck[i].card_id1) { flag25 = true; break; }
-                        if (userCard[tmp].id == UserDataController.userPlayData.user_deck[i].card_id2) { flag25 = true; break; }
-                        if (userCard[tmp].id == UserDataController.userPlayData.user_deck[i].card_id3) { flag25 = true; break; }
-                        if (userCard[tmp].id == UserDataController.userPlayData.user_deck[i].card_id4) { flag25 = true; break; }
+                        if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id1) { isInDeck = true; break; }
+                        if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id2) { isInDeck = true; break; }
+                        if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id3) { isInDeck = true; break; }
+                        if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id4) { isInDeck = true; break; }
                     }
-                    if (flag25)
+                    if (isInDeck)
                     {
                         cardAllNum += 1;
                         continue;
@@ -455,13 +455,13 @@ public class MixManager : MonoBehaviour {
                     thisGetChildrens[createNum % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
 
                     thisGetChildrens[createNum % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
-                    thisGetChildrens[createNum % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[tmp].id);
+                    thisGetChildrens[createNum % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[cardIndex].id);
 
-                    targetGetChildrens [createNum % 6].GetComponent<Image> ().sprite = Resources.Load<Sprite> (serif ["CardillustrationDataBase"] [userCard [tmp].card_id.ToString ()] ["listThumnail"].ToString ());
+                    targetGetChildrens [createNum % 6].GetComponent<Image> ().sprite = Resources.Load<Sprite> (json ["CardillustrationDataBase"] [userCard [cardIndex].card_id.ToString ()] ["listThumnail"].ToString ());
 					Button bt = targetGetChildrens [createNum % 6].GetComponent<Button> ();
 					btList.Add (bt);
 					targetGetChildrens [createNum % 6].GetComponent<Button> ().onClick.AddListener (() => {
-						PushFunc (bt, userCard[tmp].id);
+						PushFunc (bt, userCard[cardIndex].id);
 					});
 						
 					GameObject T1;
@@ -487,40 +487,40 @@ public class MixManager : MonoBehaviour {
 
 					createNum++;
 					if (createNum % 6 == 0) {
-						flag = true;
+						isNewLine = true;
 					}
 				}
 
 				break;
-			case 1:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_rarity:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
                 break;
-			case 2:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_expansion:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
                 break;
-			case 3:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_item:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
                 break;
-			case 4:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_jyogo:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
                 break;
-			case 5:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_cost:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
 				break;
-			case 6:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_color:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
 				break;
-			case 7:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_lP:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
 				break;
-			case 8:
+			case (int)CardSortManager.CARD_SHOW_TYPE.showType_attackCount:
                 if (targetGetChildrens[createNum % 6].GetComponent<Button>() != null) {
                 }
                 break;
