@@ -55,7 +55,7 @@ public class CardPOPUPManager : MonoBehaviour
 
     void Awake()
     {
-        WebTest jrc = WebTest.Instance;
+        WebTest webTest = WebTest.Instance;
     }
     void Start()
     {

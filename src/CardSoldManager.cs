@@ -63,17 +63,17 @@ public class CardSoldManager : MonoBehaviour
     private bool stopUpDate;
     void Awake()
     {
-        WebTest jrc = WebTest.Instance;
+        WebTest webTest = WebTest.Instance;
         // Additive load keeps the base scene alive under the selection scene. Its UI handoff is
         // driven by forceChangeUIFlag.
         if (isSold) {
             SceneManager.LoadScene("Sold_CardSelect",LoadSceneMode.Additive);
         }else if (isSold_CardSelect) {
             switch (sort_updown) {
-                case 0:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_UP:
                     upDownText.text = "昇順";
                     break;
-                case 1:
+                case (int)CardSortManager.SORT_UPDOWN.SORT_DOWN:
                     upDownText.text = "降順";
                     break;
             }
@@ -156,11 +156,10 @@ public class CardSoldManager : MonoBehaviour
         MoneyText.text = "Money : " + UserDataController.userPlayData.user_data.money;
         int j = 0;
         int k = 0;
-        int l = 0;
-        bool m = true;
-        List<GameObject> list = new List<GameObject>();
-        List<GameObject> list1 = new List<GameObject>();
-        List<int> list2 = new List<int>();
+        bool isNewLine = true;
+        List<GameObject> listObj = new List<GameObject>();
+        List<GameObject> targetObj = new List<GameObject>();
+        List<int> ids = new List<int>();
         TextAsset textAsset = Resources.Load("Json/CardillustrationDataBase") as TextAsset;
         string jsonStr = textAsset.text;
         JsonData json = JsonMapper.ToObject(jsonStr);
@@ -169,41 +168,41 @@ public class CardSoldManager : MonoBehaviour
         {
             // A new pair of rows is made when the previous row filled up (k % 6 == 0). All six
             // slots start hidden, so a partly filled last row shows only its used slots.
-            if (m)
+            if (isNewLine)
             {
                 // 横行の生成
                 GameObject _charaLine = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
                 _charaLine.name = "charaLine" + k / 6;
                 _charaLine.transform.SetParent(thisContentObj.transform, false);
                 objList.Add(_charaLine);
-                list = GetAllChildren.GetAll(_charaLine);
+                listObj = GetAllChildren.GetAll(_charaLine);
 
                 _charaLine = Instantiate(charaListLinePrefab, new Vector3(0, 0, 0), transform.rotation);
                 _charaLine.name = "charaLine" + k / 6;
                 _charaLine.transform.SetParent(targetContentObj.transform, false);
                 _charaLine.GetComponent<CanvasGroup>().alpha = 1;
                 objList.Add(_charaLine);
-                list1 = GetAllChildren.GetAll(_charaLine);
-                for (int i = 0; i < list.Count; i++)
+                targetObj = GetAllChildren.GetAll(_charaLine);
+                for (int i = 0; i < listObj.Count; i++)
                 {
-                    list[i].SetActive(false);
-                    list1[i].SetActive(false);
+                    listObj[i].SetActive(false);
+                    targetObj[i].SetActive(false);
 
                 }
-                m = false;
+                isNewLine = false;
             }
 
             // 行の中で表示する６個の枠を作る
             switch (show_type)
             {
                 //全部
-                case 0:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_character:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
-                        int _knt = j;
+                        int cardIndex = j;
 
                         //ロックがかかっているか
-                        if (userCard[_knt].lock_flg == 1)
+                        if (userCard[cardIndex].lock_flg == (int)CardLockFlg.lock_)
                         {
                             j++;
                             continue;
@@ -211,19 +210,19 @@ public class CardSoldManager : MonoBehaviour
                         bool isContinue = false;
                         // Cards placed in any deck slot are left out because they cannot be sold.
                         for(int i = 0; i < UserDataController.userPlayData.user_deck.Length; i++) {
-                            if(userCard[_knt].id == UserDataController.userPlayData.user_deck[i].card_id1) {
+                            if(userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id1) {
                                 isContinue = true;
                                 break;
                             }
-                            if(userCard[_knt].id == UserDataController.userPlayData.user_deck[i].card_id2) {
+                            if(userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id2) {
                                 isContinue = true;
                                 break;
                             }
-                            if(userCard[_knt].id == UserDataController.userPlayData.user_deck[i].card_id3) {
+                            if(userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id3) {
                                 isContinue = true;
                                 break;
                             }
-                            if(userCard[_knt].id == UserDataController.userPlayData.user_deck[i].card_id4) {
+                            if(userCard[cardIndex].id == UserDataController.userPlayData.user_deck[i].card_id4) {
                                 isContinue = true;
                                 break;
                             }
@@ -233,19 +232,19 @@ public class CardSoldManager : MonoBehaviour
                             continue;
                         }
                         // カードでぃテール表示カード（選択系以外）
-                        list[k % 6].AddComponent<BypassButtonEvent>().target = list1[k % 6].GetComponent<Button>();
-                        list[k % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
-                        list[k % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
-                        list[k % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[_knt].id);
-                        list1[k % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][userCard[_knt].card_id.ToString()]["listThumnail"].ToString());
-                        Button _bt = list1[k % 6].GetComponent<Button>();
-                        btList.Add(_bt);
-                        list2.Add(userCard[_knt].id);
+                        listObj[k % 6].AddComponent<BypassButtonEvent>().target = targetObj[k % 6].GetComponent<Button>();
+                        listObj[k % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
+                        listObj[k % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
+                        listObj[k % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[cardIndex].id);
+                        targetObj[k % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
+                        Button bt = targetObj[k % 6].GetComponent<Button>();
+                        btList.Add(bt);
+                        ids.Add(userCard[cardIndex].id);
                         // The slot index is copied so that each closure captures its own value.
                         // count is k, which is also this button's index in btList, since both grow
                         // together.
                         var count = k;
-                        list1[k % 6].GetComponent<Button>().onClick.AddListener(() => PushFunc(count, userCard[_knt].id));
+                        targetObj[k % 6].GetComponent<Button>().onClick.AddListener(() => PushFunc(count, userCard[cardIndex].id));
 
                         GameObject text = new GameObject();
                         text.name = "Text";
@@ -255,68 +254,68 @@ public class CardSoldManager : MonoBehaviour
                         text.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
                         text.GetComponent<Text>().fontSize = 22;
                         text.GetComponent<Text>().color = Color.white;
-                        text.transform.SetParent(list1[k % 6].transform, false);
+                        text.transform.SetParent(targetObj[k % 6].transform, false);
                         text.AddComponent<Outline>();
                         text.GetComponent<Outline>().effectColor = new Color(0f, 0f, 0f, 1);
 
-                        buttonList.Add(list1[k % 6].GetComponent<Button>());
-                        buttonImageList.Add(list1[k % 6].GetComponent<Image>());
-                        cllpeList.Add(list[k % 6].GetComponent<CardListLongPressEvent>());
-                        list[k % 6].SetActive(true);
-                        list1[k % 6].SetActive(true);
+                        buttonList.Add(targetObj[k % 6].GetComponent<Button>());
+                        buttonImageList.Add(targetObj[k % 6].GetComponent<Image>());
+                        cllpeList.Add(listObj[k % 6].GetComponent<CardListLongPressEvent>());
+                        listObj[k % 6].SetActive(true);
+                        targetObj[k % 6].SetActive(true);
 
                         k++;
                         if (k % 6 == 0)
                         {
-                            m = true;
+                            isNewLine = true;
                         }
                     }
                     break;
 
-                case 1:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_rarity:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
 
-                case 2:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_expansion:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
 
-                case 3:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_item:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
 
-                case 4:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_jyogo:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
 
-                case 5:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_cost:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
 
-                case 6:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_color:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
 
-                case 7:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_lP:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
 
-                case 8:
-                    if (list1[k % 6].GetComponent<Button>() != null)
+                case (int)CardSortManager.CARD_SHOW_TYPE.showType_attackCount:
+                    if (targetObj[k % 6].GetComponent<Button>() != null)
                     {
                     }
                     break;
@@ -326,9 +325,9 @@ public class CardSoldManager : MonoBehaviour
 
 
         // Greys out cards that are still selected.
-        for (int i = 0; i < list2.Count; i++) {
+        for (int i = 0; i < ids.Count; i++) {
             for (int j2 = 0; j2 < selectedSoldCardID.Count; j2++) {
-                if (selectedSoldCardID[j2] == list2[i]) {
+                if (selectedSoldCardID[j2] == ids[i]) {
                     btList[i].image.color = Color.gray;
                     break;
                 }
