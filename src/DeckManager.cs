@@ -13,19 +13,19 @@ public class DeckManager : MonoBehaviour
     /// Shared across the additive scenes: the deck-select scene writes the tapped card here and the
     /// card-select scene reads it to decide which slot to replace.
     /// </summary>
-    public static int selectedBaseCardID = new int();
+    public static int selectedBaseCardID = 0;
 
-    public static bool forceChangeUIFlag = new bool();
+    public static bool forceChangeUIFlag = false;
     public List<int> selectedMaterialCardID;
 
     [SerializeField]
-    bool isDeckOrganization = new bool();
+    bool isDeckOrganization = false;
 
     [SerializeField]
-    bool isDeckOrganization_DeckSelect = new bool();
+    bool isDeckOrganization_DeckSelect = false;
 
     [SerializeField]
-    bool isDeckOrganization_CardSelect = new bool();
+    bool isDeckOrganization_CardSelect = false;
 
     [SerializeField]
     GameObject thisContentObj;
@@ -36,19 +36,19 @@ public class DeckManager : MonoBehaviour
     [SerializeField]
     GameObject charaListLinePrefab;
 
-    bool isProcessing = new bool();
-    private static int sort_updown = new int();
+    bool isProcessing = false;
+    private static int sort_updown = 0;
     /// <summary>
     /// Static, so the player's sort choice carries over when the card-select scene is loaded again.
     /// </summary>
     private static int sort_type = 2;
     private static int show_type;
 
-    private int sort_type_tmp = new int();
+    private int sort_type_tmp = 0;
     [SerializeField]
     Button[] sort_type_interactable;
 
-    private int show_type_tmp = new int();
+    private int show_type_tmp = 0;
     [SerializeField]
     Button[] show_type_interactable;
 
@@ -101,10 +101,10 @@ public class DeckManager : MonoBehaviour
     [SerializeField]
     CardPOPUPManager cardPOPUPManager;
 
-    bool _changeUI_flag = new bool();
-    bool createdCardList = new bool();
+    bool _changeUI_flag = false;
+    bool createdCardList = false;
 
-    bool stopUpDate = new bool();
+    bool stopUpDate = false;
 
     private void Awake()
     {
@@ -231,32 +231,32 @@ public class DeckManager : MonoBehaviour
     {
         TextAsset tx = Resources.Load("Json/CardillustrationDataBase") as TextAsset;
         string objData = tx.text;
-        JsonData objID_Obj = JsonMapper.ToObject(objData);
+        JsonData json = JsonMapper.ToObject(objData);
         Debug.Log(objData);
 
         for (int i = 0; i < UserDataController.userPlayData.user_deck.Length; i++)
         {
-            bool color_flag1 = false;
-            bool color_flag2 = false;
-            bool color_flag3 = false;
-            bool color_flag4 = false;
+            bool filled1 = false;
+            bool filled2 = false;
+            bool filled3 = false;
+            bool filled4 = false;
             // One pass over the owned cards fills all four slots. Each flag stops a slot from
             // being filled twice, and the loop ends early once all four are found.
             for (int j = 0; j < UserDataController.userPlayData.user_card.Count; j++)
             {
-                if (!color_flag1)
+                if (!filled1)
                 {
                     if (UserDataController.userPlayData.user_deck[i].card_id1 == UserDataController.userPlayData.user_card[j].id)
                     {
-                        color_flag1 = true;
+                        filled1 = true;
                         // Copies the loop index so the click handler keeps this deck's number and
                         // not the value i has when the loop ends.
-                        int temp = i;
+                        int deckIndex = i;
                         int id = UserDataController.userPlayData.user_card[j].id;
 
-                        deckbutton[i].card_id1.image.sprite = Resources.Load<Sprite>(objID_Obj["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
+                        deckbutton[i].card_id1.image.sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
 
-                        deckbutton[i].card_id1.onClick.AddListener(() => PushFunc(deckbutton[temp].card_id1, id));
+                        deckbutton[i].card_id1.onClick.AddListener(() => PushFunc(deckbutton[deckIndex].card_id1, id));
 
 
                         // Adds an empty, outlined label to the slot button for later text; it is
@@ -277,17 +277,17 @@ public class DeckManager : MonoBehaviour
                         text.GetComponent<Outline>().effectDistance = new Vector2(2f, -2f);
                     }
                 }
-                if (!color_flag2)
+                if (!filled2)
                 {
                     if (UserDataController.userPlayData.user_deck[i].card_id2 == UserDataController.userPlayData.user_card[j].id)
                     {
-                        color_flag2 = true;
-                        int temp = i;
+                        filled2 = true;
+                        int deckIndex = i;
                         int id = UserDataController.userPlayData.user_card[j].id;
 
-                        deckbutton[i].card_id2.image.sprite = Resources.Load<Sprite>(objID_Obj["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
+                        deckbutton[i].card_id2.image.sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
 
-                        deckbutton[i].card_id2.onClick.AddListener(() => PushFunc(deckbutton[temp].card_id2, id));
+                        deckbutton[i].card_id2.onClick.AddListener(() => PushFunc(deckbutton[deckIndex].card_id2, id));
 
                         GameObject text = new GameObject();
                         text.name = "Text";
@@ -305,17 +305,17 @@ public class DeckManager : MonoBehaviour
 
                     }
                 }
-                if (!color_flag3)
+                if (!filled3)
                 {
                     if (UserDataController.userPlayData.user_deck[i].card_id3 == UserDataController.userPlayData.user_card[j].id)
                     {
-                        color_flag3 = true;
-                        int temp = i;
+                        filled3 = true;
+                        int deckIndex = i;
                         int id = UserDataController.userPlayData.user_card[j].id;
 
-                        deckbutton[i].card_id3.image.sprite = Resources.Load<Sprite>(objID_Obj["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
+                        deckbutton[i].card_id3.image.sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
 
-                        deckbutton[i].card_id3.onClick.AddListener(() => PushFunc(deckbutton[temp].card_id3, id));
+                        deckbutton[i].card_id3.onClick.AddListener(() => PushFunc(deckbutton[deckIndex].card_id3, id));
 
                         GameObject text = new GameObject();
                         text.name = "Text";
@@ -333,17 +333,17 @@ public class DeckManager : MonoBehaviour
 
                     }
                 }
-                if (!color_flag4)
+                if (!filled4)
                 {
                     if (UserDataController.userPlayData.user_deck[i].card_id4 == UserDataController.userPlayData.user_card[j].id)
                     {
-                        color_flag4 = true;
-                        int temp = i;
+                        filled4 = true;
+                        int deckIndex = i;
                         int id = UserDataController.userPlayData.user_card[j].id;
 
-                        deckbutton[i].card_id4.image.sprite = Resources.Load<Sprite>(objID_Obj["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
+                        deckbutton[i].card_id4.image.sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][UserDataController.userPlayData.user_card[j].card_id.ToString()]["popThumnail"].ToString());
 
-                        deckbutton[i].card_id4.onClick.AddListener(() => PushFunc(deckbutton[temp].card_id4, id));
+                        deckbutton[i].card_id4.onClick.AddListener(() => PushFunc(deckbutton[deckIndex].card_id4, id));
 
                         GameObject text = new GameObject();
                         text.name = "Text";
@@ -362,7 +362,7 @@ public class DeckManager : MonoBehaviour
                 }
                 // A slot whose id matches no owned card stays unset, and the scan then runs to the
                 // end of the list.
-                if (color_flag1 && color_flag2 && color_flag3 && color_flag4)
+                if (filled1 && filled2 && filled3 && filled4)
                 {
                     break;
                 }
@@ -392,7 +392,7 @@ public class DeckManager : MonoBehaviour
         string objData = tx.text;
 
         //Jsonデータを取得
-        JsonData objID_Obj = JsonMapper.ToObject(objData);
+        JsonData json = JsonMapper.ToObject(objData);
 
         Debug.Log(objData);
 
@@ -431,19 +431,19 @@ public class DeckManager : MonoBehaviour
                 case (int)CardSortManager.SHOW_TYPE.SHOW_ALL:
                     if (childObj2[count % 6].GetComponent<Button>() != null)
                     {
-                        int temp = i;
+                        int cardIndex = i;
                         // The card being replaced and any card already in this deck are left out,
                         // and count does not move, so the next card takes the same cell.
-                        if (userCard[temp].id == selectedBaseCardID)
+                        if (userCard[cardIndex].id == selectedBaseCardID)
                         {
                             i++;
                             continue;
                         }
 
-                        if (userCard[temp].id == UserDataController.userPlayData.user_deck[deckNo].card_id1
-                            || userCard[temp].id == UserDataController.userPlayData.user_deck[deckNo].card_id2
-                            || userCard[temp].id == UserDataController.userPlayData.user_deck[deckNo].card_id3
-                            || userCard[temp].id == UserDataController.userPlayData.user_deck[deckNo].card_id4)
+                        if (userCard[cardIndex].id == UserDataController.userPlayData.user_deck[deckNo].card_id1
+                            || userCard[cardIndex].id == UserDataController.userPlayData.user_deck[deckNo].card_id2
+                            || userCard[cardIndex].id == UserDataController.userPlayData.user_deck[deckNo].card_id3
+                            || userCard[cardIndex].id == UserDataController.userPlayData.user_deck[deckNo].card_id4)
                         {
                             i++;
                             continue;
@@ -457,17 +457,17 @@ public class DeckManager : MonoBehaviour
                         childObj1[count % 6].GetComponent<BypassButtonEvent>().onPointerEnter = true;
 
                         childObj1[count % 6].AddComponent<CardListLongPressEvent>().SetCardPOPUPManager(cardPOPUPManager);
-                        childObj1[count % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[temp].id);
+                        childObj1[count % 6].GetComponent<CardListLongPressEvent>().SetId(userCard[cardIndex].id);
 
-                        childObj2[count % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(objID_Obj["CardillustrationDataBase"][userCard[temp].card_id.ToString()]["listThumnail"].ToString());
+                        childObj2[count % 6].GetComponent<Image>().sprite = Resources.Load<Sprite>(json["CardillustrationDataBase"][userCard[cardIndex].card_id.ToString()]["listThumnail"].ToString());
 
                         Button bt = childObj2[count % 6].GetComponent<Button>();
                         btList.Add(bt);
-                        userCardIDList.Add(userCard[temp].id);
+                        userCardIDList.Add(userCard[cardIndex].id);
 
-                        // The handler reads userCard[temp] when it is clicked, so it relies on
+                        // The handler reads userCard[cardIndex] when it is clicked, so it relies on
                         // userCard not being reordered while this list is on screen.
-                        childObj2[count % 6].GetComponent<Button>().onClick.AddListener(() => PushFunc(bt, userCard[temp].id));
+                        childObj2[count % 6].GetComponent<Button>().onClick.AddListener(() => PushFunc(bt, userCard[cardIndex].id));
 
                         GameObject text = new GameObject();
                         text.name = "Text";
@@ -591,11 +591,11 @@ public class DeckManager : MonoBehaviour
         public string version;
         public string user_id;
         public string verification_data;
-        public int deck_id = new int();
-        public int card_id1 = new int();
-        public int card_id2 = new int();
-        public int card_id3 = new int();
-        public int card_id4 = new int();
+        public int deck_id = 0;
+        public int card_id1 = 0;
+        public int card_id2 = 0;
+        public int card_id3 = 0;
+        public int card_id4 = 0;
     }
     [System.Serializable]
     public class GetDeckSet
