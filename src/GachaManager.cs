@@ -198,24 +198,24 @@ public class GachaManager : MonoBehaviour
                     {
                         Debug.Log("card : " + gachaData.object_id);
                         // Same mapping as in Accessing.
-                        int id = 1;
+                        int rarity = 1;
                         string name = string.Empty;
                         for (int i = 0; i < CardDataManager.mstCard.mst_card.Length; i++)
                         {
                             if (CardDataManager.mstCard.mst_card[i].card_id == gachaData.object_id)
                             {
-                                id = CardDataManager.mstCard.mst_card[i].rarity;
+                                rarity = CardDataManager.mstCard.mst_card[i].rarity;
                                 name = CardDataManager.mstCard.mst_card[i].name;
                                 name = CardDataManager.mstCard.mst_card[i].card_id.ToString();
                             }
                         }
-                        if (id == 1 || id == 2)
+                        if (rarity == 1 || rarity == 2)
                         {
                             result.Add(0);
                             resultcard.Add(name);
                             sb.Append(name + " ");
                         }
-                        else if(id == 3)
+                        else if(rarity == 3)
                         {
                             result.Add(2);
                             resultcard.Add("<color=yellow>" + name + "</color>");
@@ -324,18 +324,18 @@ public class GachaManager : MonoBehaviour
 
                 CardObj.transform.AddLocalEulerAnglesY(0);
                 CardCanvasGroup.alpha = 1;
-                bool skip2 = false;
+                bool spinSkipped = false;
                 // Each of the three loops turns the card 360 degrees (9×40, 18×20, 36×10), so it
                 // spins three times while slowing down. A tap breaks the current loop, and since
-                // skip2 stays true, each later loop turns one step and breaks too.
+                // spinSkipped stays true, each later loop turns one step and breaks too.
                 for (int j = 0; j < 9; j++)
                 {
                     CardObj.transform.AddLocalEulerAnglesY(40);
                     if (Input.touchCount >= 1 || Input.GetMouseButtonDown(0))
                     {
-                        skip2 = true;
+                        spinSkipped = true;
                     }
-                    if (skip2 == false && forceskip == false)
+                    if (spinSkipped == false && forceskip == false)
                         yield return null;
                     else break;
                 }
@@ -345,9 +345,9 @@ public class GachaManager : MonoBehaviour
                     CardObj.transform.AddLocalEulerAnglesY(20);
                     if (Input.touchCount >= 1 || Input.GetMouseButtonDown(0))
                     {
-                        skip2 = true;
+                        spinSkipped = true;
                     }
-                    if (skip2 == false && forceskip == false)
+                    if (spinSkipped == false && forceskip == false)
                         yield return null;
                     else break;
                 }
@@ -357,9 +357,9 @@ public class GachaManager : MonoBehaviour
                     CardObj.transform.AddLocalEulerAnglesY(10);
                     if (Input.touchCount >= 1 || Input.GetMouseButtonDown(0))
                     {
-                        skip2 = true;
+                        spinSkipped = true;
                     }
-                    if (skip2 == false && forceskip == false)
+                    if (spinSkipped == false && forceskip == false)
                         yield return null;
                     else break;
                 }
@@ -457,12 +457,12 @@ public class GachaManager : MonoBehaviour
     /// <summary>
     /// カードの確率抽選をする関数
     /// </summary>
-    /// <param name="num">引く回数</param>
-    private void GetCardDecision(int num = 10)
+    /// <param name="drawCount">引く回数</param>
+    private void GetCardDecision(int drawCount = 10)
     {
         float rarity = 0;
         // Only a count of exactly 10 draws anything; any other count leaves the lists unchanged.
-        if (num == 10)
+        if (drawCount == 10)
         {
             for (int i = 0; i < 10; i++)
             {
@@ -575,14 +575,14 @@ public class GachaManager : MonoBehaviour
             //通信処理開始
             isProcessing = true;
 
-            SendGacha_Draw SendData = new SendGacha_Draw();
-            SendData.version = TopController.client_version;
-            SendData.user_id = UserDataController.getUserData.user_id;
-            SendData.verification_data = UserDataController.getUserData.verification_data;
-            SendData.gacha_id = gacha_id;
-            SendData.count = playnum;
+            SendGacha_Draw sendGachaDraw = new SendGacha_Draw();
+            sendGachaDraw.version = TopController.client_version;
+            sendGachaDraw.user_id = UserDataController.getUserData.user_id;
+            sendGachaDraw.verification_data = UserDataController.getUserData.verification_data;
+            sendGachaDraw.gacha_id = gacha_id;
+            sendGachaDraw.count = playnum;
 
-            string sendData = JsonUtility.ToJson(SendData) ?? "";
+            string sendData = JsonUtility.ToJson(sendGachaDraw) ?? "";
             WebTest.jrc.StartConnection("Gacha_Draw", sendData);
 
             StartCoroutine(Accessing());
@@ -627,25 +627,25 @@ public class GachaManager : MonoBehaviour
                         Debug.Log("card : " + gachaData.object_id);
                         // A card id missing from mst_card keeps rarity 1 and an empty name, so it
                         // is treated as a common card.
-                        int id = 1;
+                        int rarity = 1;
                         string name = string.Empty;
                         for (int i = 0; i < CardDataManager.mstCard.mst_card.Length; i++)
                         {
                             if (CardDataManager.mstCard.mst_card[i].card_id == gachaData.object_id)
                             {
-                                id = CardDataManager.mstCard.mst_card[i].rarity;
+                                rarity = CardDataManager.mstCard.mst_card[i].rarity;
                                 name = CardDataManager.mstCard.mst_card[i].name;
                                 name = CardDataManager.mstCard.mst_card[i].card_id.ToString();
                             }
                         }
-                        if (id == 1 || id == 2)
+                        if (rarity == 1 || rarity == 2)
                         {
                             result.Add(0);
                             resultcard.Add(name);
                             ResultCardIllust.Add(name);
                             sb.Append(name + " ");
                         }
-                        else if (id == 3)
+                        else if (rarity == 3)
                         {
                             result.Add(2);
                             resultcard.Add("<color=yellow>" + name + "</color>");
