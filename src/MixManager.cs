@@ -256,19 +256,19 @@ public class MixManager : MonoBehaviour {
 							PushFunc (bt, userCard[cardIndex].id);
 						});
 
-						GameObject T;
-						T = new GameObject("Text");
-						T.AddComponent<Text>();
-						T.GetComponent<Text>().text = String.Empty;
+						GameObject text;
+						text = new GameObject("Text");
+						text.AddComponent<Text>();
+						text.GetComponent<Text>().text = String.Empty;
 
 						//フォント設定
-						T.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
-						T.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-						T.GetComponent<Text>().fontSize = 22;
-						T.GetComponent<Text>().color = Color.white;
-						T.transform.SetParent(targetGetChildrens[createNum % 6].transform, false);
-						T.AddComponent<Outline>();
-						T.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+						text.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
+						text.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+						text.GetComponent<Text>().fontSize = 22;
+						text.GetComponent<Text>().color = Color.white;
+						text.transform.SetParent(targetGetChildrens[createNum % 6].transform, false);
+						text.AddComponent<Outline>();
+						text.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
 
 						buttonList.Add (targetGetChildrens [createNum % 6].GetComponent<Button>());
 						buttonImageList.Add (targetGetChildrens [createNum % 6].GetComponent<Image>());
@@ -413,19 +413,19 @@ public class MixManager : MonoBehaviour {
                         LvText.text = "Lv : " + userCard[cardIndex].lv;
                         EXPText.text = "EXP : " + userCard[cardIndex].exp;
 
-                        GameObject T;
-                        T = new GameObject("Text");
-                        T.AddComponent<Text>();
-                        T.GetComponent<Text>().text = String.Empty;
+                        GameObject baseText;
+                        baseText = new GameObject("Text");
+                        baseText.AddComponent<Text>();
+                        baseText.GetComponent<Text>().text = String.Empty;
 
                         //フォント設定
-                        T.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
-                        T.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                        T.GetComponent<Text>().fontSize = 22;
-                        T.GetComponent<Text>().color = Color.white;
-                        T.transform.SetParent(baseCardImage.transform, false);
-                        T.AddComponent<Outline>();
-                        T.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+                        baseText.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
+                        baseText.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+                        baseText.GetComponent<Text>().fontSize = 22;
+                        baseText.GetComponent<Text>().color = Color.white;
+                        baseText.transform.SetParent(baseCardImage.transform, false);
+                        baseText.AddComponent<Outline>();
+                        baseText.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
 
                         cardAllNum += 1;
                         continue;
@@ -464,19 +464,19 @@ public class MixManager : MonoBehaviour {
 						PushFunc (bt, userCard[cardIndex].id);
 					});
 						
-					GameObject T1;
-					T1 = new GameObject("Text");
-					T1.AddComponent<Text>();
-					T1.GetComponent<Text>().text = String.Empty;
+					GameObject text;
+					text = new GameObject("Text");
+					text.AddComponent<Text>();
+					text.GetComponent<Text>().text = String.Empty;
 
 					//フォント設定
-					T1.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
-					T1.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-					T1.GetComponent<Text>().fontSize = 22;
-					T1.GetComponent<Text>().color = Color.white;
-					T1.transform.SetParent(targetGetChildrens[createNum % 6].transform, false);
-					T1.AddComponent<Outline>();
-					T1.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
+					text.GetComponent<Text>().font = Resources.Load<Font>("font/FOT-RodinPro-DB");
+					text.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+					text.GetComponent<Text>().fontSize = 22;
+					text.GetComponent<Text>().color = Color.white;
+					text.transform.SetParent(targetGetChildrens[createNum % 6].transform, false);
+					text.AddComponent<Outline>();
+					text.GetComponent<Outline>().effectColor = new Color(0, 0, 0, 1);
 
 					buttonList.Add (targetGetChildrens [createNum % 6].GetComponent<Button>());
 					buttonImageList.Add (targetGetChildrens [createNum % 6].GetComponent<Image>());
