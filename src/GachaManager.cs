@@ -229,9 +229,9 @@ public class GachaManager : MonoBehaviour
                         }
                     }
                 }
-                foreach(string a in sb.ToString().Split(' '))
+                foreach(string word in sb.ToString().Split(' '))
                 {
-                    ResultText.text = a;
+                    ResultText.text = word;
                 }
                 isProcessing = false;
                 StartCoroutine(Animation());
@@ -661,9 +661,9 @@ public class GachaManager : MonoBehaviour
                         }
                     }
                 }
-                foreach (string a in sb.ToString().Split(' '))
+                foreach (string word in sb.ToString().Split(' '))
                 {
-                    resultTextStr = a;
+                    resultTextStr = word;
                 }
                 // Waits for the user data upload to finish before leaving the scene.
                 UserDataController.Instance.SendUserDataFunc();
