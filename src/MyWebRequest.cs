@@ -451,10 +451,10 @@ public class MyWebRequest : MonoBehaviour
             if (NBPTMainSystem.appVersions.versions[i].platform == "android")
             {
                 NBPTMainSystem.isUpdate = true;
-                string[] array = NBPTMainSystem.appVersions.versions[i].version.Split(';');
-                for (int j = 0; j < array.Length; j++)
+                string[] versions = NBPTMainSystem.appVersions.versions[i].version.Split(';');
+                for (int j = 0; j < versions.Length; j++)
                 {
-                    if (array[j] == "1.0.0")
+                    if (versions[j] == "1.0.0")
                     {
                         NBPTMainSystem.isUpdate = false;
                     }
@@ -477,7 +477,7 @@ public class MyWebRequest : MonoBehaviour
         NBPTMainSystem.TransferDo transferDo = JsonMapper.ToObject<NBPTMainSystem.TransferDo>(request.downloadHandler.text);
         NBPTMainSystem.userToken = transferDo.userToken;
         // Assumes the reply always has a userID; .Value throws otherwise.
-        NBPTMainSystem.userStatus.userID = (int?)transferDo.userID.Value;
+        NBPTMainSystem.userStatus.userID = transferDo.userID.Value;
         PlayerPrefs.SetString("nbpt_user_token", transferDo.userToken);
         PlayerPrefs.SetString("nbpt_transfer_code", transferDo.transferCode);
         PlayerPrefs.SetInt("nbpt_user_id", transferDo.userID.Value);
@@ -519,17 +519,14 @@ public class MyWebRequest : MonoBehaviour
         for (int i = 0; i < NBPTMainSystem.infoGet.info.Count; i++)
         {
             text = string.Empty;
-            string text2 = text;
-            text = text2 + "infoID = " + NBPTMainSystem.infoGet.info[i].id + "\n";
+            text = text + "infoID = " + NBPTMainSystem.infoGet.info[i].id + "\n";
             text = text + "infoTitle = " + NBPTMainSystem.infoGet.info[i].infoTitle + "\n";
             text = text + "infoOpenDate = " + NBPTMainSystem.infoGet.info[i].infoOpenDate + "\n";
             text = text + "infoCloseDate = " + NBPTMainSystem.infoGet.info[i].infoCloseDate + "\n";
             text = text + "infoData = " + NBPTMainSystem.infoGet.info[i].infoData + "\n";
             text = text + "scene = " + NBPTMainSystem.infoGet.info[i].scene + "\n";
-            text2 = text;
-            text = text2 + "enable = " + NBPTMainSystem.infoGet.info[i].enable + "\n";
-            text2 = text;
-            text = text2 + "forceView  = " + NBPTMainSystem.infoGet.info[i].forceView + "\n";
+            text = text + "enable = " + NBPTMainSystem.infoGet.info[i].enable + "\n";
+            text = text + "forceView  = " + NBPTMainSystem.infoGet.info[i].forceView + "\n";
             text = text + "targetPlatform = " + NBPTMainSystem.infoGet.info[i].targetPlatform + "\n";
             text = text + "targetCountry = " + NBPTMainSystem.infoGet.info[i].targetCountry + "\n";
             Debug.Log(text);
