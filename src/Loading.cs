@@ -227,7 +227,7 @@ public class Loading : MonoBehaviour
             if( sumCount != 0 )
             {
                 // Example: total 40 with 10 left gives 100 - 25 = 75, shown as 75%.
-                float val = 100 - ( int )( ( sum / ( float )sumCount ) * 100 );
+                float val = 100 - ( int )( ( sum / sumCount ) * 100 );
                 gaugeMaskScript.value = val / 100;
                 text.text = ( int )val + "%";
             }

@@ -95,11 +95,11 @@ public class Startup
         GameObject.DontDestroyOnLoad( NBPTMainSystem.eventSystemObj );
         ADVManager.BoolDic[ "StoryManager" ] = false;
 
-        GameObject asPrefab = Resources.Load<GameObject>( "Prefab/TapjoyUnity" );
-        GameObject asPrefabObj = GameObject.Instantiate( asPrefab, new Vector3( 0, 0, 0 ), asPrefab.transform.rotation );
-        asPrefabObj.name = "TapjoyUnity";
+        GameObject tapjoyPrefab = Resources.Load<GameObject>( "Prefab/TapjoyUnity" );
+        GameObject tapjoyObj = GameObject.Instantiate( tapjoyPrefab, new Vector3( 0, 0, 0 ), tapjoyPrefab.transform.rotation );
+        tapjoyObj.name = "TapjoyUnity";
 
-        GameObject.DontDestroyOnLoad( asPrefabObj );
+        GameObject.DontDestroyOnLoad( tapjoyObj );
         NBPTMainSystem.StoryGaugeInit();
         int firstStatus = 0;
         firstStatus = PlayerPrefs.GetInt( "nbpt_first_startup", 0 );

@@ -197,14 +197,14 @@ public class Stopover : MonoBehaviour
                         {
                             count = 0;
 
-                            ShowInterstitialScript SIS = ShowInterstitialScript.Instance;
-                            SIS.LoadInterstitial();
+                            ShowInterstitialScript showInterstitialScript = ShowInterstitialScript.Instance;
+                            showInterstitialScript.LoadInterstitial();
 
                             // Waits with no time limit until the ad is ready.
                             while( !IronSource.Agent.isInterstitialReady() )
                                 yield return null;
 
-                            SIS.isShowInterstitial = true;
+                            showInterstitialScript.isShowInterstitial = true;
                         }
 
                         PlayerPrefs.SetInt( "nbpt_show_story_interstitial_count", count );
@@ -219,13 +219,13 @@ public class Stopover : MonoBehaviour
                         {
                             if( PlayerPrefs.GetInt( "nbpt_story_interstitial_start", 0 ) == 0 )
                             {
-                                ShowInterstitialScript SIS = ShowInterstitialScript.Instance;
-                                SIS.LoadInterstitial();
+                                ShowInterstitialScript showInterstitialScript = ShowInterstitialScript.Instance;
+                                showInterstitialScript.LoadInterstitial();
 
                                 while( !IronSource.Agent.isInterstitialReady() )
                                     yield return null;
 
-                                SIS.isShowInterstitial = true;
+                                showInterstitialScript.isShowInterstitial = true;
                             }
 
                             PlayerPrefs.SetInt( "nbpt_story_interstitial_start", 1 );
