@@ -86,17 +86,17 @@ public class LoginBonusManager : MonoBehaviour {
             // Past the fixed table, days cycle through loginLoop. A remainder of 0 maps to the
             // last loop entry. For example, with 7 fixed entries and 3 loop entries, day 10 gives
             // (10-7)%3=0, so entry 3, and day 8 gives entry 1.
-            int tmpDay = (day - NBPTMainSystem.loginBonusGet.loginBonus.Length) % NBPTMainSystem.loginBonusGet.loginLoop.Length;
-            if (tmpDay == 0)
+            int loopDay = (day - NBPTMainSystem.loginBonusGet.loginBonus.Length) % NBPTMainSystem.loginBonusGet.loginLoop.Length;
+            if (loopDay == 0)
             {
-                tmpDay = NBPTMainSystem.loginBonusGet.loginLoop.Length;
+                loopDay = NBPTMainSystem.loginBonusGet.loginLoop.Length;
             }
-            imageName = Path.GetFileNameWithoutExtension(NBPTMainSystem.loginBonusGet.loginLoop[tmpDay - 1].presentImagePath);
+            imageName = Path.GetFileNameWithoutExtension(NBPTMainSystem.loginBonusGet.loginLoop[loopDay - 1].presentImagePath);
 
-            loginBonusText.text = NBPTMainSystem.loginBonusGet.loginLoop[tmpDay - 1].presentDescription;
-            if (NBPTMainSystem.loginBonusGet.loginLoop[tmpDay - 1].itemCount != null)
+            loginBonusText.text = NBPTMainSystem.loginBonusGet.loginLoop[loopDay - 1].presentDescription;
+            if (NBPTMainSystem.loginBonusGet.loginLoop[loopDay - 1].itemCount != null)
             {
-                loginBonusNumText.text = "×" + NBPTMainSystem.loginBonusGet.loginLoop[tmpDay - 1].itemCount.Value;
+                loginBonusNumText.text = "×" + NBPTMainSystem.loginBonusGet.loginLoop[loopDay - 1].itemCount.Value;
             }
             else
             {
@@ -120,14 +120,14 @@ public class LoginBonusManager : MonoBehaviour {
         // Slot i shows day+i+1 and uses the same fixed-then-loop mapping as today.
         for (int i = 0; i < sinceTomorrowLoginBonusImage.Length; i++)
         {
-            int tmpDay = day + i + 1;
-            if (tmpDay <= NBPTMainSystem.loginBonusGet.loginBonus.Length)
+            int slotDay = day + i + 1;
+            if (slotDay <= NBPTMainSystem.loginBonusGet.loginBonus.Length)
             {
-                imageName = Path.GetFileNameWithoutExtension(NBPTMainSystem.loginBonusGet.loginBonus[tmpDay - 1].presentImagePath);
+                imageName = Path.GetFileNameWithoutExtension(NBPTMainSystem.loginBonusGet.loginBonus[slotDay - 1].presentImagePath);
 
-                if (NBPTMainSystem.loginBonusGet.loginBonus[tmpDay - 1].itemCount != null)
+                if (NBPTMainSystem.loginBonusGet.loginBonus[slotDay - 1].itemCount != null)
                 {
-                    sinceTomorrowLoginBonusNumText[i].text = "×" + NBPTMainSystem.loginBonusGet.loginBonus[tmpDay - 1].itemCount.Value;
+                    sinceTomorrowLoginBonusNumText[i].text = "×" + NBPTMainSystem.loginBonusGet.loginBonus[slotDay - 1].itemCount.Value;
                 }
                 else
                 {
@@ -137,16 +137,16 @@ public class LoginBonusManager : MonoBehaviour {
             }
             else
             {
-                int loginSinceTomorrowBonus2 = (tmpDay - NBPTMainSystem.loginBonusGet.loginBonus.Length) % NBPTMainSystem.loginBonusGet.loginLoop.Length;
-                if (loginSinceTomorrowBonus2 == 0)
+                int loopDay = (slotDay - NBPTMainSystem.loginBonusGet.loginBonus.Length) % NBPTMainSystem.loginBonusGet.loginLoop.Length;
+                if (loopDay == 0)
                 {
-                    loginSinceTomorrowBonus2 = NBPTMainSystem.loginBonusGet.loginLoop.Length;
+                    loopDay = NBPTMainSystem.loginBonusGet.loginLoop.Length;
                 }
-                imageName = Path.GetFileNameWithoutExtension(NBPTMainSystem.loginBonusGet.loginLoop[loginSinceTomorrowBonus2 - 1].presentImagePath);
+                imageName = Path.GetFileNameWithoutExtension(NBPTMainSystem.loginBonusGet.loginLoop[loopDay - 1].presentImagePath);
 
-                if (NBPTMainSystem.loginBonusGet.loginLoop[loginSinceTomorrowBonus2 - 1].itemCount != null)
+                if (NBPTMainSystem.loginBonusGet.loginLoop[loopDay - 1].itemCount != null)
                 {
-                    sinceTomorrowLoginBonusNumText[i].text = "×" + NBPTMainSystem.loginBonusGet.loginLoop[loginSinceTomorrowBonus2 - 1].itemCount.Value;
+                    sinceTomorrowLoginBonusNumText[i].text = "×" + NBPTMainSystem.loginBonusGet.loginLoop[loopDay - 1].itemCount.Value;
                 }
                 else
                 {
@@ -176,7 +176,6 @@ public class LoginBonusManager : MonoBehaviour {
         NBPTMainSystem.eventSystemObj.SetActive(false);
         
         WWWForm form = new WWWForm();
-        form = new WWWForm();
         form.AddField("presentID", "login_reward_item001");
         // Sends only the part of the language code after the first underscore, so the code must
         // contain one.

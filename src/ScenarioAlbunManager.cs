@@ -29,10 +29,10 @@ public class ScenarioAlbunManager : MonoBehaviour
     public Button normalRouteButton;
 
     //前回のTABを保存
-    int tab1No = new int();
-    int tab2No = new int();
+    int tab1No = 0;
+    int tab2No = 0;
 
-    NBPTMainSystem.Stage stage_tmp; //ScenarioAlbum所属変数
+    NBPTMainSystem.Stage stage_selected; //ScenarioAlbum所属変数
     public static NBPTMainSystem.Stage stage_static;
 
     private void Awake()
@@ -145,7 +145,7 @@ public class ScenarioAlbunManager : MonoBehaviour
                 if (stages[i].cleared == false)
                 {
                     //ストーリーを読んだことがあれば飛べる
-                    bool tmp = false;
+                    bool isRead = false;
                     for (int s = 0; s < NBPTMainSystem.storyStatus.scenarioData.Length; s++)
                     {
                         if (storyID == NBPTMainSystem.storyStatus.scenarioData[s].storyID)
@@ -158,25 +158,25 @@ public class ScenarioAlbunManager : MonoBehaviour
                                     {
                                         if (NBPTMainSystem.storyStatus.scenarioData[s].stages[ss].scenarios[sss].read == true)
                                         {
-                                            tmp = true;
+                                            isRead = true;
                                             break;
                                         }
                                     }
                                 }
-                                if (tmp == true)
+                                if (isRead == true)
                                 {
                                     break;
                                 }
                             }
                         }
-                        if (tmp == true)
+                        if (isRead == true)
                         {
                             break;
                         }
                     }
 
 
-                    if (tmp == true)
+                    if (isRead == true)
                     {
                         button.interactable = true;
                     }
@@ -195,7 +195,7 @@ public class ScenarioAlbunManager : MonoBehaviour
                 AudioManager.Instance.PlaySysSEStart("sysse_change");
             });
             button.onClick.AddListener(() => {
-                stage_tmp = stages[i_tmp];
+                stage_selected = stages[i_tmp];
             });
 
             //プロローグで表示されるplus1を先頭に表示させる
@@ -315,9 +315,9 @@ public class ScenarioAlbunManager : MonoBehaviour
         }
 
         //ストーリーを開始するときはstageを保管
-        if(stage_tmp != null)
+        if(stage_selected != null)
         {
-            stage_static = stage_tmp;
+            stage_static = stage_selected;
         }
 
         //読み込み時のスクロールの位置を格納
@@ -344,9 +344,9 @@ public class ScenarioAlbunManager : MonoBehaviour
         NBPTMainSystem.scenarioStart.routeChoice = route;
 
         //ストーリーを開始するときはstageを保管
-        if (stage_tmp != null)
+        if (stage_selected != null)
         {
-            stage_static = stage_tmp;
+            stage_static = stage_selected;
         }
 
         //読み込み時のスクロールの位置を格納
