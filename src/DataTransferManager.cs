@@ -234,18 +234,18 @@ public class DataTransferManager : MonoBehaviour
     /// <returns></returns>
     bool ChecktransferCode()
     {
-        bool flg = false;
+        bool hasPassword = false;
         string password = string.Empty;
         password = PlayerPrefs.GetString("nbpt_transfer_password", string.Empty);
         if (password != string.Empty)
         {
             ConfirmCodeButton.gameObject.SetActive(true);
             CreateCodeButton.gameObject.SetActive(false);
-            flg = true;
-            return flg;
+            hasPassword = true;
+            return hasPassword;
         }
         ConfirmCodeButton.gameObject.SetActive(false);
         CreateCodeButton.gameObject.SetActive(true);
-        return flg;
+        return hasPassword;
     }
 }

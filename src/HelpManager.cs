@@ -149,14 +149,14 @@ public class HelpManager : MonoBehaviour {
         popUpObj.SetActive(true);
 
         //  ポップアップの中の文章を生成し直し、更にスクロールを一番上へ
-        CanvasGroup cg = popUpObj.GetComponent<CanvasGroup>();
+        CanvasGroup canvasGroup = popUpObj.GetComponent<CanvasGroup>();
         // The popup stays invisible for one frame so that the layout can build and the scroll can
         // reset without the jump being seen.
-        cg.alpha = 0;
+        canvasGroup.alpha = 0;
         yield return null;
         helpCanvasContent.GetComponent<ContentSizeFitter>().SetLayoutVertical();
         helpCanvasScrollRect.verticalNormalizedPosition = 1;
-        cg.alpha = 1;
+        canvasGroup.alpha = 1;
 
         helpCanvasScrollRect.movementType = ScrollRect.MovementType.Elastic;
 

@@ -113,16 +113,16 @@ public class InfoManager : MonoBehaviour {
         newsScrollRect.movementType = ScrollRect.MovementType.Clamped;
         newsCanvas.SetActive(true);
 
-        CanvasGroup cg = newsCanvas.GetComponent<CanvasGroup>();
+        CanvasGroup canvasGroup = newsCanvas.GetComponent<CanvasGroup>();
         // The canvas is active but invisible for one frame so the layout can settle before it is
         // shown at the top.
-        cg.alpha = 0;
+        canvasGroup.alpha = 0;
 
         yield return null;
 
         newsContent.GetComponent<ContentSizeFitter>().SetLayoutVertical();
         newsScrollRect.verticalNormalizedPosition = 1;
-        cg.alpha = 1;
+        canvasGroup.alpha = 1;
         newsScrollRect.movementType = ScrollRect.MovementType.Elastic;
 
         NBPTMainSystem.eventSystemObj.SetActive(true);
@@ -206,8 +206,8 @@ public class InfoManager : MonoBehaviour {
         newsViewScrollRect.movementType = ScrollRect.MovementType.Clamped;
         newsViewCanvas.SetActive(true);
 
-        CanvasGroup cg = newsViewCanvas.GetComponent<CanvasGroup>();
-        cg.alpha = 0;
+        CanvasGroup canvasGroup = newsViewCanvas.GetComponent<CanvasGroup>();
+        canvasGroup.alpha = 0;
 
         yield return null;
 
@@ -216,7 +216,7 @@ public class InfoManager : MonoBehaviour {
         newsViewScrollRect.transform.Find("Content").GetComponent<ContentSizeFitter>().SetLayoutVertical();
         newsViewScrollRect.verticalNormalizedPosition = 1;
         newsCanvas.SetActive(false);
-        cg.alpha = 1;
+        canvasGroup.alpha = 1;
         newsViewScrollRect.movementType = ScrollRect.MovementType.Elastic;
 
         NBPTMainSystem.eventSystemObj.SetActive(true);

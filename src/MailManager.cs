@@ -88,12 +88,12 @@ public class MailManager : MonoBehaviour {
         SetMail(status);
         mailCanvas.SetActive(true);
 
-        CanvasGroup cg = mailCanvas.GetComponent<CanvasGroup>();
+        CanvasGroup canvasGroup = mailCanvas.GetComponent<CanvasGroup>();
         // Forcing the layout now gives the content its full height, so scrolling to 1 (top) lands
         // on the first row.
         mailContent.GetComponent<ContentSizeFitter>().SetLayoutVertical();
         mailScrollRect.verticalNormalizedPosition = 1;
-        cg.alpha = 1;
+        canvasGroup.alpha = 1;
         mailScrollRect.movementType = ScrollRect.MovementType.Elastic;
 
         NBPTMainSystem.eventSystemObj.SetActive(true);
@@ -190,7 +190,7 @@ public class MailManager : MonoBehaviour {
     /// <summary>
     /// メール受取り
     /// </summary>
-    private IEnumerator ReceiveCoroutine(GameObject obj, NBPTMainSystem.PresentList present) {
+    private IEnumerator ReceiveCoroutine(GameObject item, NBPTMainSystem.PresentList present) {
         IEnumerator coroutine = null;
         NBPTMainSystem.eventSystemObj.SetActive(false);
 
@@ -222,7 +222,7 @@ public class MailManager : MonoBehaviour {
             yield break;
         }
 
-        Destroy(obj);
+        Destroy(item);
         ChackSurprisedMark();
 
         NBPTMainSystem.eventSystemObj.SetActive(true);

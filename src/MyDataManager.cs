@@ -48,7 +48,7 @@ public class MyDataManager : MonoBehaviour {
                 }
                 // The read share of all scenes across all stages, rounded up for display; for
                 // example, 1 read of 3 gives 33.3, which shows as 34%.
-                float progress = (float)readCount / (float)sceneCount * 100.0f;
+                float progress = (float)readCount / sceneCount * 100.0f;
 
                 string str = string.Empty;
                 str += "Progress : " + Mathf.CeilToInt(progress) + "%\n";
