@@ -62,9 +62,9 @@ public class FragmentManager : MonoBehaviour
         }
 
         //フリー動画視聴を有効にする
-        TimeSpan totalSeconds = recoveryTime - System.DateTime.Now;
+        TimeSpan remainingTime = recoveryTime - System.DateTime.Now;
         // A negative span means the recovery time has passed and a free view is available.
-        if (totalSeconds.TotalMinutes < 0)
+        if (remainingTime.TotalMinutes < 0)
         {
             watchButton.gameObject.SetActive(true);
             timeFrame.SetActive(false);
@@ -75,7 +75,7 @@ public class FragmentManager : MonoBehaviour
             timeFrame.SetActive(true);
             // Only hours and minutes are shown, so waits of a day or more lose the day part; for
             // example 25h10m shows as "01 h 10 m".
-            timeFrameText.text = totalSeconds.Hours.ToString("00") + " h " + totalSeconds.Minutes.ToString("00") + " m";
+            timeFrameText.text = remainingTime.Hours.ToString("00") + " h " + remainingTime.Minutes.ToString("00") + " m";
         }
     }
 

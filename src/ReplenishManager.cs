@@ -73,7 +73,7 @@ public class ReplenishManager : MonoBehaviour
 			{
 				replenishButtons[i].interactable = true;
 			}
-			if(i + 1 + NBPTMainSystem.storyGauge > 5)
+			if(i + 1 + NBPTMainSystem.storyGauge > NBPTMainSystem.storyGaugeMax)
 			{
 				replenishButtons[i].interactable = false;
 			}
@@ -205,11 +205,11 @@ public class ReplenishManager : MonoBehaviour
 
 			NBPTMainSystem.eventSystemObj.SetActive(true);
 			replenishCanvasGroup.alpha = 0f;
-			var obj = GameObject.Instantiate(IncreasedAffection, new Vector3(0f, 0f, 0f), IncreasedAffection.transform.rotation);
+			var popObj = GameObject.Instantiate(IncreasedAffection, new Vector3(0f, 0f, 0f), IncreasedAffection.transform.rotation);
 
-			obj.GetComponent<IncrasedAffectionManager>().type = IncrasedAffectionManager.Type.ReplenishIncreased;
+			popObj.GetComponent<IncrasedAffectionManager>().type = IncrasedAffectionManager.Type.ReplenishIncreased;
 			
-			while (obj != null)
+			while (popObj != null)
 			{
 				yield return null;
 			}
