@@ -262,7 +262,7 @@ public class NameInput : MonoBehaviour {
         if (!onNameWindow) {
             // Index of the grid row label under the cursor: 5*(x/5)+y. Example: x=7, y=2 gives
             // 5+2=7, the や row.
-            int prevcount = 5 * (nameinputcursor.GetPosX() / 5) + nameinputcursor.GetPosY();
+            int labelIndex = 5 * (nameinputcursor.GetPosX() / 5) + nameinputcursor.GetPosY();
             hiragana[0].text = "あいうえお";
             hiragana[1].text = "かきくけこ";
             hiragana[2].text = "さしすせそ";
@@ -277,7 +277,7 @@ public class NameInput : MonoBehaviour {
             hiragana[13].text = "数";
             hiragana[14].text = "記";
             string s = strArray[nameinputcursor.GetPosY(), 5 * (nameinputcursor.GetPosX() / 5) + nameinputcursor.GetPosX() % 5];
-            hiragana[prevcount].text = hiragana[prevcount].text.Replace(s, "<color=#000000>" + s + "</color>");
+            hiragana[labelIndex].text = hiragana[labelIndex].text.Replace(s, "<color=#000000>" + s + "</color>");
         }
         else {
             // Strips the previous highlight before marking the current candidate.
@@ -303,18 +303,18 @@ public class NameInput : MonoBehaviour {
                 audiomanager.PlaySysSEStart("sysse_ok");
                 int arrayX = nameinputcursor.GetPosX();
                 int arrayY = nameinputcursor.GetPosY();
-                int codeNum = charArray_hira[arrayY, arrayX];
-                int codeNum2 = charArray2_hira[arrayY, arrayX];
+                int startCode = charArray_hira[arrayY, arrayX];
+                int endCode = charArray2_hira[arrayY, arrayX];
                 _text = string.Empty;
                 int count = 0;
                 int posY = 0;
-                if (codeNum != -1) {
+                if (startCode != -1) {
                     // Walks each SJIS code from start to end inclusive and splits it into two
                     // bytes. Codes the encoder shows as "?" are skipped, so only printable
                     // characters count toward the 13 per line.
-                    for (int num = codeNum; num <= codeNum2; num++) {
-                    var bytes = num.ToString ("x4");
-                    string[] sa = { bytes.Substring (0, 2), bytes.Substring (2, 2) };
+                    for (int code = startCode; code <= endCode; code++) {
+                    var hex = code.ToString ("x4");
+                    string[] sa = { hex.Substring (0, 2), hex.Substring (2, 2) };
                     byte[] ba = new byte[sa.Length];
                     for (int i = 0; i < sa.Length; i++) {
                         ba [i] = System.Convert.ToByte (sa [i], 16);
@@ -332,12 +332,12 @@ public class NameInput : MonoBehaviour {
                     }
                     }
                 }
-                codeNum = charArray_kata[arrayY, arrayX];
-                codeNum2 = charArray2_kata[arrayY, arrayX];
-                if (codeNum != -1) {
-                    for (int num = codeNum; num <= codeNum2; num++) {
-                    var bytes = num.ToString ("x4");
-                    string[] sa = { bytes.Substring (0, 2), bytes.Substring (2, 2) };
+                startCode = charArray_kata[arrayY, arrayX];
+                endCode = charArray2_kata[arrayY, arrayX];
+                if (startCode != -1) {
+                    for (int code = startCode; code <= endCode; code++) {
+                    var hex = code.ToString ("x4");
+                    string[] sa = { hex.Substring (0, 2), hex.Substring (2, 2) };
                     byte[] ba = new byte[sa.Length];
                     for (int i = 0; i < sa.Length; i++) {
                         ba [i] = System.Convert.ToByte (sa [i], 16);
@@ -354,12 +354,12 @@ public class NameInput : MonoBehaviour {
                     }
                     }
                 }
-                codeNum = charArray_extra[arrayY, arrayX];
-                codeNum2 = charArray2_extra[arrayY, arrayX];
-                if (codeNum != -1) {
-                    for (int num = codeNum; num <= codeNum2; num++) {
-                    var bytes = num.ToString ("x4");
-                    string[] sa = { bytes.Substring (0, 2), bytes.Substring (2, 2) };
+                startCode = charArray_extra[arrayY, arrayX];
+                endCode = charArray2_extra[arrayY, arrayX];
+                if (startCode != -1) {
+                    for (int code = startCode; code <= endCode; code++) {
+                    var hex = code.ToString ("x4");
+                    string[] sa = { hex.Substring (0, 2), hex.Substring (2, 2) };
                     byte[] ba = new byte[sa.Length];
                     for (int i = 0; i < sa.Length; i++) {
                         ba [i] = System.Convert.ToByte (sa [i], 16);
@@ -376,14 +376,14 @@ public class NameInput : MonoBehaviour {
                     }
                     }
                 }
-                codeNum = charArray[arrayY, arrayX];
-                codeNum2 = charArray2[arrayY, arrayX];
+                startCode = charArray[arrayY, arrayX];
+                endCode = charArray2[arrayY, arrayX];
                 // These two cells start a new list, so one row is taken back so the padding row
                 // below is not counted twice.
-                if (codeNum == 0x8260 || codeNum == 0x8148) {
+                if (startCode == 0x8260 || startCode == 0x8148) {
                     posY--;
                 }
-                if (codeNum != -1) {
+                if (startCode != -1) {
                     // Pads the current line to 13 with full-width spaces, so the later lines stay
                     // aligned with the 14-per-row index.
                     if (_text.Length != 0) {
@@ -394,9 +394,9 @@ public class NameInput : MonoBehaviour {
                     }
                     count = 0;
                     posY++;
-                    for (int num = codeNum; num <= codeNum2; num++) {
-                    var bytes = num.ToString ("x4");
-                    string[] sa = { bytes.Substring (0, 2), bytes.Substring (2, 2) };
+                    for (int code = startCode; code <= endCode; code++) {
+                    var hex = code.ToString ("x4");
+                    string[] sa = { hex.Substring (0, 2), hex.Substring (2, 2) };
                     byte[] ba = new byte[sa.Length];
                     for (int i = 0; i < sa.Length; i++) {
                         ba [i] = System.Convert.ToByte (sa [i], 16);
@@ -414,9 +414,9 @@ public class NameInput : MonoBehaviour {
                     }
                     // Four rows are visible at once, so the scroll limit is rows minus 4, but
                     // never below 0.
-                    int countNum = posY - 4;
-                    if (countNum >= 0) {
-                        nameinputcursor2.SetCurMaxIndexY(countNum);
+                    int maxIndexY = posY - 4;
+                    if (maxIndexY >= 0) {
+                        nameinputcursor2.SetCurMaxIndexY(maxIndexY);
                     }
                     else {
                         nameinputcursor2.SetCurMaxIndexY(0);
@@ -525,7 +525,7 @@ public class NameInput : MonoBehaviour {
         int lineNum = 0;
         curindex = nameinputcursor2.GetCurIndexY();
         string s;
-        string _str = string.Empty;
+        string visibleText = string.Empty;
         while ((s = sr.ReadLine()) != null) { // 一行ずつ読み込み
             if (curindex > lineNum) {
                 lineNum++;
@@ -535,12 +535,12 @@ public class NameInput : MonoBehaviour {
                     break;
                 }
                 else {
-                    _str += s + '\n';
+                    visibleText += s + '\n';
                     lineNum++;
                 }
             }
         }
-        selectnametext.text = _str;
+        selectnametext.text = visibleText;
     }
 
     private IEnumerator BackDialog() {
