@@ -138,11 +138,11 @@ public class ChangeImageLanguageType : MonoBehaviour
     /// </summary>
     public Sprite SpriteFromTexture2D(Texture2D texture)
     {
-        Sprite texture2DorSprite = null;
+        Sprite sprite = null;
         if (texture)
         {
-            texture2DorSprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
+            sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
         }
-        return texture2DorSprite;
+        return sprite;
     }
 }

@@ -49,12 +49,12 @@ public class FooterManager : MonoBehaviour
 
 	void UpdateFREE()
 	{
-		TimeSpan totalSeconds = NBPTMainSystem.GetWatchRecoveryTime_FREE() - System.DateTime.Now;
+		TimeSpan remaining = NBPTMainSystem.GetWatchRecoveryTime_FREE() - System.DateTime.Now;
 		// Unlike the fragment screen, minutes are not zero-padded here, and a negative span shows
 		// as negative numbers.
-		moviereward_ballon_nextTimeText.text = "After " + totalSeconds.Hours.ToString("00") + " h " + totalSeconds.Minutes + " m";
+		moviereward_ballon_nextTimeText.text = "After " + remaining.Hours.ToString("00") + " h " + remaining.Minutes + " m";
 
-		if (totalSeconds.TotalMinutes < 0)
+		if (remaining.TotalMinutes < 0)
 		{
 			moviereward_ballon.SetActive(true);
 			moviereward_ballon_nextTime.SetActive(false);

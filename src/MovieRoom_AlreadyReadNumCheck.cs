@@ -14,27 +14,27 @@ public class MovieRoom_AlreadyReadNumCheck : MonoBehaviour
     {
 
         int flagAlreadyRead = 0;
-        int num = 0;
+        int seenCount = 0;
 
         Text text = GetComponent<Text>();
 
-        foreach(string all in filenames)
+        foreach(string entry in filenames)
         {
-            string[] files = all.Split(',');
+            string[] files = entry.Split(',');
 
             foreach(string file in files)
             {
                 ADVManager.AlreadyRead_Movie.TryGetValue(file, out flagAlreadyRead);
                 if (flagAlreadyRead == 1)
                 {
-                    num++;
+                    seenCount++;
                     break;
                 }
             }
         }
 
         // Zero is shown when no entries match or the list is empty.
-        text.text = string.Empty + num;
+        text.text = string.Empty + seenCount;
 
     }
 }
