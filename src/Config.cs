@@ -248,7 +248,7 @@ public class Config : MonoBehaviour
 
         // Selection is saved and restored so focus returns to the same control after the dialog
         // closes.
-        GameObject obj = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+        GameObject selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 
         yield return FileManager.myDialog.ShowDialogYESNO("設定を初期化しますか？");
 
@@ -262,7 +262,7 @@ public class Config : MonoBehaviour
 
         }
 
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(obj);
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(selected);
 
         // Both flags are cleared whatever the answer, so the screen takes input again.
         upDateStop = false;
@@ -275,7 +275,7 @@ public class Config : MonoBehaviour
 
         forceUpDateStop = true;
 
-        GameObject obj = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+        GameObject selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 
         yield return FileManager.myDialog.ShowDialogYESNO("設定を変更します。\nよろしいですか？");
 
@@ -301,7 +301,7 @@ public class Config : MonoBehaviour
 
         }
 
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(obj);
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(selected);
 
         upDateStop = false;
         forceUpDateStop = false;
@@ -313,7 +313,7 @@ public class Config : MonoBehaviour
 
         forceUpDateStop = true;
 
-        GameObject obj = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
+        GameObject selected = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
 
         yield return FileManager.myDialog.ShowDialogYESNO("設定変更が保存されていません。\n変更内容を破棄しますが、よろしいですか？");
 
@@ -330,7 +330,7 @@ public class Config : MonoBehaviour
 
         }
 
-        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(obj);
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(selected);
 
         upDateStop = false;
         forceUpDateStop = false;

@@ -169,7 +169,7 @@ public class ConfigOnOff : MonoBehaviour {
 
 	void VoiceUpDate() {
 		// 0 clamps to 0.0001, which is -80 dB (silent); 1 is 0 dB.
-		float vol = Mathf.Clamp((float)value, 0.0001f, 1.0f);
+		float vol = Mathf.Clamp(value, 0.0001f, 1.0f);
 		float db = 20.0f * Mathf.Log10(vol);
 		AudioManager.Mixer.SetFloat(VoiceGroup + "Volume", Mathf.Clamp(db, -80.0f, 0.0f));
 	}
