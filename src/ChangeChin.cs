@@ -82,23 +82,23 @@ public class ChangeChin : MonoBehaviour {
 
 	void ChangeMouse(){
 		// Mouth ranges outside 0 to 3 leave the current sprite and prev_range as they were.
-		int type = _movemouse.GetMouseRange ();
-		if(type != prev_range){
-			switch(type){
+		int mouseRange = _movemouse.GetMouseRange ();
+		if(mouseRange != prev_range){
+			switch(mouseRange){
 			case 0:
-				prev_range = type;
+				prev_range = mouseRange;
 				image.sprite = ago_00;
 				break;
 			case 1:
-				prev_range = type;
+				prev_range = mouseRange;
 				image.sprite = ago_01;
 				break;
 			case 2:
-				prev_range = type;
+				prev_range = mouseRange;
 				image.sprite = ago_02;
 				break;
 			case 3:
-				prev_range = type;
+				prev_range = mouseRange;
 				image.sprite = ago_03;
 				break;
 			}

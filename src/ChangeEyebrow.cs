@@ -81,19 +81,19 @@ public class ChangeEyebrow : MonoBehaviour {
 
 	void ChangeEyebrowFunc(){
 		// Eye ranges outside 0 to 2 leave the current sprite and prev_range as they were.
-		int type = _moveeye.GetEyeRange ();
-		if(type != prev_range){
-			switch(type){
+		int eyeRange = _moveeye.GetEyeRange ();
+		if(eyeRange != prev_range){
+			switch(eyeRange){
 			case 0:
-				prev_range = type;
+				prev_range = eyeRange;
 				image.sprite = eyebrow_00;
 				break;
 			case 1:
-				prev_range = type;
+				prev_range = eyeRange;
 				image.sprite = eyebrow_01;
 				break;
 			case 2:
-				prev_range = type;
+				prev_range = eyeRange;
 				image.sprite = eyebrow_02;
 				break;
 			}
@@ -137,10 +137,10 @@ public class ChangeEyebrow : MonoBehaviour {
 			} else {
 				// A face with an empty name list gets the "alphaOnly" resource for all three
 				// eyebrow states.
-				Sprite ao = Resources.Load<Sprite> ("alphaOnly");
-				eyebrow_00 = ao;
-				eyebrow_01 = ao;
-				eyebrow_02 = ao;
+				Sprite alphaOnly = Resources.Load<Sprite> ("alphaOnly");
+				eyebrow_00 = alphaOnly;
+				eyebrow_01 = alphaOnly;
+				eyebrow_02 = alphaOnly;
 			}
 		}else{
 			eyebrow_00 = _eyebrowList[no].List[0];
@@ -149,8 +149,8 @@ public class ChangeEyebrow : MonoBehaviour {
 		}
 
 		// Applied immediately because ChangeEyebrowFunc only reacts to eye-state changes.
-		int mouseRange = _moveeye.GetEyeRange ();
-		switch(mouseRange){
+		int eyeRange = _moveeye.GetEyeRange ();
+		switch(eyeRange){
 		case 0:
 			image.sprite = eyebrow_00;
 			break;
