@@ -108,75 +108,75 @@ public class ChangeEXTRAParts : MonoBehaviour {
 						if (parts2[_changeface.face_range] == string.Empty) {
 							image.sprite = NoneSprite;
 						} else {
-							Sprite cockSprite = null;
+							Sprite partSprite = null;
 							// Lookup order depends on preview mode: preview server, then local
 							// file, then atlas, then shared cache, then Resources "FaceParts/".
 							// Modes without a source simply skip that step.
 							if(WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.AllServer){
-								cockSprite = GetTexture2DorSprite.SpriteFromWebRequest (WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + parts2[_changeface.face_range]);
+								partSprite = GetTexture2DorSprite.SpriteFromWebRequest (WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + parts2[_changeface.face_range]);
 							}else if(WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.ServerAndLocalAndBuildIn){
-								cockSprite = GetTexture2DorSprite.SpriteFromWebRequest (WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + parts2[_changeface.face_range]);
-								if(cockSprite == null){
-									cockSprite = GetTexture2DorSprite.SpriteFromWebRequest (FileManager.URI + filemanager.CharaFilePath(parts2[_changeface.face_range]));
-									if (cockSprite == null) {
+								partSprite = GetTexture2DorSprite.SpriteFromWebRequest (WebPreViewScript.preViewFileURL + WebPreViewScript.preViewFileDir_CharaImage + parts2[_changeface.face_range]);
+								if(partSprite == null){
+									partSprite = GetTexture2DorSprite.SpriteFromWebRequest (FileManager.URI + filemanager.CharaFilePath(parts2[_changeface.face_range]));
+									if (partSprite == null) {
 										if(spriteatlas != null){
 											if(spriteatlas.GetSprite (parts2[_changeface.face_range]) != null){
-												cockSprite = spriteatlas.GetSprite (parts2[_changeface.face_range]);
+												partSprite = spriteatlas.GetSprite (parts2[_changeface.face_range]);
 											}else{
-												FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out cockSprite);
-												if(cockSprite == null){
-													cockSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
+												FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out partSprite);
+												if(partSprite == null){
+													partSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
 												}
 											}
 										}else{
-											FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out cockSprite);
-											if(cockSprite == null){
-												cockSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
+											FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out partSprite);
+											if(partSprite == null){
+												partSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
 											}
 										}
 									}
 								}
 							}else if(WebPreViewScript.preViewMode == WebPreViewScript.PreViewMode.LocalAndBuildIn){
-								cockSprite = GetTexture2DorSprite.SpriteFromWebRequest (FileManager.URI + filemanager.CharaFilePath(parts2[_changeface.face_range]));
-								if (cockSprite == null) {
+								partSprite = GetTexture2DorSprite.SpriteFromWebRequest (FileManager.URI + filemanager.CharaFilePath(parts2[_changeface.face_range]));
+								if (partSprite == null) {
 									if(spriteatlas != null){
 										if(spriteatlas.GetSprite (parts2[_changeface.face_range]) != null){
-											cockSprite = spriteatlas.GetSprite (parts2[_changeface.face_range]);
+											partSprite = spriteatlas.GetSprite (parts2[_changeface.face_range]);
 										}else{
-											FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out cockSprite);
-											if(cockSprite == null){
-												cockSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
+											FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out partSprite);
+											if(partSprite == null){
+												partSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
 											}
 										}
 									}else{
-										FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out cockSprite);
-										if(cockSprite == null){
-											cockSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
+										FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out partSprite);
+										if(partSprite == null){
+											partSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
 										}
 									}
 								}
 							}else{
 								if (spriteatlas != null) {
 									if(spriteatlas.GetSprite (parts2[_changeface.face_range]) != null){
-										cockSprite = spriteatlas.GetSprite (parts2[_changeface.face_range]);
+										partSprite = spriteatlas.GetSprite (parts2[_changeface.face_range]);
 									}else{
-										FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out cockSprite);
-										if(cockSprite == null){
-											cockSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
+										FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out partSprite);
+										if(partSprite == null){
+											partSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
 										}
 									}
 								} else {
-									FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out cockSprite);
-									if(cockSprite == null){
-										cockSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
+									FileManager.spriteDic.TryGetValue (parts2[_changeface.face_range],out partSprite);
+									if(partSprite == null){
+										partSprite = Resources.Load<Sprite> ("FaceParts/" + parts2[_changeface.face_range]);
 									}
 								}
 							}
 							// Only a found sprite is shown and cached; otherwise the previous
 							// sprite stays but is still resized.
-							if (cockSprite != null) {
-								image.sprite = cockSprite;
-								FileManager.spriteDic [parts2[_changeface.face_range]] = cockSprite;
+							if (partSprite != null) {
+								image.sprite = partSprite;
+								FileManager.spriteDic [parts2[_changeface.face_range]] = partSprite;
 							}
 						}
 						image.SetNativeSize ();
