@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class CommonCharacterBustUpShow : MonoBehaviour {
     public GameObject CharaCreateParent;
     public GameObject FaceCreateParent;
-    private GameObject obj;
+    private GameObject charaobj;
     private GameObject faceobj;
 
     private int fileNo;
@@ -66,9 +66,9 @@ public class CommonCharacterBustUpShow : MonoBehaviour {
     //現在の立ち絵表示
     void BustUpShow()
     {
-        if (obj != null)
+        if (charaobj != null)
         {
-            Destroy(obj);
+            Destroy(charaobj);
         }
         if (faceobj != null)
         {
@@ -92,31 +92,31 @@ public class CommonCharacterBustUpShow : MonoBehaviour {
             // Resources.Load takes the name without extension under chara/.
             if (System.IO.Path.GetExtension(filename).ToUpper() == ".PREFAB" || System.IO.Path.GetExtension(filename) == string.Empty)
             {
-                GameObject g = null;
-                GameObject c = null;
+                GameObject charaPrefab = null;
+                GameObject facePrefab = null;
                 faceobj = null;
-                obj = null;
+                charaobj = null;
 
                 // The face is made first so the body can be given it below.
-                c = (GameObject)Resources.Load("chara/" + System.IO.Path.GetFileNameWithoutExtension(facefilename));
-                if (c != null)
+                facePrefab = (GameObject)Resources.Load("chara/" + System.IO.Path.GetFileNameWithoutExtension(facefilename));
+                if (facePrefab != null)
                 {
-                    faceobj = Instantiate(c, new Vector3(0f, 0f, 0f), transform.rotation) as GameObject;
+                    faceobj = Instantiate(facePrefab, new Vector3(0f, 0f, 0f), transform.rotation);
                     faceobj.transform.SetParent(FaceCreateParent.transform, false);
                     // Assumes the face prefab has this path and a ChangeFace component; otherwise
                     // it throws.
                     faceobj.transform.Find("Canvas/chara/base/face").GetComponent<ChangeFace>().face_range = firstFace;
                 }
 
-                g = (GameObject)Resources.Load("chara/" + System.IO.Path.GetFileNameWithoutExtension(filename));
-                if (g != null)
+                charaPrefab = (GameObject)Resources.Load("chara/" + System.IO.Path.GetFileNameWithoutExtension(filename));
+                if (charaPrefab != null)
                 {
-                    obj = Instantiate(g, new Vector3(0f, 0f, 0f), transform.rotation) as GameObject;
-                    obj.transform.SetParent(CharaCreateParent.transform, false);
+                    charaobj = Instantiate(charaPrefab, new Vector3(0f, 0f, 0f), transform.rotation);
+                    charaobj.transform.SetParent(CharaCreateParent.transform, false);
 
                     if (faceobj != null)
                     {
-                        obj.transform.Find("base/face").GetComponent<charatest>().SetRawImage(faceobj);
+                        charaobj.transform.Find("base/face").GetComponent<charatest>().SetRawImage(faceobj);
                     }
                 }
             }
