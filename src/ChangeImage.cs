@@ -46,21 +46,21 @@ public class ChangeImage : MonoBehaviour
 
     public void Dicide(int ClothNo)
     {
-        Sprite MoveObjectUnsaved = null;
+        Sprite SelectedSprite = null;
         {  
             switch (ClothNo)
             {
                 case 0:
-                    MoveObjectUnsaved = ChangeChara.sprite;
+                    SelectedSprite = ChangeChara.sprite;
                     break;
                 case 1:
-                    MoveObjectUnsaved = ChangeChara1.sprite;
+                    SelectedSprite = ChangeChara1.sprite;
                     break;
                 case 2:
-                    MoveObjectUnsaved = ChangeChara2.sprite;
+                    SelectedSprite = ChangeChara2.sprite;
                     break;
                 case 3:
-                    MoveObjectUnsaved = ChangeChara3.sprite;
+                    SelectedSprite = ChangeChara3.sprite;
                     break;
             }
 
@@ -72,22 +72,22 @@ public class ChangeImage : MonoBehaviour
         {
           
             case 0:
-                Chara.sprite = MoveObjectUnsaved;
+                Chara.sprite = SelectedSprite;
                 Chara.GetComponent<Image>().preserveAspect = true;
                 Chara.GetComponent<Image>().SetNativeSize();
                 break;
             case 1:
-                Chara1.sprite = MoveObjectUnsaved;
+                Chara1.sprite = SelectedSprite;
                 Chara1.GetComponent<Image>().preserveAspect = true;
                 Chara1.GetComponent<Image>().SetNativeSize();
                 break;
             case 2:
-                Chara2.sprite = MoveObjectUnsaved;
+                Chara2.sprite = SelectedSprite;
                 Chara2.GetComponent<Image>().preserveAspect = true;
                 Chara2.GetComponent<Image>().SetNativeSize();
                 break;
             case 3:
-                Chara3.sprite = MoveObjectUnsaved;
+                Chara3.sprite = SelectedSprite;
                 Chara3.GetComponent<Image>().preserveAspect = true;
                 Chara3.GetComponent<Image>().SetNativeSize();
                 break;

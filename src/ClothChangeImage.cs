@@ -53,33 +53,33 @@ public class ClothChangeImage : MonoBehaviour
 
     public void Dicide(int ClothNo)
     {
-        Sprite MoveObjectUnsaved = null;
+        Sprite SelectedSprite = null;
         {
             switch (ClothNo)
             {
                 case 0:
-                    MoveObjectUnsaved = Cloth;
+                    SelectedSprite = Cloth;
                     break;
                 case 1:
-                    MoveObjectUnsaved = Cloth1;
+                    SelectedSprite = Cloth1;
                     break;
                 case 2:
-                    MoveObjectUnsaved = Cloth2;
+                    SelectedSprite = Cloth2;
                     break;
                 case 3:
-                    MoveObjectUnsaved = Cloth3;
+                    SelectedSprite = Cloth3;
                     break;
                 case 4:
-                    MoveObjectUnsaved = Cloth4;
+                    SelectedSprite = Cloth4;
                     break;
                 case 5:
-                    MoveObjectUnsaved = Cloth5;
+                    SelectedSprite = Cloth5;
                     break;
                 case 6:
-                    MoveObjectUnsaved = Cloth6;
+                    SelectedSprite = Cloth6;
                     break;
                 case 7:
-                    MoveObjectUnsaved = Cloth7;
+                    SelectedSprite = Cloth7;
                     break;
 
 
@@ -92,22 +92,22 @@ public class ClothChangeImage : MonoBehaviour
         {
 
             case 0:
-                Chara.sprite = MoveObjectUnsaved;
+                Chara.sprite = SelectedSprite;
                 Chara.GetComponent<Image>().preserveAspect = true;
                 Chara.GetComponent<Image>().SetNativeSize();
                 break;
             case 1:
-                Chara1.sprite = MoveObjectUnsaved;
+                Chara1.sprite = SelectedSprite;
                 Chara1.GetComponent<Image>().preserveAspect = true;
                 Chara1.GetComponent<Image>().SetNativeSize();
                 break;
             case 2:
-                Chara2.sprite = MoveObjectUnsaved;
+                Chara2.sprite = SelectedSprite;
                 Chara2.GetComponent<Image>().preserveAspect = true;
                 Chara2.GetComponent<Image>().SetNativeSize();
                 break;
             case 3:
-                Chara3.sprite = MoveObjectUnsaved;
+                Chara3.sprite = SelectedSprite;
                 Chara3.GetComponent<Image>().preserveAspect = true;
                 Chara3.GetComponent<Image>().SetNativeSize();
                 break;
