@@ -74,12 +74,12 @@ public class ByPassScrollView : MonoBehaviour
     }
     void Start()
     {
-        bool flag = false;
+        bool hasMyScroll = false;
         if (GetComponent<MyScroll>() != null)
         {
-            flag = true;
+            hasMyScroll = true;
         }
-        if (flag == true)
+        if (hasMyScroll == true)
         {
             GetComponent<MyScroll>().buttons = buttons;
             GetComponent<MyScroll>().ButtonUpdate();

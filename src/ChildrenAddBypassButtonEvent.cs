@@ -12,18 +12,18 @@ public class ChildrenAddBypassButtonEvent : MonoBehaviour
     {
         // Both lists are paired by index, so the target hierarchy must list its children in the
         // same order as this one.
-        List<GameObject> addGameObject1 = GetAllChildren.GetAll(gameObject);
-        List<GameObject> addintoGameObject2 = GetAllChildren.GetAll(targetGameObject);
+        List<GameObject> children = GetAllChildren.GetAll(gameObject);
+        List<GameObject> targetChildren = GetAllChildren.GetAll(targetGameObject);
 
         // Index i of the target list must exist for every child here that has a Button, or the
         // lookup below throws.
-        for (int i = 0; i < addGameObject1.Count; i++)
+        for (int i = 0; i < children.Count; i++)
         {
-            if (addGameObject1[i].GetComponent<Button>() != null)
+            if (children[i].GetComponent<Button>() != null)
             {
-                BypassButtonEvent test = addGameObject1[i].AddComponent<BypassButtonEvent>();
-                test.onPointerEnter = true;
-                test.target = addintoGameObject2[i].GetComponent<Button>();
+                BypassButtonEvent bypassEvent = children[i].AddComponent<BypassButtonEvent>();
+                bypassEvent.onPointerEnter = true;
+                bypassEvent.target = targetChildren[i].GetComponent<Button>();
             }
         }
         

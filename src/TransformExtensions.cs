@@ -27,26 +27,26 @@ public static class TransformExtensions
 
     public static void SetLocalPositionX(this Transform transform, float x)
     {
-        Vector3 p = transform.localPosition;
-        transform.localPosition = new Vector3(x, p.y, p.z);
+        Vector3 localPosition = transform.localPosition;
+        transform.localPosition = new Vector3(x, localPosition.y, localPosition.z);
     }
 
     public static void SetLocalPositionY(this Transform transform, float y)
     {
-        Vector3 p = transform.localPosition;
-        transform.localPosition = new Vector3(p.x, y, p.z);
+        Vector3 localPosition = transform.localPosition;
+        transform.localPosition = new Vector3(localPosition.x, y, localPosition.z);
     }
 
     public static void SetLocalEulerAnglesY(this Transform transform, float y)
     {
-        Vector3 a = transform.localEulerAngles;
-        transform.localEulerAngles = new Vector3(a.x, y, a.z);
+        Vector3 localEulerAngles = transform.localEulerAngles;
+        transform.localEulerAngles = new Vector3(localEulerAngles.x, y, localEulerAngles.z);
     }
 
     public static void AddLocalEulerAnglesY(this Transform transform, float y)
     {
-        Vector3 a = transform.localEulerAngles;
-        transform.localEulerAngles = new Vector3(a.x, a.y + y, a.z);
+        Vector3 localEulerAngles = transform.localEulerAngles;
+        transform.localEulerAngles = new Vector3(localEulerAngles.x, localEulerAngles.y + y, localEulerAngles.z);
     }
 
     public static void SetAnchoredPosition(this RectTransform rectTransform, float x, float y)
