@@ -128,7 +128,7 @@ public class ChangeChin : MonoBehaviour {
 	/// </summary>
 	public void CheckChinType(){
 		if(_changeface.face_range >= 0){
-			if(_changeface.face_range != prev_facerange && true){
+			if(_changeface.face_range != prev_facerange){
 				// An index past the end of face is skipped, yet prev_facerange is still updated,
 				// so that value is not retried until face_range changes.
 				if (_changeface.face.Length > prev_facerange && _changeface.face.Length > _changeface.face_range) {

@@ -88,7 +88,7 @@ public class ChangeEXTRAParts : MonoBehaviour {
 		if (parts.Length != 0) {
 
 			if (_changeface.face_range >= 0) {
-				if (_changeface.face_range != prev_facerange && true) {
+				if (_changeface.face_range != prev_facerange) {
 					if (_changeface.face.Length > prev_facerange && _changeface.face.Length > _changeface.face_range) {
 						if (parts[_changeface.face_range] == null) {
 							image.sprite = NoneSprite;
@@ -102,7 +102,7 @@ public class ChangeEXTRAParts : MonoBehaviour {
 			}
 		} else {
 			if (_changeface.face_range >= 0) {
-				if (_changeface.face_range != prev_facerange && true) {
+				if (_changeface.face_range != prev_facerange) {
 					if (_changeface.face.Length > prev_facerange && _changeface.face.Length > _changeface.face_range) {
 						// An empty name means this face has no extra part.
 						if (parts2[_changeface.face_range] == string.Empty) {

@@ -117,7 +117,7 @@ public class ChangeEyebrow : MonoBehaviour {
 
 	public void CheckEyebrowType(){
 		if(_changeface.face_range >= 0){
-			if(_changeface.face_range != prev_facerange && true){
+			if(_changeface.face_range != prev_facerange){
 				if (_changeface.face.Length > prev_facerange && _changeface.face.Length > _changeface.face_range) {
 					SetEyebrowType (_changeface.face_range);
 				}

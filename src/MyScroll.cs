@@ -463,7 +463,7 @@ public class MyScroll : MonoBehaviour, IEndDragHandler, IDragHandler
                 // Shows the index one-based.
                 if (text != null)
                 {
-                    text.text = "ライブ" + (num + 1).ToString().ToUpperInvariant();
+                    text.text = "ライブ" + (num + 1).ToString();
                 }
                 break;
             case "Live_Start":
