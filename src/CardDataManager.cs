@@ -7,10 +7,10 @@ using LitJson;
 /// </summary>
 public class CardDataManager : MonoBehaviour
 {
+    public static bool isProcessing = false;
     /// <summary>
     /// Holds the master card list for the whole game.
     /// </summary>
-    public static bool isProcessing = false;
     public static MstCard mstCard = new MstCard();
 
     [System.Serializable]

@@ -12,10 +12,6 @@ using UnityEngine.UI;
 /// </summary>
 public class CardSoldManager : MonoBehaviour
 {
-    /// <summary>
-    /// The sort and show settings are static so the chosen order survives when the selection scene
-    /// is unloaded and reloaded after a sale.
-    /// </summary>
     public static int selectedBaseCardID;
     public List<int> selectedSoldCardID;
     [SerializeField]
@@ -29,6 +25,10 @@ public class CardSoldManager : MonoBehaviour
     [SerializeField]
     private GameObject charaListLinePrefab;
     private bool isProcessing;
+    /// <summary>
+    /// The sort and show settings are static so the chosen order survives when the selection scene
+    /// is unloaded and reloaded after a sale.
+    /// </summary>
     private static int sort_type = 2;// ソートのタイプ
     private static int sort_updown;//ソートの昇順,降順　0=昇順　1=降順
     private static int show_type = 0;// 表示する対象のタイプ
